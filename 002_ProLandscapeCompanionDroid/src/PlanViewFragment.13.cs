@@ -1,0 +1,1192 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+
+using Android;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Graphics.Drawables.Shapes;
+using Android.Views.InputMethods;
+using Android.Provider;
+using Android.Hardware;
+using Android.Text;
+using Android.Text.Format;
+using Android.Util;
+
+using MonoCross.Droid;
+using MonoCross.Utilities;
+
+using Xamarin.Essentials;
+
+using Android.Dialog;
+
+using ProLandscapeCompanion.ViewModels;
+using ProPresenter;
+
+namespace ProLandscapeCompanion.Droid
+{
+    public partial class PlanViewFragment : MXFragmentView<InteractivePlan>
+    {
+        private sealed partial class er
+        {
+            /// <summary>
+            /// Runs on every edit of the size entry. An empty or whitespace-only value is not
+            /// accepted: the entry is put back to the element's stored size, and nothing downstream
+            /// is recalculated for that keystroke.
+            /// </summary>
+            internal void Size_Changed(object sender6, EventArgs e6)
+            {
+                try
+                {
+                    // Becomes false only when the input was blank and has been reset. That keeps
+                    // the reset value itself from being written back through the recalculation
+                    // below.
+                    bool bChanged = true;
+                    sEditSize = size.Value;
+                    // The IsNullOrEmpty test is covered by IsNullOrWhiteSpace. Both are kept so
+                    // the blank-input rule reads the same as in the price editor.
+                    if (string.IsNullOrEmpty(sEditSize) || string.IsNullOrWhiteSpace(sEditSize))
+                    {
+                        // Writing size.Value here can fire this handler again. On that pass the
+                        // value is the stored size, which is not blank, so the reset does not
+                        // repeat.
+                        size.Value = amm.amk.e.sSize;
+                        bChanged = false;
+                    }
+                    if (!string.IsNullOrWhiteSpace(sEditSize))
+                    {
+                        if (!string.IsNullOrEmpty(sEditSize) && bChanged)
+                        {
+                            // Reads the entry again rather than using sEditSize. The value written
+                            // is whatever the entry holds at this moment.
+                            string sSize = size.Value;
+                            amm.amk.ami.sCount = string.Format("{0}", amm.amk.e.nCount);
+                            // The new size goes onto both the element and the shared quote state
+                            // in one assignment, so the two cannot disagree after this line.
+                            amm.amk.ami.sSize = amm.amk.e.sSize = sSize;
+                            amm.amk.ami.sPrice = amm.amk.e.sPrice;
+                            amm.amk.sName = amm.amk.e.sName;
+                            // Builds the row caption as "<count> - <unit price> <size>". For
+                            // example, a count of 3 and a price of "12.5" give "3 - $12.50 <size>"
+                            // in a US-dollar culture.
+                            amm.amk.sLine1 = amm.amk.ami.sCount + " - ";
+                            amm.amk.nCurrency = Convert.ToDouble(amm.amk.ami.sPrice);
+                            amm.amk.sCurrency = string.Format("{0:C}", amm.amk.nCurrency);
+                            amm.amk.sLine1 = amm.amk.sLine1 + amm.amk.sCurrency + " " + amm.amk.ami.sSize;
+                            // Line total is count times unit price. For example, 3 × 12.5 = 37.5,
+                            // shown as "$37.50".
+                            amm.amk.fTotal = (double)amm.amk.nCount * Convert.ToDouble(amm.amk.ami.sPrice);
+                            amm.amk.sLine2 = string.Format("{0:C}", amm.amk.fTotal);
+                            // TextBottom carries the caption and TextRight carries the line total.
+                            // Both are set from the values just computed, so they always match
+                            // each other.
+                            amm.amk.e.TextBottom = amm.amk.sLine1;
+                            amm.amk.e.TextRight = amm.amk.sLine2;
+                            amm.amk.sLine2 = string.Format("{0:C}", amm.amk.fTotal);
+                            // The per-object size list is only updated when a size exists.
+                            // asObjectSize is indexed by the element's nIndex, so that index must
+                            // be in range for the list.
+                            if (!string.IsNullOrEmpty(amm.amk.ami.sSize))
+                            {
+                                amm.amk.ami.asObjectSize[amm.amk.e.nIndex] = amm.amk.ami.sSize;
+                            }
+                        }
+                    }
+                }
+                catch (Exception size_e)
+                {
+                    string sTempMsg = size_e.Message;
+                }
+            }
+
+            /// <summary>
+            /// Commits the edited size to the object store. This only happens when a size is set,
+            /// and the description argument is passed empty. The dialog closes either way, even if
+            /// the call throws.
+            /// </summary>
+            internal void Change_Click(object o, EventArgs evt)
+            {
+                try
+                {
+                    if (!string.IsNullOrEmpty(amm.amk.e.sSize))
+                    {
+                        // aiObjectID and asObjectSize share the element's nIndex. Both lists must
+                        // stay in the same order for the right object to be resized.
+                        ProPresenter.ObjectFinder.Instance.EditSize(amm.amk.ami.aiObjectID[amm.amk.e.nIndex], "", amm.amk.e.sSize);
+                    }
+                    if (dialog2 != null)
+                    {
+                        dialog2.Dismiss();
+                    }
+                }
+                catch
+                {
+                }
+            }
+
+            /// <summary>
+            /// Puts back the size that was saved when the dialog opened and rebuilds the caption
+            /// from it. The line total on TextRight is not recalculated here.
+            /// </summary>
+            internal void Cancel_Click(object o, EventArgs evt)
+            {
+                try
+                {
+                    // With no saved size there is nothing to restore. The dialog is still
+                    // dismissed by the check after the try.
+                    if (!string.IsNullOrEmpty(sSaveSize))
+                    {
+                        amm.amk.e.sSize = sSaveSize;
+                        size.Value = amm.amk.e.sSize;
+                        amm.amk.ami.sCount = string.Format("{0}", amm.amk.e.nCount);
+                        amm.amk.sLine1 = amm.amk.ami.sCount + " - ";
+                        amm.amk.nCurrency = Convert.ToDouble(amm.amk.e.sPrice);
+                        amm.amk.sCurrency = string.Format("{0:C}", amm.amk.nCurrency);
+                        amm.amk.sLine1 = amm.amk.sLine1 + amm.amk.sCurrency + " " + amm.amk.e.sSize;
+                        if (!string.IsNullOrEmpty(amm.amk.ami.sSize))
+                        {
+                            amm.amk.ami.asObjectSize[amm.amk.e.nIndex] = amm.amk.e.sSize;
+                        }
+                        amm.amk.e.TextBottom = amm.amk.sLine1;
+                        // The dismiss after the try/catch runs as well. Dismissing a dialog that
+                        // is already closed has no effect, so calling it twice is harmless.
+                        dialog2.Dismiss();
+                    }
+                }
+                catch
+                {
+                    if (dialog2 != null)
+                    {
+                        dialog2.Dismiss();
+                    }
+                }
+                if (dialog2 != null)
+                {
+                    dialog2.Dismiss();
+                }
+            }
+
+            /// <summary>
+            /// Shows the size editor docked to the right edge, vertically centred. Touching outside
+            /// or pressing back closes it.
+            /// </summary>
+            internal void ShowSizeDialog()
+            {
+                try
+                {
+                    dialog2.SetTitle("Change Size - " + amm.amk.e.TextTop);
+                    dialog2.Window.SetBackgroundDrawable(new ColorDrawable(Android.Graphics.Color.Transparent));
+                    // Dialog height rule. Screens under 750 px tall get half of nDHeight. Screens
+                    // 750 px and over get a third, except that screens over 750 px with density
+                    // above 2 get half. For example, 1920 px at density 3 gives half, 1280 px at
+                    // density 2 gives a third, and exactly 750 px at any density gives a third.
+                    int nHeight = amm.amk.ami.alu.Resources.DisplayMetrics.HeightPixels;
+                    if (nHeight < 750)
+                    {
+                        nHeight = amm.amk.ami.nDHeight / 2;
+                    }
+                    else
+                    {
+                        nHeight = amm.amk.ami.nDHeight / 3;
+                    }
+                    if (amm.amk.ami.alu.Resources.DisplayMetrics.HeightPixels > 750 && amm.amk.ami.alu.Resources.DisplayMetrics.Density > 2f)
+                    {
+                        nHeight = amm.amk.ami.nDHeight / 2;
+                    }
+                    // Width is always the full nDWidth. Only the height varies with the rule
+                    // above.
+                    dialog2.Window.SetLayout(amm.amk.ami.nDWidth, nHeight);
+                    lv2.SetBackgroundColor(Android.Graphics.Color.Argb(235, 200, 200, 200));
+                    // Semi-opaque grey (alpha 235 of 255) behind the list. The window background
+                    // itself is transparent.
+                    dialog2.SetContentView(lv2);
+                    dialog2.Window.SetGravity(GravityFlags.CenterVertical | GravityFlags.Right);
+                    dialog2.SetCanceledOnTouchOutside(true);
+                    dialog2.SetCancelable(true);
+                    dialog2.Show();
+                    // The handler is attached after Show. Every call to this method adds one more
+                    // handler to the same dialog2 instance.
+                    dialog2.DismissEvent += (object sender7, EventArgs e7) =>
+                    {
+                        try
+                        {
+                            // The exact-type comparison means a subclass of DialogAdapter is not
+                            // refreshed. The refresh lets the proposal list pick up the caption
+                            // and total changed while the dialog was open.
+                            if (amm.amk.ami.proposalList != null && amm.amk.ami.proposalList.Adapter != null &&
+                                typeof(DialogAdapter) == amm.amk.ami.proposalList.Adapter.GetType())
+                            {
+                                ((DialogAdapter)amm.amk.ami.proposalList.Adapter).NotifyDataSetChanged();
+                            }
+                        }
+                        catch
+                        {
+                        }
+                    };
+                }
+                catch (Exception size_e)
+                {
+                    string sTempMsg = size_e.Message;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Quote row for edging. Tapping it offers an edit of the edging price. A change is saved
+        /// to settings, and the edging line and the whole quote total are recomputed.
+        /// </summary>
+        private sealed class EdgingPriceItem
+        {
+            public ImageStringElement e;
+            public string sLine1;
+            public string sLine2;
+            public double fTotal;
+            public eo quote;
+
+            /// <summary>
+            /// Opens a two-item menu: "Edit Edging Price" opens the price editor, and "Cancel" only
+            /// closes the menu.
+            /// </summary>
+            internal void Element_Click(object sender0, EventArgs e0)
+            {
+                Dialog editdialog = new Dialog(quote.alu.View.Context, Android.Resource.Style.Theme);
+                ListView lv = new ListView(quote.alu.View.Context);
+                string[] asItems = new string[] { "Edit Edging Price", "Cancel" };
+                ArrayAdapter<string> adapter = new ArrayAdapter<string>(quote.alu.View.Context,
+                    Android.Resource.Layout.SimpleListItem1, Android.Resource.Id.Text1, asItems);
+                lv.Adapter = adapter;
+                // Any choice closes the menu. For position 0 the price editor is built here, but
+                // it is shown through View.Post, so it appears after this menu has been dismissed.
+                lv.ItemClick += (object sender1, AdapterView.ItemClickEventArgs e1) =>
+                {
+                    try
+                    {
+                        switch (e1.Position)
+                        {
+                            case 0:
+                                Dialog dialog1 = new Dialog(quote.alu.View.Context, 2131689758);
+                                string sEditPrice = string.Empty;
+                                Section priceSection = new Section();
+                                // The entry starts empty and shows the current price only as a
+                                // hint. An untouched entry therefore leaves bChanged false, and
+                                // Change does nothing.
+                                EntryElement price = new EntryElement("Price:", sEditPrice, 17);
+                                price.KeyboardType = UIKeyboardType.NumbersAndPunctuation;
+                                price.Hint = e.sPrice;
+                                // Captured when the editor opens. Cancel compares against this
+                                // value and restores it.
+                                string sSavePrice = e.sPrice;
+                                bool bChanged = false;
+                                priceSection.Add(price);
+                                Section buttonSection = new Section();
+                                // Same blank-input rule as the size editor. Clearing the field
+                                // puts the current price back and marks the edit as unchanged.
+                                price.Changed += (object sender4, EventArgs e4) =>
+                                {
+                                    if (e != null && e.sPrice != null)
+                                    {
+                                        try
+                                        {
+                                            bChanged = true;
+                                            sEditPrice = price.Value;
+                                            if (string.IsNullOrEmpty(sEditPrice) || string.IsNullOrWhiteSpace(sEditPrice))
+                                            {
+                                                price.Value = e.sPrice;
+                                                bChanged = false;
+                                            }
+                                        }
+                                        catch
+                                        {
+                                        }
+                                    }
+                                };
+                                // Commits the price only if the field was edited to a non-blank
+                                // value. The dialog is dismissed even when parsing or saving
+                                // throws.
+                                ButtonElement change = new ButtonElement("Change", new EventHandler((object o, EventArgs evt) =>
+                                {
+                                    try
+                                    {
+                                        if (e != null && e.sPrice != null)
+                                        {
+                                            try
+                                            {
+                                                if (!string.IsNullOrWhiteSpace(sEditPrice))
+                                                {
+                                                    if (!string.IsNullOrEmpty(sEditPrice) && bChanged)
+                                                    {
+                                                        string sPrice = price.Value;
+                                                        // A non-numeric entry throws here. The inner catch
+                                                        // skips the whole update, so no partial price is
+                                                        // saved.
+                                                        double fPrice = Convert.ToDouble(sPrice);
+                                                        // "#.##" keeps at most two decimals, drops trailing
+                                                        // zeros and omits a leading zero. For example,
+                                                        // 12.345 becomes "12.35", 12.50 becomes "12.5", 12
+                                                        // becomes "12", and 0.5 becomes ".5". The rounded
+                                                        // string is what is stored and shown.
+                                                        sPrice = string.Format("{0:#.##}", fPrice);
+                                                        quote.sPrice = sPrice;
+                                                        // Persisted at once through Settings.Write, so the
+                                                        // new edging price outlives the dialog and the app
+                                                        // session.
+                                                        ProPresenter.App.Settings.EdgingPrice = quote.sPrice;
+                                                        ProPresenter.App.Settings.Write();
+                                                        double fEdgingTotal = 0d;
+                                                        // GetEdgingTotal returns the caption and the edging
+                                                        // amount. This must run after quote.sPrice is
+                                                        // updated so that the new price is used.
+                                                        sLine1 = quote.alu.GetEdgingTotal(out fEdgingTotal);
+                                                        sLine2 = string.Format("{0:C}", fEdgingTotal);
+                                                        e.TextBottom = sLine1;
+                                                        e.TextRight = sLine2;
+                                                        sLine2 = string.Format("{0:C}", fTotal);
+                                                        e.sPrice = sPrice;
+                                                        // The quote total is rebuilt from scratch rather
+                                                        // than adjusted, so repeated edits cannot drift it.
+                                                        quote.fQuoteTotal = 0d;
+                                                        fTotal = 0d;
+                                                        string sQuoteTotal;
+                                                        // Sums count × price for every index that exists in
+                                                        // both lists. Entries beyond the shorter list are
+                                                        // skipped. For example, counts [2, 3], prices [10,
+                                                        // 5] and an edging total of 40 give 2×10 + 3×5 + 40
+                                                        // = 75, shown as "$75.00".
+                                                        if (quote.aiObjectCount != null && quote.aiObjectCount.Count > 0)
+                                                        {
+                                                            for (int n = 0; n < quote.aiObjectCount.Count; n++)
+                                                            {
+                                                                if (quote.aiObjectPrice != null && n < quote.aiObjectPrice.Count)
+                                                                {
+                                                                    fTotal = quote.aiObjectCount[n] * quote.aiObjectPrice[n];
+                                                                    quote.fQuoteTotal = quote.fQuoteTotal + fTotal;
+                                                                }
+                                                            }
+                                                        }
+                                                        quote.fQuoteTotal = quote.fQuoteTotal + fEdgingTotal;
+                                                        sQuoteTotal = string.Format("{0:C}", quote.fQuoteTotal);
+                                                        // The quote title is read from the live "quote for"
+                                                        // entry each time, so unsaved edits to the title
+                                                        // also show up in the summary.
+                                                        quote.sQuoteTitle = ((EntryElement)quote.quotefor).Value;
+                                                        // The summary text is "Quote For:", the title, a
+                                                        // blank line, then "Total: " and the
+                                                        // currency-formatted total.
+                                                        quote.text2.Text = "Quote For:" + Environment.NewLine + quote.sQuoteTitle +
+                                                            Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
+                                                        quote.text2.Invalidate();
+                                                    }
+                                                }
+                                            }
+                                            catch
+                                            {
+                                            }
+                                            if (dialog1 != null)
+                                            {
+                                                dialog1.Dismiss();
+                                            }
+                                        }
+                                    }
+                                    catch
+                                    {
+                                    }
+                                }));
+                                // Restores the opening price only if it differs from the current
+                                // one. In that case it saves it back to settings and repeats the
+                                // same total recalculation as Change.
+                                ButtonElement cancel = new ButtonElement("Cancel", new EventHandler((object o, EventArgs evt) =>
+                                {
+                                    try
+                                    {
+                                        // A blank saved price means there was nothing to restore.
+                                        // The dialog still closes.
+                                        if (!string.IsNullOrWhiteSpace(sSavePrice))
+                                        {
+                                            if (quote.sPrice != sSavePrice)
+                                            {
+                                                quote.sPrice = sSavePrice;
+                                                ProPresenter.App.Settings.EdgingPrice = quote.sPrice;
+                                                ProPresenter.App.Settings.Write();
+                                                double fEdgingTotal = 0d;
+                                                sLine1 = quote.alu.GetEdgingTotal(out fEdgingTotal);
+                                                sLine2 = string.Format("{0:C}", fEdgingTotal);
+                                                e.TextBottom = sLine1;
+                                                e.TextRight = sLine2;
+                                                sLine2 = string.Format("{0:C}", fTotal);
+                                                e.sPrice = sSavePrice;
+                                                quote.fQuoteTotal = 0d;
+                                                fTotal = 0d;
+                                                string sQuoteTotal;
+                                                if (quote.aiObjectCount != null && quote.aiObjectCount.Count > 0)
+                                                {
+                                                    for (int n = 0; n < quote.aiObjectCount.Count; n++)
+                                                    {
+                                                        if (quote.aiObjectPrice != null && n < quote.aiObjectPrice.Count)
+                                                        {
+                                                            fTotal = quote.aiObjectCount[n] * quote.aiObjectPrice[n];
+                                                            quote.fQuoteTotal = quote.fQuoteTotal + fTotal;
+                                                        }
+                                                    }
+                                                }
+                                                quote.fQuoteTotal = quote.fQuoteTotal + fEdgingTotal;
+                                                sQuoteTotal = string.Format("{0:C}", quote.fQuoteTotal);
+                                                quote.sQuoteTitle = ((EntryElement)quote.quotefor).Value;
+                                                quote.text2.Text = "Quote For:" + Environment.NewLine + quote.sQuoteTitle +
+                                                    Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
+                                                quote.text2.Invalidate();
+                                            }
+                                        }
+                                    }
+                                    catch
+                                    {
+                                    }
+                                    if (dialog1 != null)
+                                    {
+                                        dialog1.Dismiss();
+                                    }
+                                }));
+                                buttonSection.Add(change);
+                                buttonSection.Add(cancel);
+                                RootElement root = new RootElement("Edit Price");
+                                root.Add(priceSection);
+                                root.Add(buttonSection);
+                                // Android.Dialog builds the rows (price entry, then Change and
+                                // Cancel) from the root. No parent list is given to the adapter.
+                                DialogAdapter da = new DialogAdapter(quote.alu.View.Context, root, (ListView)null);
+                                ListView lv1 = new ListView(quote.alu.View.Context);
+                                lv1.Adapter = da;
+                                // Built on a posted callback so that the menu's dismissal and the
+                                // layout pass finish before this dialog is sized and shown.
+                                quote.alu.View.Post(() =>
+                                {
+                                    try
+                                    {
+                                        dialog1.SetTitle("Change Price - " + e.TextTop);
+                                        dialog1.Window.SetBackgroundDrawable(new ColorDrawable(Android.Graphics.Color.Transparent));
+                                        // Same height rule as the size dialog: half below 750 px,
+                                        // a third at 750 px and above, and half again above 750 px
+                                        // when density exceeds 2.
+                                        int nHeight = quote.alu.Resources.DisplayMetrics.HeightPixels;
+                                        if (nHeight < 750)
+                                        {
+                                            nHeight = quote.nDHeight / 2;
+                                        }
+                                        else
+                                        {
+                                            nHeight = quote.nDHeight / 3;
+                                        }
+                                        if (quote.alu.Resources.DisplayMetrics.HeightPixels > 750 && quote.alu.Resources.DisplayMetrics.Density > 2f)
+                                        {
+                                            nHeight = quote.nDHeight / 2;
+                                        }
+                                        dialog1.Window.SetLayout(quote.nDWidth, nHeight);
+                                        lv1.SetBackgroundColor(Android.Graphics.Color.Argb(235, 200, 200, 200));
+                                        dialog1.SetContentView(lv1);
+                                        // Pinned to the top right, unlike the menu, which is
+                                        // vertically centred.
+                                        dialog1.Window.SetGravity(GravityFlags.Top | GravityFlags.Right);
+                                        // Neither an outside touch nor back closes this editor.
+                                        // Only Change or Cancel does, so the price is always
+                                        // either committed or restored.
+                                        dialog1.SetCanceledOnTouchOutside(false);
+                                        dialog1.SetCancelable(false);
+                                        // Show is posted once more so it runs after the window
+                                        // layout and content set above.
+                                        quote.alu.View.Post(() =>
+                                        {
+                                            dialog1.Show();
+                                        });
+                                        // The quote's own dismiss handler runs whenever this
+                                        // editor closes, whichever button was used.
+                                        dialog1.DismissEvent += quote.ame;
+                                    }
+                                    catch (Exception price_e)
+                                    {
+                                        string sTempMsg = price_e.Message;
+                                    }
+                                });
+                                break;
+                            case 1:
+                                editdialog.Dismiss();
+                                break;
+                        }
+                        // Runs for every choice, including after case 1 has already dismissed the
+                        // menu.
+                        editdialog.Dismiss();
+                    }
+                    catch
+                    {
+                    }
+                };
+                editdialog.SetTitle("Edit Edging Price");
+                editdialog.Window.SetBackgroundDrawable(new ColorDrawable(Android.Graphics.Color.Transparent));
+                // The menu uses the same height rule as the other dialogs, keyed on the same 750
+                // px and density thresholds.
+                int nDialogHeight = quote.alu.Resources.DisplayMetrics.HeightPixels;
+                if (nDialogHeight < 750)
+                {
+                    nDialogHeight = quote.nDHeight / 2;
+                }
+                else
+                {
+                    nDialogHeight = quote.nDHeight / 3;
+                }
+                if (quote.alu.Resources.DisplayMetrics.HeightPixels > 750 && quote.alu.Resources.DisplayMetrics.Density > 2f)
+                {
+                    nDialogHeight = quote.nDHeight / 2;
+                }
+                editdialog.Window.SetLayout(quote.nDWidth, nDialogHeight);
+                lv.SetBackgroundColor(Android.Graphics.Color.Argb(235, 200, 200, 200));
+                editdialog.SetContentView(lv);
+                editdialog.Window.SetGravity(GravityFlags.CenterVertical | GravityFlags.Right);
+                editdialog.SetCanceledOnTouchOutside(true);
+                editdialog.SetCancelable(true);
+                quote.alu.View.Post(() =>
+                {
+                    editdialog.Show();
+                });
+            }
+        }
+
+        /// <summary>
+        /// Holds the state of the plan list dialog. Exactly one of open mode or delete mode is
+        /// active, tracked by bDeletePlan. Each mode is reflected in the checkbox captions and the
+        /// list header.
+        /// </summary>
+        private sealed class PlanListDialog
+        {
+            public bool bDeletePlan;
+            public CheckboxElement delete;
+            public CheckboxElement open;
+            public Section list;
+            public DialogAdapter da;
+            public Dialog dialog;
+            public PlanViewFragment fragment;
+
+            /// <summary>
+            /// Switching to open mode clears the delete checkbox and relabels the list.
+            /// NotifyDataSetChanged is needed for the caption changes to redraw.
+            /// </summary>
+            internal void Open_Changed(object a, EventArgs b)
+            {
+                bDeletePlan = false;
+                delete.Value = false;
+                open.Caption = "Open Plan   (Currently Selected)";
+                delete.Caption = "Delete Plan";
+                list.Caption = "Open Plan From List";
+                da.NotifyDataSetChanged();
+            }
+
+            /// <summary>
+            /// Mirror of Open_Changed. A tap on a file row now asks to delete instead of opening.
+            /// </summary>
+            internal void Delete_Changed(object sender, EventArgs e)
+            {
+                bDeletePlan = true;
+                open.Value = false;
+                delete.Caption = "Delete Plan   (Currently Selected)";
+                open.Caption = "Open Plan";
+                list.Caption = "Delete Plan From List";
+                da.NotifyDataSetChanged();
+            }
+
+            /// <summary>
+            /// Confirms before wiping the canvas. The warning text only appears when the drawing
+            /// has unsaved changes. With no changes, the message is empty and only the title is
+            /// shown.
+            /// </summary>
+            internal void NewPlan_Click(object sender, EventArgs e)
+            {
+                AlertDialog.Builder builder = new AlertDialog.Builder(fragment.View.Context);
+                builder.SetPositiveButton("Yes", new EventHandler<DialogClickEventArgs>((object a, DialogClickEventArgs b) =>
+                {
+                    builder.Dispose();
+                    // The fresh plan starts clean. Clearing bIsDirty means the next New Plan asks
+                    // without the unsaved-work warning.
+                    fragment.bIsDirty = false;
+                    fragment.bCancelExit = false;
+                    if (fragment.propertyPoints != null)
+                    {
+                        fragment.propertyPoints.Clear();
+                        fragment.propertyPoints = null;
+                    }
+                    if (fragment.housePoints != null)
+                    {
+                        fragment.housePoints.Clear();
+                        fragment.housePoints = null;
+                    }
+                    if (fragment.paverPoints != null)
+                    {
+                        fragment.paverPoints.Clear();
+                        fragment.paverPoints = null;
+                    }
+                    if (fragment.edgingPoints != null)
+                    {
+                        fragment.edgingPoints.Clear();
+                        fragment.edgingPoints = null;
+                    }
+                    if (fragment.propertyPoints != null)
+                    {
+                        fragment.propertyPoints.Clear();
+                        fragment.propertyPoints = null;
+                    }
+                    // The plant lists are cleared in place rather than replaced, so anything
+                    // holding a reference to plantArray sees the empty lists.
+                    if (fragment.plantArray != null)
+                    {
+                        fragment.plantArray.ColorID.Clear();
+                        fragment.plantArray.Name.Clear();
+                        fragment.plantArray.ObjectID.Clear();
+                        fragment.plantArray.Points.Clear();
+                        fragment.plantArray.Type.Clear();
+                        fragment.plantArray.SymbolID.Clear();
+                    }
+                    if (fragment.plantPolygon != null)
+                    {
+                        fragment.plantPolygon.ClearPointArray();
+                        fragment.plantPolygon.ClearSymbolArray();
+                    }
+                    // Leaves pattern mode, returns to draw mode 0 and clears the tool selection
+                    // and zoom, so the new plan opens in the default state.
+                    fragment.bPatternMode = false;
+                    fragment.nDrawMode = 0;
+                    fragment.ClearSelectedButtons();
+                    fragment.ResetZoom();
+                    // Both the fragment title and the legacy action bar show "untitled" until the
+                    // plan is saved under a name.
+                    fragment.Title = "untitled";
+                    MainActivity._legacybar.Title = "untitled";
+                    if (dialog != null)
+                    {
+                        dialog.Dismiss();
+                    }
+                    Toast.MakeText(fragment.View.Context, "New Plan started", ToastLength.Short).Show();
+                }));
+                builder.SetNegativeButton("Cancel", new EventHandler<DialogClickEventArgs>((object a, DialogClickEventArgs b) =>
+                {
+                    builder.Dispose();
+                }));
+                string sTitle = "Start a New Plan?";
+                string sMessage = "";
+                if (fragment.bIsDirty)
+                {
+                    sMessage = "Work on the existing drawing canvas will be lost if not saved first.";
+                }
+                builder.SetTitle(sTitle);
+                builder.SetMessage(sMessage);
+                builder.SetCancelable(true);
+                builder.Create().Show();
+            }
+
+            internal void Close_Click(object sender, EventArgs e)
+            {
+                try
+                {
+                    if (dialog != null)
+                    {
+                        dialog.Dismiss();
+                    }
+                }
+                catch
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// One saved plan file listed in the dialog. sTemp is its full path, and owner gives access
+        /// to the current mode and to the dialog.
+        /// </summary>
+        private sealed class PlanFileEntry
+        {
+            public string sTemp;
+            public PlanListDialog owner;
+        }
+
+        private sealed class PlanFileElement
+        {
+            public ImageStringElement element;
+            public PlanFileEntry file;
+
+            /// <summary>
+            /// In open mode, the tap closes the list and loads the plan. In delete mode, the list
+            /// stays open and a confirmation is shown. A file removed since the list was built is
+            /// reported by name rather than opened or deleted.
+            /// </summary>
+            internal void Element_Click(object sender, EventArgs e)
+            {
+                try
+                {
+                    // Delete mode keeps the dialog up so several plans can be removed one after
+                    // another.
+                    if (file.owner.dialog != null && !file.owner.bDeletePlan)
+                    {
+                        file.owner.dialog.Dismiss();
+                    }
+                    if (!file.owner.bDeletePlan)
+                    {
+                        // Checked at tap time because the list is built earlier and the file may
+                        // be gone by now.
+                        if (System.IO.File.Exists(file.sTemp))
+                        {
+                            file.owner.fragment.OpenPlanXml(file.sTemp);
+                        }
+                        else
+                        {
+                            string sFileName = System.IO.Path.GetFileName(file.sTemp);
+                            Toast.MakeText(file.owner.fragment.View.Context, "File not found to open: \"" + sFileName + "\"", ToastLength.Long).Show();
+                        }
+                    }
+                    if (file.owner.bDeletePlan)
+                    {
+                        AlertDialog.Builder builder = new AlertDialog.Builder(file.owner.fragment.View.Context);
+                        builder.SetPositiveButton("Yes", new EventHandler<DialogClickEventArgs>((object a, DialogClickEventArgs b) =>
+                        {
+                            builder.Dispose();
+                            if (System.IO.File.Exists(file.sTemp))
+                            {
+                                // The row is kept and marked "-deleted-" rather than removed. That
+                                // way the positions of the other rows do not shift while the
+                                // dialog is open.
+                                System.IO.File.Delete(file.sTemp);
+                                element.FontSizeSmall = 20f;
+                                element.TextBottom = "-deleted-";
+                                file.owner.da.NotifyDataSetChanged();
+                                string sDeleted = System.IO.Path.GetFileName(file.sTemp);
+                                Toast.MakeText(file.owner.fragment.View.Context, "\"" + sDeleted + "\" deleted", ToastLength.Long).Show();
+                            }
+                            else
+                            {
+                                string sMissing = System.IO.Path.GetFileName(file.sTemp);
+                                Toast.MakeText(file.owner.fragment.View.Context, "File not found to delete: \"" + sMissing + "\"", ToastLength.Long).Show();
+                            }
+                        }));
+                        builder.SetNegativeButton("Cancel", new EventHandler<DialogClickEventArgs>((object a, DialogClickEventArgs b) =>
+                        {
+                            builder.Dispose();
+                        }));
+                        string sTitle = "Delete Plan?";
+                        string sName = System.IO.Path.GetFileName(file.sTemp);
+                        // Only the file name is shown, not the full path.
+                        string sMessage = "\" " + sName + " \"";
+                        builder.SetTitle(sTitle);
+                        builder.SetMessage(sMessage);
+                        builder.SetCancelable(true);
+                        builder.Create().Show();
+                    }
+                }
+                catch
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// Opens a half-width, full-height panel on the left. It offers the plan symbol of the
+        /// first favourite whose name matches the selected element. Point favourites and polygon
+        /// favourites use separate lists. Nothing happens while a symbol dialog is already open.
+        /// </summary>
+        private void SelectSym_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                if (SelectSymDialog == null)
+                {
+                    if (bFaveIsPoint)
+                    {
+                        lvsym = null;
+                        if (asFaveSymbols == null)
+                        {
+                            asFaveSymbols = new List<string>();
+                        }
+                        if (asFaveSymbols != null)
+                        {
+                            asFaveSymbols.Clear();
+                        }
+
+                        // Only the first match is used because of the break, so the panel always
+                        // holds a single row.
+                        for (int i = 0; i < faveplantspointslist.Count; i++)
+                        {
+                            if (element.sName == faveplantspointslist[i].sName)
+                            {
+                                if (lvsym == null)
+                                {
+                                    lvsym = new ListView(View.Context);
+                                }
+
+                                if (lvsym != null)
+                                {
+                                    ImageStringElement e1 = new ImageStringElement(faveplantspointslist[i].sName,
+                                                faveplantspointslist[i].sSymbol);
+                                    // Picking the row loads that plant's symbol points from SQLite
+                                    // and hands the symbol to the canvas.
+                                    e1.ValueChanged += delegate
+                                    {
+                                        Activity.RunOnUiThread(() =>
+                                        {
+                                            FaveSymDialog.Hide();
+                                            FaveSymDialog.Dismiss();
+                                            FaveSymDialog.Dispose();
+                                            FaveSymDialog = null;
+                                        });
+                                        Activity.RunOnUiThread(() =>
+                                        {
+                                            FaveSymDialog.Hide();
+                                            FaveSymDialog.Dismiss();
+                                            FaveSymDialog.Dispose();
+                                            FaveSymDialog = null;
+                                        });
+                                        // nSymbolChangeID comes from the row's nIndex and indexes
+                                        // into the favourites list. A value of -1 or less skips
+                                        // the load entirely.
+                                        nSymbolChangeID = e1.nIndex;
+
+                                        Activity.RunOnUiThread(() =>
+                                        {
+                                            Toast.MakeText(View.Context, "Changing symbol for: " + e1.sName + "...", ToastLength.Short).Show();
+                                        });
+
+                                        if (nSymbolChangeID > -1)
+                                        {
+                                            if (dbArray != null)
+                                            {
+                                                dbArray.ClearArray();
+                                            }
+
+                                            Activity.RunOnUiThread(() =>
+                                            {
+                                                Toast.MakeText(View.Context, "Changing symbol for: " + e1.sName + "...", ToastLength.Short).Show();
+                                            });
+
+                                            // The load starts 500 ms later on the view's queue,
+                                            // which leaves time for the dialogs and the toast to
+                                            // update first.
+                                            View.PostDelayed(async () =>
+                                            {
+                                                // The system temp path is used only when no path was
+                                                // set earlier. It is then kept for later loads.
+                                                if (sTempPath == string.Empty)
+                                                {
+                                                    sTempPath = System.IO.Path.GetTempPath();
+                                                }
+
+                                                Task t = dbArray.GetPlantsArrayFromSQLite(sTempPath, "plants", faveplantspointslist[nSymbolChangeID].sName);
+
+                                                // The continuation may run off the UI thread.
+                                                // Everything that touches drawGrass and the canvas
+                                                // is marshalled back with RunOnUiThread.
+                                                await t.ContinueWith(delegate
+                                                {
+                                                    Activity.RunOnUiThread(() =>
+                                                    {
+                                                        try
+                                                        {
+                                                            // An empty result leaves the current symbol and
+                                                            // points untouched.
+                                                            if (dbArray.pointslist.Count > 0)
+                                                            {
+                                                                if (drawGrass.lstPoints == null)
+                                                                {
+                                                                    drawGrass.lstPoints = new List<SKPoint>();
+                                                                }
+                                                                else
+                                                                {
+                                                                    drawGrass.lstPoints.Clear();
+                                                                }
+                                                                for (int j = 0; j < dbArray.pointslist.Count; j++)
+                                                                {
+                                                                    if (drawGrass.lstPoints != null)
+                                                                    {
+                                                                        string sTemp = (dbArray.pointslist[j].Points);
+                                                                        double dX = 0, dY = 0;
+                                                                        // Each stored point is "x,y". Both values are scaled
+                                                                        // by 1.0854. For example, "100,50" becomes (108.54,
+                                                                        // 54.27). A point with fewer than two values is
+                                                                        // added at (0, 0), so the count still matches the
+                                                                        // stored list.
+                                                                        string[] sArray = sTemp.Split(new char[] { ',' });
+                                                                        if (sArray != null)
+                                                                        {
+                                                                            if (sArray.Count() > 1)
+                                                                            {
+                                                                                dX = Convert.ToDouble(sArray[0]);
+                                                                                dX = dX * 1.0854d;
+                                                                                dY = Convert.ToDouble(sArray[1]);
+                                                                                dY = dY * 1.0854d;
+                                                                            }
+                                                                            drawGrass.lstPoints.Add(new SKPoint((float)dX, (float)dY));
+                                                                        }
+                                                                    }
+                                                                }
+
+                                                                drawGrass.ClearPointArray();
+                                                                bStarterLoad = false;
+                                                                // The symbol ID is taken from the first loaded
+                                                                // point. All points returned for one plant are
+                                                                // expected to share it.
+                                                                plantCanvasView.ChangeSymbol(dbArray.pointslist[0].SymbolID,
+                                                                    faveplantspointslist[nSymbolChangeID].sName,
+                                                                    faveplantspointslist[nSymbolChangeID].sColor);
+                                                            }
+                                                        }
+                                                        catch (Exception sym_e)
+                                                        {
+                                                            string sTempmsg = sym_e.Message;
+                                                        }
+                                                    });
+                                                });
+
+                                            }, 500);
+                                        }
+
+                                        // nPlantsMV is updated on the view's queue and not in the
+                                        // delayed load, so it can change before the new points
+                                        // arrive.
+                                        View.Post(() =>
+                                        {
+                                            nPlantsMV = nSymbolChangeID;
+                                        });
+
+                                    };
+
+                                    // One section holding the single matching favourite.
+                                    lvsym.Adapter = new DialogAdapter(View.Context, new RootElement("Plan Symbols") { new Section() { e1 } });
+                                    lvsym.SetBackgroundColor(Color.Argb(255, 200, 200, 200));
+                                }
+                                Activity.RunOnUiThread(() =>
+                                {
+                                    Android.Graphics.Point outSize = new Android.Graphics.Point();
+
+                                    // outSize.Y is the display height in pixels. The panel spans
+                                    // it fully while taking half the screen width.
+                                    wm.DefaultDisplay.GetSize(outSize);
+
+                                    if (SelectSymDialog != null)
+                                    {
+                                        SelectSymDialog.Hide();
+                                        SelectSymDialog.Dismiss();
+                                    }
+                                    SelectSymDialog = new Dialog(View.Context, Android.Resource.Style.ThemeDeviceDefaultLight);
+                                    SelectSymDialog.SetTitle("Select Plan Symbol For Favorite Object");
+                                    SelectSymDialog.Window.SetBackgroundDrawable(
+                                         new ColorDrawable(Android.Graphics.Color.Transparent));
+                                    int nD = (int)(Resources.DisplayMetrics.WidthPixels * 0.5f);
+                                    SelectSymDialog.Window.SetLayout(
+                                         nD, outSize.Y);
+
+                                    SelectSymDialog.SetContentView(this.lvsym);
+                                    SelectSymDialog.Window.SetGravity(GravityFlags.Left | GravityFlags.Top);
+                                    SelectSymDialog.SetCanceledOnTouchOutside(true);
+                                    SelectSymDialog.SetCancelable(true);
+
+                                    SelectSymDialog.Show();
+
+                                    // Clearing SelectSymDialog on dismiss is what allows the next
+                                    // call to open the panel again.
+                                    SelectSymDialog.DismissEvent += delegate
+                                    {
+                                        if (SelectSymDialog != null)
+                                        {
+                                            SelectSymDialog.Hide();
+                                            SelectSymDialog.Dismiss();
+                                            SelectSymDialog.Dispose();
+                                            SelectSymDialog = null;
+                                        }
+                                    };
+                                });
+                                break;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        // Polygon favourites follow the same steps as point favourites, using
+                        // faveplantspolylist and its names, symbols and colours.
+                        lvsym = null;
+                        if (asFaveSymbols == null)
+                        {
+                            asFaveSymbols = new List<string>();
+                        }
+                        if (asFaveSymbols != null)
+                        {
+                            asFaveSymbols.Clear();
+                        }
+
+                        for (int i = 0; i < faveplantspolylist.Count; i++)
+                        {
+                            if (element.sName == faveplantspolylist[i].sName)
+                            {
+                                if (lvsym == null)
+                                {
+                                    lvsym = new ListView(View.Context);
+                                }
+
+                                if (lvsym != null)
+                                {
+                                    ImageStringElement e1 = new ImageStringElement(faveplantspolylist[i].sName,
+                                                faveplantspolylist[i].sSymbol);
+                                    e1.ValueChanged += delegate
+                                    {
+                                        Activity.RunOnUiThread(() =>
+                                        {
+                                            FaveSymDialog.Hide();
+                                            FaveSymDialog.Dismiss();
+                                            FaveSymDialog.Dispose();
+                                            FaveSymDialog = null;
+                                        });
+                                        
+                                        nSymbolChangeID = e1.nIndex;
+
+                                        Activity.RunOnUiThread(() =>
+                                        {
+                                            Toast.MakeText(View.Context, "Changing symbol for: " + e1.sName + "...", ToastLength.Short).Show();
+                                        });
+
+                                        if (nSymbolChangeID > -1)
+                                        {
+                                            if (dbArray != null)
+                                            {
+                                                dbArray.ClearArray();
+                                            }
+
+                                            Activity.RunOnUiThread(() =>
+                                            {
+                                                Toast.MakeText(View.Context, "Changing symbol for: " + e1.sName + "...", ToastLength.Short).Show();
+                                            });
+
+                                            View.PostDelayed(async () =>
+                                            {
+                                                if (sTempPath == string.Empty)
+                                                {
+                                                    sTempPath = System.IO.Path.GetTempPath();
+                                                }
+
+                                                Task t = dbArray.GetPlantsArrayFromSQLite(sTempPath, "plants", faveplantspolylist[nSymbolChangeID].sName);
+
+                                                await t.ContinueWith(delegate
+                                                {
+                                                    Activity.RunOnUiThread(() =>
+                                                    {
+                                                        try
+                                                        {
+                                                            if (dbArray.pointslist.Count > 0)
+                                                            {
+                                                                if (drawGrass.lstPoints == null)
+                                                                {
+                                                                    drawGrass.lstPoints = new List<SKPoint>();
+                                                                }
+                                                                else
+                                                                {
+                                                                    drawGrass.lstPoints.Clear();
+                                                                }
+                                                                for (int j = 0; j < dbArray.pointslist.Count; j++)
+                                                                {
+                                                                    if (drawGrass.lstPoints != null)
+                                                                    {
+                                                                        string sTemp = (dbArray.pointslist[j].Points);
+                                                                        double dX = 0, dY = 0;
+                                                                        string[] sArray = sTemp.Split(new char[] { ',' });
+                                                                        if (sArray != null)
+                                                                        {
+                                                                            if (sArray.Count() > 1)
+                                                                            {
+                                                                                dX = Convert.ToDouble(sArray[0]);
+                                                                                dX = dX * 1.0854d;
+                                                                                dY = Convert.ToDouble(sArray[1]);
+                                                                                dY = dY * 1.0854d;
+                                                                            }
+                                                                            drawGrass.lstPoints.Add(new SKPoint((float)dX, (float)dY));
+                                                                        }
+                                                                    }
+                                                                }
+
+                                                                bStarterLoad = false;
+                                                                plantCanvasView.ChangeSymbol(dbArray.pointslist[0].SymbolID,
+                                                                    faveplantspolylist[nSymbolChangeID].sName,
+                                                                    faveplantspolylist[nSymbolChangeID].sColor);
+                                                            }
+                                                        }
+                                                        catch (Exception sym_e)
+                                                        {
+                                                            string sTempmsg = sym_e.Message;
+                                                        }
+                                                    });
+                                                });
+
+                                            }, 500);
+                                        }
+
+                                        View.Post(() =>
+                                        {
+                                           nPlantsMV = nSymbolChangeID;
+                                        });
+
+                                    };
+
+                                    lvsym.Adapter = new DialogAdapter(View.Context, new RootElement("Plan Symbols") { new Section() { e1 } });
+                                    lvsym.SetBackgroundColor(Color.Argb(255, 200, 200, 200));
+                                }
+                                Activity.RunOnUiThread(() =>
+                                {
+                                    Android.Graphics.Point outSize = new Android.Graphics.Point();
+
+                                    wm.DefaultDisplay.GetSize(outSize);
+
+                                    if (SelectSymDialog != null)
+                                    {
+                                        SelectSymDialog.Hide();
+                                        SelectSymDialog.Dismiss();
+                                        SelectSymDialog.Dispose();
+                                        SelectSymDialog = null;
+                                    }
+                                    SelectSymDialog = new Dialog(View.Context, Android.Resource.Style.ThemeDeviceDefaultLight);
+                                    SelectSymDialog.SetTitle("Select Plan Symbol For Favorite Object");
+                                    SelectSymDialog.Window.SetBackgroundDrawable(
+                                         new ColorDrawable(Android.Graphics.Color.Transparent));
+                                    int nD = (int)(Resources.DisplayMetrics.WidthPixels * 0.5f);
+                                    SelectSymDialog.Window.SetLayout(
+                                         nD, outSize.Y);
+
+                                    SelectSymDialog.SetContentView(this.lvsym);
+                                    SelectSymDialog.Window.SetGravity(GravityFlags.Left | GravityFlags.Top);
+                                    SelectSymDialog.SetCanceledOnTouchOutside(true);
+                                    SelectSymDialog.SetCancelable(true);
+
+                                    SelectSymDialog.Show();
+
+                                });
+                                break;
+                            }
+                        }
+
+                        // Attached after the loop. The dialog is created inside a RunOnUiThread
+                        // callback, so this line expects that callback to have run already.
+                        SelectSymDialog.DismissEvent += delegate
+                        {
+                            if (SelectSymDialog != null)
+                            {
+                                SelectSymDialog.Hide();
+                                SelectSymDialog.Dismiss();
+                                SelectSymDialog.Dispose();
+                                SelectSymDialog = null;
+                            }
+                        };
+                    }
+                }
+            }
+            catch (Exception exc)
+            {
+                string sTempMsg = exc.Message;
+            }
+        }
+    }
+}
