@@ -4,8 +4,6 @@ using Android.Graphics;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using ProPresenter.App;
-using ProPresenter.MobileComponentLibrary.Shared;
 using System;
 
 namespace ProLandscapeCompanion.Droid

@@ -35,13 +35,13 @@ using Plugin.InAppBilling;
 
 using Rebex.Net;
 
-using IMO.UI.Droid;
 
 using Path = System.IO.Path;
 
 
 namespace ProLandscapeCompanion.Droid
 {
+    [Activity(Label = "PRO Landscape Contractor", Theme = "@style/ThemeDeviceDefaultLight", ScreenOrientation = ScreenOrientation.SensorLandscape, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden)]
     public class MainActivity : LegacyBarActivity, AndroidX.Core.App.ActivityCompat.IOnRequestPermissionsResultCallback
     {
         private FragementStateManager _fragMgr = new FragementStateManager ();
@@ -69,6 +69,18 @@ namespace ProLandscapeCompanion.Droid
 
         private static bool bCanInApp = true;
         private static bool bCanSubs = true;
+
+        // The quote mail being sent (plan price quote); rmAll clears it after the send.
+        public static string mEmail, mCCEmail, mEmailBody, mEmailQuote;
+        public static Bitmap mDO = null;
+        public static int mDOAction = 0;
+
+        public static void rmAll()
+        {
+            mEmail = mCCEmail = mEmailBody = mEmailQuote = null;
+            mDO = null;
+            mDOAction = 0;
+        }
 
 
 private static IMenu _menu;

@@ -8,8 +8,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
-using ProLandscapeCompanion.Core;
-using ProLandscapeContractor.Core.ViewModels.Pages;
 
 namespace ProLandscapeCompanion.Droid
 {

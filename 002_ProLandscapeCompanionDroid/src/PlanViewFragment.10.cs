@@ -3,7 +3,6 @@ using Android.Graphics;
 using Android.Views;
 using MonoCross.Droid;
 using MonoCross.Navigation;
-using ProLandscapeContractor.MD;
 using System.IO;
 using ProPresenter;
 using iTextSharp.text.pdf;
@@ -340,7 +339,7 @@ namespace ProLandscapeCompanion.Droid
                                                  // run rather than an earlier one.
                                                  File.Delete(path);
                                              } // delete existing PDF
-                                             iTextSharp.text.Document doc = new iTextSharp.text.Document(iTextSharp.text.PageSize.LETTER);
+                                             iTextSharp.text.Document doc = new iTextSharp.text.Document(iTextSharp.text.PageSize.Letter);
 
                                              if (doc != null)
                                              {
@@ -500,7 +499,7 @@ namespace ProLandscapeCompanion.Droid
                                              // on path below test this same file.
                                              string pdfPath = System.IO.Path.Combine(App.documentDir, Title + ".pdf");
                                         if (File.Exists(pdfPath)) { File.Delete(pdfPath); } // delete existing PDF
-                                            iTextSharp.text.Document doc = new iTextSharp.text.Document(iTextSharp.text.PageSize.LETTER);
+                                            iTextSharp.text.Document doc = new iTextSharp.text.Document(iTextSharp.text.PageSize.Letter);
 
                                             if (doc != null)
                                             {

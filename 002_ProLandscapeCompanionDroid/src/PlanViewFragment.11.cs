@@ -24,7 +24,6 @@ using Java.IO;
 using Plugin.InAppBilling;
 
 using Xamarin.Essentials;
-using UrlImageViewHelper;
 using XamSvg;
 
 using ProPresenter;

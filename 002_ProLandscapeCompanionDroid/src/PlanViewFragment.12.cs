@@ -16,6 +16,7 @@ using Dr = System.Drawing;
 using Android.Content.PM;
 using Android.Dialog;
 using IO = System.IO;
+using Environment = System.Environment;
 using Android.Net;
 
 namespace ProLandscapeCompanion.Droid
@@ -135,7 +136,7 @@ namespace ProLandscapeCompanion.Droid
                 {
                     IO.File.Delete(sFilePath);
                 }
-                Document document = new Document(PageSize.LETTER);
+                Document document = new Document(PageSize.Letter);
                 IO.FileStream fileStream = new IO.FileStream(sFilePath, IO.FileMode.Create);
                 var pdfWriter = iTextSharp.text.pdf.PdfWriter.GetInstance(document, fileStream);
                 document.Open();

@@ -28,8 +28,8 @@ using Xamarin.Essentials;
 
 using Android.Dialog;
 
-using ProLandscapeCompanion.ViewModels;
 using ProPresenter;
+using Environment = System.Environment;
 
 namespace ProLandscapeCompanion.Droid
 {

@@ -3,7 +3,6 @@ using System.Linq;
 
 using MonoCross;
 using MonoCross.Droid;
-using ProPresenter.ViewModels;
 using ProPresenter;
 
 using Android.App;
@@ -23,10 +22,6 @@ using Android.Net;
 
 
 using Rebex.Net;
-using Rebex.IO;
-using Rebex.IO.Compression;
-using Rebex.Security.Certificates;
-using Rebex;
 
 
 namespace ProLandscapeCompanion.Droid

@@ -1032,7 +1032,7 @@ namespace ProLandscapeCompanion.Droid
 										String sObjectCount = String.Concat(nCount);
 										double nTotal = nCount * Convert.ToDouble(item.Price);
 
-										sQuoteFinalTotal = sQuoteFinalTotal + sObjectCount + " " + item.Name + " " + String.Format("{0:C}", Convert.ToDouble(item.Price)) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(nTotal)) + Environment.NewLine;
+										sQuoteFinalTotal = sQuoteFinalTotal + sObjectCount + " " + item.MobileName + " " + String.Format("{0:C}", Convert.ToDouble(item.Price)) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(nTotal)) + Environment.NewLine;
 									}
 								}
 							}
@@ -1108,7 +1108,7 @@ namespace ProLandscapeCompanion.Droid
 										String sObjectCount = String.Concat(nCount);
 										double nTotal = nCount * Convert.ToDouble(item.Price);
 
-										sQuoteFinalTotal = sQuoteFinalTotal + sObjectCount + " " + item.Name + " " + String.Format("{0:C}", Convert.ToDouble(item.Price)) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(nTotal)) + Environment.NewLine;
+										sQuoteFinalTotal = sQuoteFinalTotal + sObjectCount + " " + item.MobileName + " " + String.Format("{0:C}", Convert.ToDouble(item.Price)) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(nTotal)) + Environment.NewLine;
 									}
 								}
 							}
@@ -1141,7 +1141,7 @@ namespace ProLandscapeCompanion.Droid
 
 										// This line total uses aiObjectPrice. The quote text above
 										// uses the freshly fetched catalogue price instead.
-										sBody = sBody + sObjectCount + " " + item.Name + " " + String.Format("{0:C}", Convert.ToDouble(item.Price)) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(aiObjectPrice[nIndex] * aiObjectCount[nIndex])) + Environment.NewLine;
+										sBody = sBody + sObjectCount + " " + item.MobileName + " " + String.Format("{0:C}", Convert.ToDouble(item.Price)) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(aiObjectPrice[nIndex] * aiObjectCount[nIndex])) + Environment.NewLine;
 									}
 								}
 							}
@@ -1208,21 +1208,21 @@ namespace ProLandscapeCompanion.Droid
 								if (!eft.Success)
 								{
 									if (ProPresenter.App.MainContext != null)
-										ProPresenter.App.showAlertDialog("Error", "An error occurred while sending this email. Please check connection and try again.", false);
+										ProPresenter.App.ShowAlertDialog("Error", "An error occurred while sending this email. Please check connection and try again.", false);
 									return;
 								}
 
 								if (eft.Error != null)
 								{
 									if (ProPresenter.App.MainContext != null)
-										ProPresenter.App.showAlertDialog("Error", "An error occurred while sending this email. Please check connection and try again.", false);
+										ProPresenter.App.ShowAlertDialog("Error", "An error occurred while sending this email. Please check connection and try again.", false);
 									return;
 								}
 
 								if (eft.XmlDoc == null)
 								{
 									if (ProPresenter.App.MainContext != null)
-										ProPresenter.App.showAlertDialog("Error", "An error occurred while sending this email. Please check connection and try again.", false);
+										ProPresenter.App.ShowAlertDialog("Error", "An error occurred while sending this email. Please check connection and try again.", false);
 									return;
 								}
 
@@ -1231,19 +1231,19 @@ namespace ProLandscapeCompanion.Droid
 								if (list2.Count == 0)
 								{
 									if (ProPresenter.App.MainContext != null)
-										ProPresenter.App.showAlertDialog("Error", "An error occurred while sending this email. Please check connection and try again.", false);
+										ProPresenter.App.ShowAlertDialog("Error", "An error occurred while sending this email. Please check connection and try again.", false);
 									return;
 								}
 
 								if (list1.Count == 0)
 								{
 									if (ProPresenter.App.MainContext != null)
-										ProPresenter.App.showAlertDialog("Error", "An error occurred while sending this email. Please check connection and try again.", false);
+										ProPresenter.App.ShowAlertDialog("Error", "An error occurred while sending this email. Please check connection and try again.", false);
 								}
 								else
 								{
 									if (ProPresenter.App.MainContext != null)
-										ProPresenter.App.showAlertDialog("Email", "This email was sent successfully.", false);
+										ProPresenter.App.ShowAlertDialog("Email", "This email was sent successfully.", false);
 								}
 								// The progress dialog is stopped and the quote dialog closed only
 								// when the response reached the Status check.
@@ -1319,7 +1319,7 @@ namespace ProLandscapeCompanion.Droid
 										String sObjectCount = String.Concat(nCount);
 										double nTotal = nCount * Convert.ToDouble(item.Price);
 
-										sQuoteFinalTotal = sQuoteFinalTotal + sObjectCount + " " + item.Name + " " + String.Format("{0:C}", Convert.ToDouble(item.Price)) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(nTotal)) + Environment.NewLine;
+										sQuoteFinalTotal = sQuoteFinalTotal + sObjectCount + " " + item.MobileName + " " + String.Format("{0:C}", Convert.ToDouble(item.Price)) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(nTotal)) + Environment.NewLine;
 									}
 								}
 							}

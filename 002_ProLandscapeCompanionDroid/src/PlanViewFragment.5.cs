@@ -20,6 +20,7 @@ using Color = Android.Graphics.Color;
 using Point = Android.Graphics.Point;
 using Size = System.Drawing.Size;
 using Uri = System.Uri;
+using Path = System.IO.Path;
 
 namespace ProLandscapeCompanion.Droid
 {

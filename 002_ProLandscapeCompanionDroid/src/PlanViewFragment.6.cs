@@ -13,19 +13,15 @@ using System.Timers;
 using MonoCross.Droid;
 using ProPresenter;
 
-using PropertyLines.Library;
 
-using HorizontalAndVerticalScrollExample;
 using System.IO;
 using MonoCross.Navigation;
 using Android.Dialog;
 using System.Xml.Serialization;
-using PBA;
 using MonoCross.Utilities;
 
 namespace ProLandscapeCompanion.Droid
 {
-    [Android.App.ActivityAttribute(Label = "PlanViewFragment")]
     // Plan Scrolling View Screen Class
     public partial class PlanViewFragment : MXFragmentView<InteractivePlan>
     {

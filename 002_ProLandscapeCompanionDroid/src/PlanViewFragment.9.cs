@@ -18,38 +18,8 @@ using ProPresenter;
 
 namespace ProLandscapeCompanion.Droid
 {
-	[Activity (Label = "PlanViewFragment")]			
-	public class PlanViewFragment : MXFragmentView<InteractivePlan>
+	public partial class PlanViewFragment : MXFragmentView<InteractivePlan>
     {
-        //properties
-        public PropertyLinePolygon propertyPolygon;
-        public List<Point> propertyPoints;
-        public List<Point> propertyMidPoints;
-
-        //buildings
-        public HouseLinePolygon housePolygon;
-        public List<Point> housePoints;
-        public List<Point> houseMidPoints;
-
-        //paving
-        public PaverLinePolygon paverPolygon;
-        public List<Point> paverPoints;
-
-        //edging
-        public EdgingLinePolygon edgingPolygon;
-        public List<Point> edgingPoints;
-
-        //plant tools
-        private ImageElement ePlant;
-        private ImageElement ePaverLine;
-        private ImageElement eEdgingLine;
-        private PopupWindow popPlant;
-
-        public int nDrawMode;
-        public static int nPopWidth;
-        public static int nPopHeight;
-        public static int nPopY;
-
         public void CloseShape(int mode)
         {
             List<Point> tempPoints = new List<Point>();

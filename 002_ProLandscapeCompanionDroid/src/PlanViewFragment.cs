@@ -12,19 +12,14 @@ using Android.Widget;
 using Android.Database;
 using Android.Database.Sqlite;
 using Android.Dialog;
-using ICSharpCode.SharpZLib.Zip;
 using Portable.Licensing;
 using Plugin.InAppBilling;
 using MonoCross.Navigation;
 using MonoCross.Droid;
 using ProPresenter;
-using ProductionDataAccess;
-using ProWrite.Utilities;
-using LicenseManager;
 
 namespace ProLandscapeCompanion.Droid
 {
-    [Activity(Label = "PlanViewFragment")]
     public partial class PlanViewFragment : MXFragmentView<InteractivePlan>
     {
         // geometry items

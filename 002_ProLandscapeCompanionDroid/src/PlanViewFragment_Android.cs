@@ -11,11 +11,8 @@ using Android.Print;
 using MonoCross.Utilities;
 using MonoCross.Navigation;
 
-using ProPresenter.DataModels;
 using ProPresenter;
 using MonoCross;
-using InteractiveItems;
-using PropertyLandscapeItems;
 using Android.Graphics;
 using Android.Gestures;
 using Android.Content.Res;

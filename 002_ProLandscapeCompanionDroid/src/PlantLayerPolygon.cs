@@ -15,11 +15,6 @@ using Android.Database;
 using Android.Database.Sqlite;
 using Android.Text;
 using Android.Views.InputMethods;
-using ProLandscapeCopmanion.Android.Views;
-using ProPresenter.Classwork.Layers;
-using InAppBilling.Lib;
-using InAppBilling.Lib.Item;
-using ProHelpers;
 using PortableStorage;
 using XamSvg;
 using IxMilia.Dxf;
@@ -30,7 +25,6 @@ using Xamarin.Essentials;
 using XamSvg.Shared.Config;
 using Color = Android.Graphics.Color;
 using Rect = Android.Graphics.Rect;
-using ProPresenter.Classwork;
 
 namespace ProLandscapeCompanion.Droid
 {
