@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Android.App;
 using Android.Content;
 using Android.Widget;
@@ -173,10 +175,52 @@ namespace ProPresenter
 			if (d != null) d.Dismiss();
 		}
 
-		// issue 6: a real connection check with a short time-out.
-		public static bool IsReachable(string sHost, Activity activity) { throw new NotImplementedException(); }
-		// issue 6: SNTP query, DateTime.MinValue on failure.
-		public static DateTime GetNTPTime() { throw new NotImplementedException(); }
+		public static string sNTPServer = "pool.ntp.org";
+
+		/// <summary>
+		/// True when a TCP connection to the host ("name" or a URL; port 80 unless the URL names
+		/// another) opens within 3 seconds.
+		/// </summary>
+		public static bool IsReachable(string sHost, Activity activity)
+		{
+			try
+			{
+				var uri = new Uri(sHost.Contains("://") ? sHost : "http://" + sHost);
+				using (var client = new TcpClient())
+					return client.ConnectAsync(uri.Host, uri.Port).Wait(3000) && client.Connected;
+			}
+			catch
+			{
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// The time from an SNTP query to sNTPServer, as local time; DateTime.MinValue on failure.
+		/// </summary>
+		public static DateTime GetNTPTime()
+		{
+			try
+			{
+				var data = new byte[48];
+				data[0] = 0x1B;
+				using (var udp = new UdpClient())
+				{
+					udp.Client.ReceiveTimeout = 3000;
+					udp.Connect(sNTPServer, 123);
+					udp.Send(data, data.Length);
+					var remote = new IPEndPoint(IPAddress.Any, 0);
+					data = udp.Receive(ref remote);
+				}
+				uint seconds = (uint)data[40] << 24 | (uint)data[41] << 16 | (uint)data[42] << 8 | data[43];
+				return new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(seconds).ToLocalTime();
+			}
+			catch
+			{
+				return DateTime.MinValue;
+			}
+		}
+
 		// issue 6: Wi-Fi MAC, or with bSecure the ANDROID_ID.
 		public static string GetMACID(Activity activity, bool bSecure) { throw new NotImplementedException(); }
 		// issue 6: the mobile database over FTP into sDir.

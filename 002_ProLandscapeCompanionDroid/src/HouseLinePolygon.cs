@@ -4,6 +4,7 @@ using Android.Graphics;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
+using ProPresenter;
 using System;
 
 namespace ProLandscapeCompanion.Droid

@@ -11,6 +11,7 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Android.Webkit;
+using ProPresenter;
 
 namespace ProLandscapeCompanion.Droid
 {

@@ -37,6 +37,7 @@ using Rebex.Net;
 
 
 using Path = System.IO.Path;
+using Activity = Android.App.Activity;
 
 
 namespace ProLandscapeCompanion.Droid

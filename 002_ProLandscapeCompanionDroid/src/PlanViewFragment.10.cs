@@ -400,7 +400,7 @@ namespace ProLandscapeCompanion.Droid
                                                          pngImage.ScaleToFit(doc.PageSize.Width - (doc.LeftMargin + doc.RightMargin), doc.PageSize.Width - (doc.LeftMargin + doc.RightMargin));
 
                                                          pngImage.Border = iTextSharp.text.Rectangle.BOX;
-                                                         pngImage.BorderColor = iTextSharp.text.Color.BLACK;
+                                                         pngImage.BorderColor = iTextSharp.text.BaseColor.Black;
                                                          pngImage.BorderWidth = 5f;
 
                                                          doc.Add(Titlepara);
@@ -545,7 +545,7 @@ namespace ProLandscapeCompanion.Droid
                                                         pngImage.ScaleToFit(doc.PageSize.Width - (doc.LeftMargin + doc.RightMargin), doc.PageSize.Width - (doc.LeftMargin + doc.RightMargin));
 
                                                          pngImage.Border = iTextSharp.text.Rectangle.BOX;
-                                                         pngImage.BorderColor = iTextSharp.text.Color.BLACK;
+                                                         pngImage.BorderColor = iTextSharp.text.BaseColor.Black;
                                                          pngImage.BorderWidth = 5f;
 
                                                          doc.Add(Titlepara);

@@ -19,12 +19,10 @@ using PortableStorage;
 using XamSvg;
 using IxMilia.Dxf;
 using IxMilia.Dxf.Entities;
-using IxMilia.Dxf.Blocks;
-using IxMilia.Dxf.Tables;
 using Xamarin.Essentials;
-using XamSvg.Shared.Config;
 using Color = Android.Graphics.Color;
 using Rect = Android.Graphics.Rect;
+using ProPresenter;
 
 namespace ProLandscapeCompanion.Droid
 {
@@ -181,6 +179,34 @@ namespace ProLandscapeCompanion.Droid
 				PointArray.Points.Clear();
 				PointArray.Type.Clear();
 				PointArray.SymbolID.Clear();
+			}
+		}
+
+		/// <summary>
+		/// Makes the number of placed plants named sName equal nCount: the last ones go, or copies
+		/// of the last one are placed beside it (50 px apart, as CopyPlantObject does).
+		/// </summary>
+		public void SetModifyCount(string sName, int nCount)
+		{
+			if (PointArray == null) return;
+			var found = new System.Collections.Generic.List<int>();
+			for (int i = 0; i < PointArray.Name.Count; i++)
+				if (PointArray.Name[i] == sName) found.Add(i);
+
+			for (int n = found.Count - 1; n >= Math.Max(nCount, 0); n--)
+			{
+				int i = found[n];
+				PointArray.Points.RemoveAt(i); PointArray.Type.RemoveAt(i); PointArray.Name.RemoveAt(i);
+				PointArray.ObjectID.RemoveAt(i); PointArray.ColorID.RemoveAt(i); PointArray.SymbolID.RemoveAt(i);
+			}
+
+			if (found.Count == 0) return;
+			int last = found[found.Count - 1];
+			for (int n = 1; n <= nCount - found.Count; n++)
+			{
+				PointArray.Points.Add(new Point(PointArray.Points[last].X + 50 * n, PointArray.Points[last].Y + 50 * n));
+				PointArray.Type.Add(PointArray.Type[last]); PointArray.Name.Add(sName); PointArray.ObjectID.Add(PointArray.ObjectID[last]);
+				PointArray.ColorID.Add(PointArray.ColorID[last]); PointArray.SymbolID.Add(PointArray.SymbolID[last]);
 			}
 		}
 

@@ -27,15 +27,15 @@ namespace Android.Dialog
 		public Element Parent { get; set; }
 
 		/// <summary>The row view of this element, built on first use and refreshed on every call.</summary>
-		public View GetView(Context context, View convertView, ViewGroup parent)
+		public virtual View GetView(Context context, View convertView, ViewGroup parent)
 		{
 			if (view == null) view = CreateView(context);
 			UpdateView();
 			return view;
 		}
 
-		protected abstract View CreateView(Context context);
-		protected virtual void UpdateView() { }
+		protected virtual View CreateView(Context context) { return Text(context, 0); }
+		protected virtual void UpdateView() { var t = view as TextView; if (t != null) t.Text = Caption; }
 		/// <summary>The user tapped the row.</summary>
 		public virtual void Selected() { }
 
@@ -323,7 +323,6 @@ namespace Android.Dialog
 		IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
 		/// <summary>The header row (shown only when the caption is not empty).</summary>
-		protected override View CreateView(Context context) { return Text(context, 0); }
 		protected override void UpdateView()
 		{
 			var t = (TextView)view;
@@ -344,6 +343,5 @@ namespace Android.Dialog
 		public void Add(Section section) { section.Parent = this; Sections.Add(section); }
 		public IEnumerator<Section> GetEnumerator() { return Sections.GetEnumerator(); }
 		IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
-		protected override View CreateView(Context context) { return Text(context, 0); }
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in of the LegacyBar library: LegacyBar.Library.Bar.LegacyBar, the action bar view.
-// It lays out the home logo, the title, the drop-down, the action buttons (ContentDescription = action title)
-// and the overflow button in one row; the drop-down and the overflow open a list in a PopupWindow.
+// One row: the home logo, the title, the drop-down, a button per action (its text is the action's title, its
+// background the action's icon) and the overflow button ("..."); the drop-down and the overflow open a list in a PopupWindow.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -18,8 +18,8 @@ namespace LegacyBar.Library.Bar
 		readonly ImageView home;
 		readonly TextView title, dropDown;
 		readonly LinearLayout actionRow;
-		readonly ImageButton overflow;
-		readonly List<KeyValuePair<LegacyBarAction, ImageButton>> actions = new List<KeyValuePair<LegacyBarAction, ImageButton>>();
+		readonly Button overflow;
+		readonly List<KeyValuePair<LegacyBarAction, Button>> actions = new List<KeyValuePair<LegacyBarAction, Button>>();
 		readonly List<LegacyBarAction> overflowActions = new List<LegacyBarAction>();
 		LegacyBarAction homeAction;
 		bool homeEnabled;
@@ -37,7 +37,7 @@ namespace LegacyBar.Library.Bar
 			dropDown = new TextView(context) { TextSize = 18, Visibility = ViewStates.Gone };
 			dropDown.Click += (s, e) => ShowList(dropDown, dropDownItems, i => DropDownSelectedItemPosition = i);
 			actionRow = new LinearLayout(context) { Orientation = Orientation.Horizontal };
-			overflow = new ImageButton(context) { ContentDescription = "More options" };
+			overflow = new Button(context) { Text = "...", ContentDescription = "More options" };
 			overflow.Click += (s, e) => ShowList(overflow, overflowActions.ConvertAll(a => a.Title).ToArray(), i => overflowActions[i].PerformAction(overflow));
 			AddView(home, Dp(48), ViewGroup.LayoutParams.MatchParent);
 			AddView(title, Dp(220), ViewGroup.LayoutParams.MatchParent);
@@ -66,25 +66,25 @@ namespace LegacyBar.Library.Bar
 
 		public void AddAction(LegacyBarAction action)
 		{
-			var button = new ImageButton(Context) { ContentDescription = action.Title };
-			button.SetImageResource(action.Drawable);
+			var button = new Button(Context) { Text = action.Title, TextSize = 9 };
+			button.SetBackgroundResource(action.Drawable);
 			button.Click += (s, e) => action.PerformAction(button);
-			actionRow.AddView(button, Dp(48), ViewGroup.LayoutParams.MatchParent);
-			actions.Add(new KeyValuePair<LegacyBarAction, ImageButton>(action, button));
+			actionRow.AddView(button, Dp(56), ViewGroup.LayoutParams.MatchParent);
+			actions.Add(new KeyValuePair<LegacyBarAction, Button>(action, button));
 		}
 
 		public void AddActionToOverflow(LegacyBarAction action) { overflowActions.Add(action); }
 		public void HideOverflow() { overflow.Visibility = ViewStates.Gone; }
 		public void ShowOverflow() { overflow.Visibility = ViewStates.Visible; }
 
-		void ForMenuId(int menuId, Action<LegacyBarAction, ImageButton> a)
+		void ForMenuId(int menuId, Action<LegacyBarAction, Button> a)
 		{
 			foreach (var kv in actions)
 				if (kv.Key.MenuItemId == menuId) a(kv.Key, kv.Value);
 		}
 		public void HideActionAtMenuId(int menuId) { ForMenuId(menuId, (a, b) => b.Visibility = ViewStates.Gone); }
 		public void ShowActionAtMenuId(int menuId) { ForMenuId(menuId, (a, b) => b.Visibility = ViewStates.Visible); }
-		public void SetActionAtMenuIdIcon(int menuId, int drawable) { ForMenuId(menuId, (a, b) => { a.Drawable = drawable; b.SetImageResource(drawable); }); }
+		public void SetActionAtMenuIdIcon(int menuId, int drawable) { ForMenuId(menuId, (a, b) => { a.Drawable = drawable; b.SetBackgroundResource(drawable); }); }
 
 		/// <summary>Shows the items as a drop-down; the handler gets each change of the selected item, as a Spinner's ItemSelected does.</summary>
 		public void SetDropDown(Context context, string[] items, EventHandler<AdapterView.ItemSelectedEventArgs> handler)
@@ -97,7 +97,7 @@ namespace LegacyBar.Library.Bar
 			Android.Host.AndroidHost.DropDownHandler = n =>
 			{
 				if (n < 0 || n >= dropDownItems.Length) return false;
-				Post(() => DropDownSelectedItemPosition = n);
+				Android.Host.AndroidHost.Post(() => DropDownSelectedItemPosition = n);
 				return true;
 			};
 		}

@@ -1,5 +1,5 @@
 // Stand-in of PortableStorage (StorageRoot, StorageEntry, StorageOptions) and PortableStorage.Droid
-// (SafStorgeProvider): the document tree the user picked is a plain folder; its path is the Uri's path.
+// (SafStorgeProvider): the document tree the user picked is a plain folder of the host.
 using System;
 using System.IO;
 using System.Linq;
@@ -40,7 +40,7 @@ namespace PortableStorage.Droid
 	{
 		public static StorageRoot CreateStorage(Android.Content.Context context, Uri uri, StorageOptions options = null)
 		{
-			var folder = uri.IsFile ? uri.LocalPath : Uri.UnescapeDataString(uri.AbsolutePath);
+			var folder = Android.Host.AndroidHost.UriPath(Android.Net.Uri.Parse(uri.OriginalString));
 			if (!Directory.Exists(folder)) throw new DirectoryNotFoundException(folder);
 			return new StorageRoot(folder);
 		}

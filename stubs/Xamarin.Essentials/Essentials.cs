@@ -22,7 +22,7 @@ namespace Xamarin.Essentials
 		/// <summary>The topmost activity the host shows, else the one given to Init.</summary>
 		public static Activity CurrentActivity
 		{
-			get { lock (AndroidHost.Windows) return AndroidHost.Windows.OfType<Activity>().LastOrDefault() ?? initActivity; }
+			get { return AndroidHost.CurrentActivity ?? initActivity; }
 		}
 
 		internal static void StartActivity(Intent intent)
@@ -104,20 +104,13 @@ namespace Xamarin.Essentials
 
 	public class ReadOnlyFile
 	{
-		static readonly Dictionary<string, string> types = new Dictionary<string, string>
-		{
-			{ ".pdf", "application/pdf" }, { ".png", "image/png" }, { ".jpg", "image/jpeg" }, { ".jpeg", "image/jpeg" },
-			{ ".txt", "text/plain" }, { ".html", "text/html" }, { ".htm", "text/html" }
-		};
-
 		public string FullPath { get; private set; }
 		public string ContentType { get; private set; }
 
 		public ReadOnlyFile(string fullPath)
 		{
 			FullPath = fullPath;
-			string t;
-			ContentType = types.TryGetValue(Path.GetExtension(fullPath ?? "").ToLowerInvariant(), out t) ? t : "application/octet-stream";
+			ContentType = AndroidHost.MimeType(fullPath);
 		}
 	}
 

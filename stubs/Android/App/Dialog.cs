@@ -27,6 +27,7 @@ namespace Android.App
 			Context = context;
 			OwnerActivity = context as Activity;
 			Window = new Window(context, AndroidHost.IsFloatingTheme(themeResId));
+			noTitle = AndroidHost.IsNoTitleTheme(themeResId);
 			float d = AndroidHost.Density;
 			root = new LinearLayout(context) { Orientation = Orientation.Vertical };
 			titleView = new TextView(context) { Visibility = ViewStates.Gone, TextSize = 20 };

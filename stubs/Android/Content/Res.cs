@@ -58,6 +58,7 @@ namespace Android.Content.Res
 		public const int StatusBarHeightId = 17105009;
 		static Resources system;
 		public static Resources System { get { return system ?? (system = new Resources()); } }
+		internal static void Reset() { system = null; }
 
 		readonly AssetManager assets = new AssetManager();
 		Dictionary<string, string> values;
@@ -104,17 +105,18 @@ namespace Android.Content.Res
 								var n = (string)el.Attribute("name");
 								if (n == null) continue;
 								var k = el.Name.LocalName == "item" ? (string)el.Attribute("type") ?? "item" : el.Name.LocalName;
-								var key = k + "/" + n;
+								var key = k + "/" + n.Replace('.', '_');
 								if (!v.ContainsKey(key)) v[key] = el.Value;
 							}
 				values = v;
 			}
 			string s;
+			name = name.Replace('.', '_');
 			for (int i = 0; values.TryGetValue(kind + "/" + name, out s) && s.StartsWith("@") && i < 10; i++)
 			{
 				var r = s.Substring(1).Split('/');
 				if (r.Length != 2) break;
-				kind = r[0]; name = r[1];
+				kind = r[0]; name = r[1].Replace('.', '_');
 			}
 			return values.TryGetValue(kind + "/" + name, out s) ? s : null;
 		}

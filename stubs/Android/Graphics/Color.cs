@@ -5,20 +5,13 @@ namespace Android.Graphics
 	{
 		readonly int argb;
 		public Color(int argb) { this.argb = argb; }
-		public Color(int r, int g, int b) : this(r, g, b, 255) { }
-		public Color(int r, int g, int b, int a) { argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff); }
+		public Color(int r, int g, int b, int a = 255) { argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff); }
 		public byte A { get { return (byte)(argb >> 24); } }
 		public byte R { get { return (byte)(argb >> 16); } }
 		public byte G { get { return (byte)(argb >> 8); } }
 		public byte B { get { return (byte)argb; } }
-		public int ToArgb() { return argb; }
 		public static implicit operator int(Color c) { return c.argb; }
 		public static Color Argb(int alpha, int red, int green, int blue) { return new Color(red, green, blue, alpha); }
-		public static Color Rgb(int red, int green, int blue) { return new Color(red, green, blue); }
-		public static int GetAlphaComponent(int color) { return (color >> 24) & 0xff; }
-		public static int GetRedComponent(int color) { return (color >> 16) & 0xff; }
-		public static int GetGreenComponent(int color) { return (color >> 8) & 0xff; }
-		public static int GetBlueComponent(int color) { return color & 0xff; }
 		public static Color ParseColor(string s)
 		{
 			var h = s.TrimStart('#');
@@ -44,7 +37,5 @@ namespace Android.Graphics
 		public static readonly Color DarkGreen = new Color(unchecked((int)0xff006400));
 		public static readonly Color DarkBlue = new Color(unchecked((int)0xff00008b));
 		public static readonly Color WhiteSmoke = new Color(unchecked((int)0xfff5f5f5));
-		public static readonly Color Yellow = new Color(unchecked((int)0xffffff00));
-		public static readonly Color Orange = new Color(unchecked((int)0xffffa500));
 	}
 }

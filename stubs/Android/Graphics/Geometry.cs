@@ -9,8 +9,6 @@ namespace Android.Graphics
 		public Point(int x, int y) { X = x; Y = y; }
 		public Point(Point src) { X = src.X; Y = src.Y; }
 		public void Set(int x, int y) { X = x; Y = y; }
-		public void Offset(int dx, int dy) { X += dx; Y += dy; }
-		public bool Equals(int x, int y) { return X == x && Y == y; }
 		public override string ToString() { return "Point(" + X + ", " + Y + ")"; }
 	}
 
@@ -22,8 +20,6 @@ namespace Android.Graphics
 		public PointF(float x, float y) { X = x; Y = y; }
 		public PointF(Point p) { X = p.X; Y = p.Y; }
 		public void Set(float x, float y) { X = x; Y = y; }
-		public void Offset(float dx, float dy) { X += dx; Y += dy; }
-		public float Length() { return (float)System.Math.Sqrt(X * X + Y * Y); }
 		public override string ToString() { return "PointF(" + X + ", " + Y + ")"; }
 	}
 
@@ -35,15 +31,9 @@ namespace Android.Graphics
 		public int Bottom { get; set; }
 		public Rect() { }
 		public Rect(int left, int top, int right, int bottom) { Set(left, top, right, bottom); }
-		public Rect(Rect r) { Set(r.Left, r.Top, r.Right, r.Bottom); }
 		public void Set(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
 		public int Width() { return Right - Left; }
 		public int Height() { return Bottom - Top; }
-		public int CenterX() { return (Left + Right) >> 1; }
-		public int CenterY() { return (Top + Bottom) >> 1; }
-		public bool IsEmpty { get { return Left >= Right || Top >= Bottom; } }
-		public bool Contains(int x, int y) { return Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom; }
-		public void Offset(int dx, int dy) { Left += dx; Right += dx; Top += dy; Bottom += dy; }
 		public override string ToString() { return "Rect(" + Left + ", " + Top + " - " + Right + ", " + Bottom + ")"; }
 		internal SkiaSharp.SKRect ToSK() { return new SkiaSharp.SKRect(Left, Top, Right, Bottom); }
 	}
@@ -56,15 +46,10 @@ namespace Android.Graphics
 		public float Bottom { get; set; }
 		public RectF() { }
 		public RectF(float left, float top, float right, float bottom) { Set(left, top, right, bottom); }
-		public RectF(Rect r) { Set(r.Left, r.Top, r.Right, r.Bottom); }
 		public void Set(float left, float top, float right, float bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
 		public float Width() { return Right - Left; }
 		public float Height() { return Bottom - Top; }
-		public float CenterX() { return (Left + Right) / 2; }
-		public float CenterY() { return (Top + Bottom) / 2; }
-		public bool Contains(float x, float y) { return Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom; }
 		public override string ToString() { return "RectF(" + Left + ", " + Top + ", " + Right + ", " + Bottom + ")"; }
 		internal SkiaSharp.SKRect ToSK() { return new SkiaSharp.SKRect(Left, Top, Right, Bottom); }
-		internal static RectF FromSK(SkiaSharp.SKRect r) { return new RectF(r.Left, r.Top, r.Right, r.Bottom); }
 	}
 }

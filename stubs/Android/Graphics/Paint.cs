@@ -1,4 +1,4 @@
-// Stand-in of the Android platform: android.graphics.Paint, Typeface, Shader, PathEffect over SkiaSharp.
+// Stand-in of the Android platform: android.graphics.Paint, Typeface, Shader, PathEffect, ColorFilter over SkiaSharp.
 using SkiaSharp;
 
 namespace Android.Graphics
@@ -12,42 +12,23 @@ namespace Android.Graphics
 		public enum Join { Miter, Round, Bevel }
 		public enum Align { Left, Center, Right }
 		[System.Flags]
-		public enum PaintFlags { AntiAlias = 1, FilterBitmap = 2, Dither = 4 }
+		public enum PaintFlags { AntiAlias = 1, FilterBitmap = 2 }
 
 		public SKPaint SKPaint { get; } = new SKPaint { IsAntialias = false, Color = SKColors.Black };
 		public SKFont SKFont { get; } = new SKFont { Size = 12, Typeface = Typeface.Default.SKTypeface };
-		Shader shader;
-		PathEffect pathEffect;
-		Typeface typeface;
-		Style style = Style.Fill;
 
 		public Paint() { }
-		public Paint(PaintFlags flags) { Flags = flags; }
-		public Paint(Paint src) { Set(src); }
+		public Paint(PaintFlags flags) { AntiAlias = (flags & PaintFlags.AntiAlias) != 0; FilterBitmap = (flags & PaintFlags.FilterBitmap) != 0; }
 
-		public void Set(Paint src)
-		{
-			Color = src.Color; StrokeWidth = src.StrokeWidth; StrokeCap = src.StrokeCap; StrokeJoin = src.StrokeJoin;
-			AntiAlias = src.AntiAlias; FilterBitmap = src.FilterBitmap; TextSize = src.TextSize; TextAlign = src.TextAlign;
-			SetStyle(src.style); SetShader(src.shader); SetPathEffect(src.pathEffect); SetTypeface(src.typeface); SetColorFilter(src.colorFilter);
-		}
-
-		public PaintFlags Flags
-		{
-			get { return (AntiAlias ? PaintFlags.AntiAlias : 0) | (FilterBitmap ? PaintFlags.FilterBitmap : 0); }
-			set { AntiAlias = (value & PaintFlags.AntiAlias) != 0; FilterBitmap = (value & PaintFlags.FilterBitmap) != 0; }
-		}
 		public Color Color
 		{
 			get { var c = SKPaint.Color; return new Color(c.Red, c.Green, c.Blue, c.Alpha); }
 			set { SKPaint.Color = value.ToSK(); }
 		}
 		public int Alpha { get { return SKPaint.Color.Alpha; } set { SKPaint.Color = SKPaint.Color.WithAlpha((byte)value); } }
-		public void SetARGB(int a, int r, int g, int b) { Color = Color.Argb(a, r, g, b); }
 		public bool AntiAlias { get { return SKPaint.IsAntialias; } set { SKPaint.IsAntialias = value; SKFont.Edging = value ? SKFontEdging.Antialias : SKFontEdging.Alias; } }
 		public bool FilterBitmap { get; set; }
 		public float StrokeWidth { get { return SKPaint.StrokeWidth; } set { SKPaint.StrokeWidth = value; } }
-		public float StrokeMiter { get { return SKPaint.StrokeMiter; } set { SKPaint.StrokeMiter = value; } }
 		public Cap StrokeCap
 		{
 			get { return SKPaint.StrokeCap == SKStrokeCap.Round ? Cap.Round : SKPaint.StrokeCap == SKStrokeCap.Square ? Cap.Square : Cap.Butt; }
@@ -58,32 +39,20 @@ namespace Android.Graphics
 			get { return SKPaint.StrokeJoin == SKStrokeJoin.Round ? Join.Round : SKPaint.StrokeJoin == SKStrokeJoin.Bevel ? Join.Bevel : Join.Miter; }
 			set { SKPaint.StrokeJoin = value == Join.Round ? SKStrokeJoin.Round : value == Join.Bevel ? SKStrokeJoin.Bevel : SKStrokeJoin.Miter; }
 		}
-		public Style GetStyle() { return style; }
 		public void SetStyle(Style value)
 		{
-			style = value;
 			SKPaint.Style = value == Style.Stroke ? SKPaintStyle.Stroke : value == Style.Fill ? SKPaintStyle.Fill : SKPaintStyle.StrokeAndFill;
 		}
-		public Shader Shader { get { return shader; } }
-		public Shader SetShader(Shader value) { shader = value; SKPaint.Shader = value == null ? null : value.SKShader; return value; }
-		public PathEffect PathEffect { get { return pathEffect; } }
-		public PathEffect SetPathEffect(PathEffect value) { pathEffect = value; SKPaint.PathEffect = value == null ? null : value.SKPathEffect; return value; }
-		ColorFilter colorFilter;
-		public ColorFilter ColorFilter { get { return colorFilter; } }
-		public ColorFilter SetColorFilter(ColorFilter value) { colorFilter = value; SKPaint.ColorFilter = value == null ? null : value.SKColorFilter; return value; }
-		public Typeface Typeface { get { return typeface; } }
-		public Typeface SetTypeface(Typeface value) { typeface = value; SKFont.Typeface = value == null ? null : value.SKTypeface; return value; }
+		public Shader SetShader(Shader value) { SKPaint.Shader = value == null ? null : value.SKShader; return value; }
+		public PathEffect SetPathEffect(PathEffect value) { SKPaint.PathEffect = value == null ? null : value.SKPathEffect; return value; }
+		public ColorFilter SetColorFilter(ColorFilter value) { SKPaint.ColorFilter = value == null ? null : value.SKColorFilter; return value; }
+		public Typeface SetTypeface(Typeface value) { SKFont.Typeface = (value ?? Typeface.Default).SKTypeface; return value; }
 
 		// Text
 		public float TextSize { get { return SKFont.Size; } set { SKFont.Size = value; } }
 		public Align TextAlign { get; set; }
 		public bool FakeBoldText { get { return SKFont.Embolden; } set { SKFont.Embolden = value; } }
 		public float MeasureText(string text) { return string.IsNullOrEmpty(text) ? 0 : SKFont.MeasureText(text, SKPaint); }
-		public void GetTextBounds(string text, int start, int end, Rect bounds)
-		{
-			SKFont.MeasureText(text.Substring(start, end - start), out SKRect r, SKPaint);
-			bounds.Set((int)System.Math.Floor(r.Left), (int)System.Math.Floor(r.Top), (int)System.Math.Ceiling(r.Right), (int)System.Math.Ceiling(r.Bottom));
-		}
 		public float Ascent() { return SKFont.Metrics.Ascent; }
 		public float Descent() { return SKFont.Metrics.Descent; }
 
@@ -100,16 +69,11 @@ namespace Android.Graphics
 		public TypefaceStyle Style { get; }
 		Typeface(SKTypeface tf, TypefaceStyle style) { SKTypeface = tf; Style = style; }
 		public bool IsBold { get { return (Style & TypefaceStyle.Bold) != 0; } }
-		public bool IsItalic { get { return (Style & TypefaceStyle.Italic) != 0; } }
 
-		static SKFontStyle ToSK(TypefaceStyle s)
-		{
-			return new SKFontStyle((s & TypefaceStyle.Bold) != 0 ? SKFontStyleWeight.Bold : SKFontStyleWeight.Normal, SKFontStyleWidth.Normal,
-				(s & TypefaceStyle.Italic) != 0 ? SKFontStyleSlant.Italic : SKFontStyleSlant.Upright);
-		}
 		public static Typeface Create(string familyName, TypefaceStyle style)
 		{
-			var st = ToSK(style);
+			var st = new SKFontStyle((style & TypefaceStyle.Bold) != 0 ? SKFontStyleWeight.Bold : SKFontStyleWeight.Normal, SKFontStyleWidth.Normal,
+				(style & TypefaceStyle.Italic) != 0 ? SKFontStyleSlant.Italic : SKFontStyleSlant.Upright);
 			foreach (var n in familyName == null || familyName == "sans-serif" ? new[] { "sans-serif", "DejaVu Sans" } : new[] { familyName })
 			{
 				var t = SKFontManager.Default.MatchFamily(n, st);
@@ -117,31 +81,20 @@ namespace Android.Graphics
 			}
 			return new Typeface(SKTypeface.FromFamilyName(familyName, st) ?? SKTypeface.Default, style);
 		}
-		public static Typeface Create(Typeface family, TypefaceStyle style)
-		{
-			return Create(family == null ? null : family.SKTypeface.FamilyName, style);
-		}
-		public static Typeface DefaultFromStyle(TypefaceStyle style) { return Create((string)null, style); }
+		public static Typeface Create(Typeface family, TypefaceStyle style) { return Create(family == null ? null : family.SKTypeface.FamilyName, style); }
 		public static readonly Typeface Default = Create((string)null, TypefaceStyle.Normal);
-		public static readonly Typeface DefaultBold = Create((string)null, TypefaceStyle.Bold);
-		public static readonly Typeface SansSerif = Create("sans-serif", TypefaceStyle.Normal);
-		public static readonly Typeface Serif = Create("serif", TypefaceStyle.Normal);
-		public static readonly Typeface Monospace = Create("monospace", TypefaceStyle.Normal);
 	}
 
 	public class Shader : Java.Lang.Object
 	{
 		public enum TileMode { Clamp, Repeat, Mirror }
 		public SKShader SKShader { get; protected set; }
-		internal static SKShaderTileMode ToSK(TileMode m) { return m == TileMode.Repeat ? SKShaderTileMode.Repeat : m == TileMode.Mirror ? SKShaderTileMode.Mirror : SKShaderTileMode.Clamp; }
 	}
 
 	public class BitmapShader : Shader
 	{
-		public BitmapShader(Bitmap bitmap, TileMode tileX, TileMode tileY)
-		{
-			SKShader = SKShader.CreateBitmap(bitmap.SKBitmap, ToSK(tileX), ToSK(tileY));
-		}
+		public BitmapShader(Bitmap bitmap, TileMode tileX, TileMode tileY) { SKShader = SKShader.CreateBitmap(bitmap.SKBitmap, ToSK(tileX), ToSK(tileY)); }
+		static SKShaderTileMode ToSK(TileMode m) { return m == TileMode.Repeat ? SKShaderTileMode.Repeat : m == TileMode.Mirror ? SKShaderTileMode.Mirror : SKShaderTileMode.Clamp; }
 	}
 
 	public class PathEffect : Java.Lang.Object
@@ -167,7 +120,6 @@ namespace Android.Graphics
 	public class PorterDuff : Java.Lang.Object
 	{
 		public enum Mode { Clear, Src, Dst, SrcOver, DstOver, SrcIn, DstIn, SrcOut, DstOut, SrcAtop, DstAtop, Xor, Multiply = (int)SKBlendMode.Multiply, Screen = (int)SKBlendMode.Screen }
-		internal static SKBlendMode ToSK(Mode m) { return (SKBlendMode)(int)m; }
 	}
 
 	public class ColorFilter : Java.Lang.Object
@@ -177,6 +129,6 @@ namespace Android.Graphics
 
 	public class PorterDuffColorFilter : ColorFilter
 	{
-		public PorterDuffColorFilter(Color color, PorterDuff.Mode mode) { SKColorFilter = SKColorFilter.CreateBlendMode(color.ToSK(), PorterDuff.ToSK(mode)); }
+		public PorterDuffColorFilter(Color color, PorterDuff.Mode mode) { SKColorFilter = SKColorFilter.CreateBlendMode(color.ToSK(), (SKBlendMode)(int)mode); }
 	}
 }

@@ -42,6 +42,29 @@ namespace Android.Host
 		/// <summary>Takes out the queued messages that run this action (Handler.RemoveCallbacks).</summary>
 		public static void RemoveCallbacks(Action action) { lock (queue) queue.RemoveAll(m => m.Action == action); }
 
+		/// <summary>The main thread's SynchronizationContext: await continuations come back through the queue, as on a device.</summary>
+		sealed class MainLoopContext : SynchronizationContext
+		{
+			public override void Post(SendOrPostCallback d, object state) { AndroidHost.Post(() => d(state)); }
+			public override void Send(SendOrPostCallback d, object state)
+			{
+				if (IsMainThread) { d(state); return; }
+				using (var done = new ManualResetEventSlim())
+				{
+					AndroidHost.Post(() => { try { d(state); } finally { done.Set(); } });
+					done.Wait();
+				}
+			}
+			public override SynchronizationContext CreateCopy() { return this; }
+		}
+
+		/// <summary>Makes the calling thread the app's main (UI) thread.</summary>
+		public static void BecomeMainThread()
+		{
+			MainThread = Thread.CurrentThread;
+			SynchronizationContext.SetSynchronizationContext(new MainLoopContext());
+		}
+
 		public static bool IsMainThread { get { return MainThread == null || Thread.CurrentThread == MainThread; } }
 
 		/// <summary>Runs every message that is due now; returns how many ran.</summary>

@@ -45,8 +45,21 @@ namespace Android.Host
 			AppDir = appDir;
 			DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "androidhost-" + Guid.NewGuid().ToString("N").Substring(0, 8));
 			Directory.CreateDirectory(DataDir);
-			MainThread = System.Threading.Thread.CurrentThread;
+			BecomeMainThread();
+			// a fresh device: nothing left from an earlier run in this process
 			Killed = false;
+			Pending = null;
+			styles = null;
+			DropDownHandler = null;
+			lock (queue) queue.Clear();
+			lock (Activities) Activities.Clear();
+			lock (Windows) Windows.Clear();
+			lock (Intents) Intents.Clear();
+			lock (Toasts) Toasts.Clear();
+			lock (granted) granted.Clear();
+			Broadcasts.Clear();
+			manifestActivities.Clear();
+			Android.Content.Res.Resources.Reset();
 			var manifest = Path.Combine(appDir, "Properties", "AndroidManifest.xml");
 			if (File.Exists(manifest))
 			{
@@ -375,14 +388,21 @@ namespace Android.Host
 		/// <summary>Whether a dialog theme gives a floating (wrap-content, centred) window: the default and *Dialog* themes do.</summary>
 		public static bool IsFloatingTheme(int themeResId)
 		{
-			if (themeResId == 0) return true;
-			if (themeResId == Android.Resource.Style.ThemeDialog || themeResId == Android.Resource.Style.ThemeHoloLightDialog) return true;
+			if (themeResId == 0 || themeResId == Android.Resource.Style.ThemeDialog || themeResId == Android.Resource.Style.ThemeHoloLightDialog) return true;
 			var name = ResourceName("Style", themeResId);
-			return name != null && StyleFloats(name, 0);
+			return name != null && StyleItem(name, "android:windowIsFloating", 0) == "true";
+		}
+
+		/// <summary>Whether a theme hides the window title (android:windowNoTitle).</summary>
+		public static bool IsNoTitleTheme(int themeResId)
+		{
+			var name = themeResId == 0 ? null : ResourceName("Style", themeResId);
+			return name != null && StyleItem(name, "android:windowNoTitle", 0) == "true";
 		}
 
 		static List<XElement> styles;
-		static bool StyleFloats(string name, int depth)
+		/// <summary>An item of an app style, looked up through its parents; framework parents answer by their name.</summary>
+		static string StyleItem(string name, string item, int depth)
 		{
 			if (styles == null)
 			{
@@ -393,14 +413,17 @@ namespace Android.Host
 						styles.AddRange(XDocument.Load(f).Root.Elements("style"));
 			}
 			var s = styles.FirstOrDefault(e => ((string)e.Attribute("name"))?.Replace('.', '_') == name.Replace('.', '_'));
-			if (s == null || depth > 10) return name.Contains("Dialog");
-			var item = s.Elements("item").FirstOrDefault(e => (string)e.Attribute("name") == "android:windowIsFloating");
-			if (item != null) return item.Value.Trim() == "true";
+			if (s == null || depth > 10)
+			{
+				if (item == "android:windowIsFloating") return name.Contains("Dialog") ? "true" : "false";
+				if (item == "android:windowNoTitle") return name.Contains("NoTitle") || name.Contains("NoActionBar") ? "true" : "false";
+				return null;
+			}
+			var it = s.Elements("item").FirstOrDefault(e => (string)e.Attribute("name") == item);
+			if (it != null) return it.Value.Trim();
 			var parent = (string)s.Attribute("parent");
-			if (parent == null) { int dot = name.LastIndexOf('.'); if (dot < 0) return false; parent = name.Substring(0, dot); }
-			if (parent.Contains("Dialog")) return true;
-			if (parent.StartsWith("@android:") || parent.StartsWith("android:")) return false;
-			return StyleFloats(parent.Replace("@style/", ""), depth + 1);
+			if (parent == null) { int dot = name.LastIndexOf('.'); if (dot < 0) return StyleItem("", item, 11); parent = name.Substring(0, dot); }
+			return StyleItem(parent.Replace("@style/", "").Replace("@android:style/", "android:"), item, depth + 1);
 		}
 	}
 }

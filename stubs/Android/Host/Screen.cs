@@ -43,7 +43,7 @@ namespace Android.Host
 			foreach (var w in VisibleWindows())
 			{
 				LayoutWindow(w);
-				if (w is Dialog d && d.Window.IsFloating) canvas.DrawColor(Color.Argb(153, 0, 0, 0));
+				if (w is Dialog d && d.Window.IsFloating) canvas.DrawRect(0, 0, DisplayWidth, DisplayHeight, new Paint { Color = Color.Argb(153, 0, 0, 0) });
 				Frame(w, out int x, out int y, out _, out _);
 				DrawWindowView(w.WindowView, canvas, x, y);
 			}

@@ -154,6 +154,22 @@ namespace Android.OS
 		public int FreeBlocks { get { return (int)Math.Min(int.MaxValue, FreeBlocksLong); } }
 	}
 
+	/// <summary>Developer checks of the device; the host checks nothing.</summary>
+	public sealed class StrictMode : Java.Lang.Object
+	{
+		public sealed class VmPolicy : Java.Lang.Object
+		{
+			public sealed class Builder : Java.Lang.Object
+			{
+				public Builder() { }
+				public Builder(VmPolicy @base) { }
+				public VmPolicy Build() { return new VmPolicy(); }
+			}
+		}
+		public static VmPolicy GetVmPolicy() { return new VmPolicy(); }
+		public static void SetVmPolicy(VmPolicy policy) { }
+	}
+
 	public static class SystemClock
 	{
 		public static long UptimeMillis() { return System.Environment.TickCount64; }

@@ -83,6 +83,11 @@ namespace Android.Views
 				}
 				return null;
 			}
+			// Assemblies the app references may not be loaded yet.
+			foreach (var root in new[] { AndroidHost.AppAssembly, System.Reflection.Assembly.GetEntryAssembly() })
+				if (root != null)
+					foreach (var an in root.GetReferencedAssemblies())
+						try { System.Reflection.Assembly.Load(an); } catch (Exception) { }
 			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
 			{
 				var t = asm.GetType(name);
