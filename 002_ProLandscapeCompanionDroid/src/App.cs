@@ -87,6 +87,7 @@ namespace ProPresenter
 				Directory.CreateDirectory(dir);
 			AppSettings.FileName = Path.Combine(appdataDir, "settings.xml");
 			ObjectFinder.DatabaseFile = Path.Combine(appdataDir, DBFile);
+			ObjectFinder.SymbolResource = name => context.Resources.GetIdentifier(name, "raw", context.PackageName);
 		}
 
 		/// <summary>
@@ -175,7 +176,7 @@ namespace ProPresenter
 			if (d != null) d.Dismiss();
 		}
 
-		public static string sNTPServer = "pool.ntp.org";
+		public static string sNTPServer = "www.ntp.org";
 
 		/// <summary>
 		/// True when a TCP connection to the host ("name" or a URL; port 80 unless the URL names
@@ -221,11 +222,64 @@ namespace ProPresenter
 			}
 		}
 
-		// issue 6: Wi-Fi MAC, or with bSecure the ANDROID_ID.
-		public static string GetMACID(Activity activity, bool bSecure) { throw new NotImplementedException(); }
-		// issue 6: the mobile database over FTP into sDir.
-		public static bool DownloadDBFromFTP(string sDir, string sRemoteFile, string sLocalFile, bool bForce) { throw new NotImplementedException(); }
-		// issue 6: date of the database file on the FTP server.
-		public static DateTime CheckDBFileDateFTP(string sFileName) { throw new NotImplementedException(); }
+		/// <summary>
+		/// The device's Wi-Fi MAC address, or with bSecure its ANDROID_ID.
+		/// </summary>
+		public static string GetMACID(Activity activity, bool bSecure)
+		{
+			if (bSecure)
+				return Android.Provider.Settings.Secure.GetString(activity.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
+			var wifi = (Android.Net.Wifi.WifiManager)activity.GetSystemService(Context.WifiService);
+			return wifi.ConnectionInfo.MacAddress;
+		}
+
+		// The vendor's FTP server of the mobile database and the app's account on it.
+		const string sDBFtpServer = "ftp.vendor.example", sDBFtpUser = "FTP_USER", sDBFtpPassword = "FTP_PASSWORD";
+
+		/// <summary>
+		/// Downloads the mobile database sRemoteFile from the vendor's FTP server into sDir/sLocalFile;
+		/// false when the server can't be reached, refuses the login or has no such file.
+		/// </summary>
+		public static bool DownloadDBFromFTP(string sDir, string sRemoteFile, string sLocalFile, bool bForce)
+		{
+			try
+			{
+				using (var ftp = new Rebex.Net.Ftp())
+				{
+					ftp.Connect(sDBFtpServer);
+					ftp.Login(sDBFtpUser, sDBFtpPassword);
+					Directory.CreateDirectory(sDir);
+					ftp.GetFile("/" + sRemoteFile, Path.Combine(sDir, sLocalFile));
+					ftp.Disconnect();
+					return true;
+				}
+			}
+			catch (Rebex.Net.FtpException)
+			{
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// The modification time of the database file on the vendor's FTP server; DateTime.MinValue on failure.
+		/// </summary>
+		public static DateTime CheckDBFileDateFTP(string sFileName)
+		{
+			try
+			{
+				using (var ftp = new Rebex.Net.Ftp())
+				{
+					ftp.Connect(sDBFtpServer);
+					ftp.Login(sDBFtpUser, sDBFtpPassword);
+					var dt = ftp.GetFileDateTime("/" + sFileName);
+					ftp.Disconnect();
+					return dt;
+				}
+			}
+			catch (Rebex.Net.FtpException)
+			{
+				return DateTime.MinValue;
+			}
+		}
 	}
 }

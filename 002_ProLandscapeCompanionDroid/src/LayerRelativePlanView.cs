@@ -13,7 +13,6 @@ using Android.Animation;
 using Android.Content.PM;
 using Android.OS;
 using Orientation = Android.Content.Res.Orientation;
-using Android.Media;
 using Android.Views.InputMethods;
 using Android.Text.Style;
 using Android.Views.Animations;

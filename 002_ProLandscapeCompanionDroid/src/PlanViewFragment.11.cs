@@ -28,7 +28,6 @@ using XamSvg;
 
 using ProPresenter;
 using MonoCross.Droid;
-using Android.Graphics.Drawables.Shapes;
 
 using Android.Dialog;
 using static Android.Provider.MediaStore;
@@ -302,11 +301,8 @@ namespace ProLandscapeCompanion.Droid
                                         if (ProPresenter.ObjectFinder.Instance.DeleteSymbol(nObjectID))
                                         {
                                             ProPresenter.ObjectFinder.Instance.CreateSymbol(nObjectID, nSymbolChangeID);
-                                            // reopen dialog
-                                            if (popover != null)
-                                            {
-                                                popover.OnResume();
-                                            }
+                                            // the drawn plants take the new symbol; the gallery rebuilds on its next opening
+                                            _ = ChangePlanSymbol(nObjectID, nSymbolChangeID, sName);
                                         }
                                     }
                                 };

@@ -14,6 +14,22 @@ namespace ProLandscapeCompanion.Droid
 {
 	public partial class PlanViewFragment : MXFragmentView<InteractivePlan>
 	{
+		// Price quote state: ShowInstantProposal fills it; the editors, PDFQuote (.12) and EdgingPriceItem/er (.13) read it.
+		String sQuoteTitle, sBody, sName, sPrice, sSize, sCount, sNotes, sLine1, sLine2, sCurrency, txtContact1, txtContact2, txtContact3;
+		double fQuoteTotal, fTotal, nCount, nCurrency;
+		List<double> aiObjectCount, aiObjectPrice;
+		List<String> asObjectName, asObjectSize;
+		List<int> aiObjectID;
+		int nDHeight, nDWidth;
+		TextView text2;
+		ListView proposalList;
+		MultilineEntryElement quotefor, notes;
+		ImageStringElement e;	// the quote row being edited
+		PlanViewFragment alu => this;	// the names .13's editors reach the quote state by
+		PlanViewFragment amk => this;
+		PlanViewFragment ami => this;
+		void ame(object sender, EventArgs args) => (proposalList?.Adapter as DialogAdapter)?.NotifyDataSetChanged();
+
 		/// <summary>
 		/// Builds and shows the price quote dialog: a header with company details, the quote title
 		/// and total, and Exit, Email, Share and PDF buttons, above a list with one row per
@@ -28,8 +44,8 @@ namespace ProLandscapeCompanion.Droid
 			{
 				try
 				{
-					int nDHeight = Resources.DisplayMetrics.HeightPixels;          //--total height 
-					int nDWidth = Resources.DisplayMetrics.WidthPixels;            //--total width 
+					nDHeight = Resources.DisplayMetrics.HeightPixels;          //--total height 
+					nDWidth = Resources.DisplayMetrics.WidthPixels;            //--total width 
 					int h = this.View.Height;
 
 					Android.App.Dialog dlg = new Android.App.Dialog(this.View.Context, Android.Resource.Style.Theme);
@@ -100,7 +116,7 @@ namespace ProLandscapeCompanion.Droid
 					dlg.SetTitle("Price Quote");
 					dlg.SetCancelable(true);
 
-					String sQuoteTitle = Title;
+					sQuoteTitle = Title;
 
 					FrameLayout fl = new FrameLayout(View.Context);
 					fl.LayoutParameters = new ViewGroup.LayoutParams(nDWidth, ViewGroup.LayoutParams.MatchParent);
@@ -118,7 +134,7 @@ namespace ProLandscapeCompanion.Droid
 					// Fields that are empty are left out along with their separators.
 					ProPresenter.App.Settings.Read();
 
-					String sBody = string.Empty;
+					sBody = string.Empty;
 					if (!string.IsNullOrEmpty(ProPresenter.App.Settings.Company))
 						sBody += ProPresenter.App.Settings.Company + Environment.NewLine;
 					if (!string.IsNullOrEmpty(ProPresenter.App.Settings.Address1))
@@ -148,7 +164,7 @@ namespace ProLandscapeCompanion.Droid
 					tvCom.Gravity = GravityFlags.Left | GravityFlags.Top;
 					rLayout.AddView(tvCom);
 
-					TextView text2 = new TextView(View.Context);
+					text2 = new TextView(View.Context);
 					text2.Text = "";
 					text2.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent));
 					text2.SetTextColor(Android.Graphics.Color.Black);
@@ -223,24 +239,24 @@ namespace ProLandscapeCompanion.Droid
 
 					fl.AddView(rLayout);
 
-					ListView proposalList = new ListView(View.Context);
+					proposalList = new ListView(View.Context);
 					proposalList.LayoutParameters = new ViewGroup.LayoutParams(nDWidth, nListHeight + 20);
 					proposalList.SetX(0);
 					proposalList.SetY(nIDHally);
 
-					String sName = string.Empty;
+					sName = string.Empty;
 
-					String sPrice = string.Empty;
-					String sSize = string.Empty;
-					String sCount = string.Empty;
-					String sNotes = string.Empty;
-					double fQuoteTotal = 0.0;
+					sPrice = string.Empty;
+					sSize = string.Empty;
+					sCount = string.Empty;
+					sNotes = string.Empty;
+					fQuoteTotal = 0.0;
 
-					List<double> aiObjectCount = new List<double>();
-					List<double> aiObjectPrice = new List<double>();
-					List<String> asObjectName = new List<String>();
-					List<String> asObjectSize = new List<String>();
-					List<int> aiObjectID = new List<int>();
+					aiObjectCount = new List<double>();
+					aiObjectPrice = new List<double>();
+					asObjectName = new List<String>();
+					asObjectSize = new List<String>();
+					aiObjectID = new List<int>();
 
 					List<String> asObjectNameAll = new List<String>();
 					List<int> aiSymbolID = new List<int>();
@@ -316,7 +332,7 @@ namespace ProLandscapeCompanion.Droid
 
 					Section section = new Section();
 
-					MultilineEntryElement quotefor = new MultilineEntryElement("Quote For: ", sQuoteTitle);
+					quotefor = new MultilineEntryElement("Quote For: ", sQuoteTitle);
 					quotefor.Lines = 1;
 					quotefor.ReturnKeyType = UIReturnKeyType.Done;
 					quotefor.Value = sQuoteTitle;
@@ -331,7 +347,7 @@ namespace ProLandscapeCompanion.Droid
 					quotefor.KeyboardType = UIKeyboardType.Default;
 					section.Add(quotefor);
 
-					MultilineEntryElement notes = new MultilineEntryElement("Notes: ", string.Empty);
+					notes = new MultilineEntryElement("Notes: ", string.Empty);
 					notes.Lines = 1;
 					notes.ReturnKeyType = UIReturnKeyType.Done;
 					notes.Hint = "Add project notes";
@@ -1271,7 +1287,7 @@ namespace ProLandscapeCompanion.Droid
 							// blueprint-only action before the send. mDO holds the captured
 							// bitmap.
 							MainActivity.mDOAction = Constants.EMAIL_BITMAP_ONLY;
-							MainActivity.mDO = this.PlanPagerFragment.Screenshot_APP(this.PlanPagerFragment.MainActivity.PagerObject.PDFreport).bmp;
+							MainActivity.mDO = BuildPlanImage();
 							MainActivity.mDOAction = Constants.EMAIL_BLUEPRINT_ONLY;
 
 							api.SendEmail(MainActivity.mEmail,
@@ -1293,16 +1309,11 @@ namespace ProLandscapeCompanion.Droid
 						}
 					};
 
-					// The PDF button hands the quote text to a new PDF report and then calls
-					// OnResume on the activity, so the report request is picked up there.
+					// The PDF button writes the quote PDF (PDFQuote, <Title>.pdf) and closes the dialog.
 					btPDF.Click += async delegate
 					{
 						try
 						{
-							MainActivity.mDOAction = Constants.EMAIL_BITMAP_ONLY;
-							MainActivity.mDO = this.PlanPagerFragment.Screenshot_APP(this.PlanPagerFragment.MainActivity.PagerObject.PDFreport).bmp;
-							MainActivity.mDOAction = Constants.EMAIL_BLUEPRINT_ONLY;
-
 							String sQuoteFinalTotal = string.Empty;
 							sQuoteFinalTotal = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sTotal;
 
@@ -1355,12 +1366,7 @@ namespace ProLandscapeCompanion.Droid
 
 							sQuoteFinalTotal = sQuoteFinalTotal + Environment.NewLine + Environment.NewLine + sC + Environment.NewLine;
 
-							// A fresh report object replaces the old one, so no earlier request
-							// text carries over.
-							this.PlanPagerFragment.MainActivity.PagerObject.PDFreport = new PDFreport(MainContext.Resources);
-							this.PlanPagerFragment.MainActivity.PagerObject.PDFreport.incomingRequest = sQuoteFinalTotal.Trim();
-							this.PlanPagerFragment.MainActivity.PagerObject.PDFreport.SetSendJobActivity();
-							this.PlanPagerFragment.MainActivity.OnResume();
+							PDFQuote(btPDF, EventArgs.Empty);
 
 							dlg.Hide();
 							dlg.Dispose();

@@ -17,7 +17,6 @@ using Android.Graphics;
 using Android.Gestures;
 using Android.Content.Res;
 using Android.Provider;
-using Android.Graphics.Pdf;
 using Xamarin.Essentials;
 
 using Android.Dialog;

@@ -16,7 +16,7 @@ static class Program
 		Console.WriteLine("data folder: " + AndroidHost.DataDir);
 		AndroidHost.Start();
 		string line;
-		while (!AndroidHost.Killed && (line = Console.ReadLine()) != null)
+		while (!AndroidHost.Killed && AndroidHost.CurrentActivity != null && (line = Console.ReadLine()) != null)
 		{
 			var parts = line.Trim().Split(' ', 2);
 			var rest = parts.Length > 1 ? parts[1].Trim() : "";

@@ -45,6 +45,15 @@ namespace Rebex.Net
 
 		public DateTime GetFileDateTime(string remotePath) { return Run(() => client.GetModifiedTime(remotePath)); }
 
+		public long GetFile(string remotePath, string localPath)
+		{
+			Run(() =>
+			{
+				if (client.DownloadFile(localPath, remotePath) != FtpStatus.Success) throw new FtpException("Download failed: " + remotePath, null);
+			});
+			return new System.IO.FileInfo(localPath).Length;
+		}
+
 		public long PutFile(string localPath, string remotePath)
 		{
 			Run(() =>

@@ -33,12 +33,3 @@ namespace Android.Graphics.Drawables
 		}
 	}
 }
-
-namespace Android.Graphics.Drawables.Shapes
-{
-	/// <summary>A shape that draws itself into a width x height box.</summary>
-	public abstract class Shape : Java.Lang.Object
-	{
-		public abstract void Draw(Canvas canvas, Paint paint);
-	}
-}

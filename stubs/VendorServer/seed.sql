@@ -1,0 +1,18 @@
+-- Stand-in of the vendor's mobile database content: a few rows of every table of 001_ProPresenter/Data/mobile.sql.
+INSERT INTO Categories VALUES (1, 'Trees'), (2, 'Tall Shrubs'), (3, 'Perennials'), (4, 'Hardscape');
+INSERT INTO SubCategories VALUES (11, 1, 'Deciduous Trees'), (12, 1, 'Evergreen Trees'), (21, 2, 'Flowering Shrubs'),
+	(31, 3, 'Sun Perennials'), (41, 4, 'Pavers'), (42, 4, 'Edging');
+INSERT INTO Objects (ObjectID, PictureID, SubCategoryID, CommonName, BotanicalName, MobileName, Zone, Size, Price, Color, Soil, Description,
+	TypicalHeight, MaximumHeight, Width, ImageContributor, ContributorWebSite, ThumbnailUrl, ImageUrl) VALUES
+	(1, 101, 11, 'Apple Serviceberry', 'Amelanchier x grandiflora', 'Serviceberry', '4-9', '6-8 ft', '89.00', 'White', 'Moist, well drained', 'Small tree with white spring flowers.', '15-25 ft', '25 ft', '15-25 ft', 'Vendor', 'www.vendor.example', 'http://www.vendor.example/images/thumbs/101.png', 'http://www.vendor.example/images/101.png'),
+	(2, 102, 11, 'Red Maple', 'Acer rubrum', 'Red Maple', '3-9', '2 in cal', '149.00', 'Red', 'Adaptable', 'Fast growing shade tree.', '40-60 ft', '70 ft', '30-50 ft', 'Vendor', 'www.vendor.example', 'http://www.vendor.example/images/thumbs/102.png', 'http://www.vendor.example/images/102.png'),
+	(3, 103, 12, 'Colorado Blue Spruce', 'Picea pungens', 'Blue Spruce', '2-7', '5-6 ft', '119.00', 'Blue', 'Well drained', 'Conical evergreen.', '30-60 ft', '75 ft', '10-20 ft', 'Vendor', 'www.vendor.example', 'http://www.vendor.example/images/thumbs/103.png', 'http://www.vendor.example/images/103.png'),
+	(4, 104, 21, 'Bigleaf Hydrangea', 'Hydrangea macrophylla', 'Hydrangea', '5-9', '3 gal', '34.50', 'Blue', 'Moist', 'Large flower heads in summer.', '3-6 ft', '6 ft', '3-6 ft', 'Vendor', 'www.vendor.example', 'http://www.vendor.example/images/thumbs/104.png', 'http://www.vendor.example/images/104.png'),
+	(5, 105, 21, 'Common Lilac', 'Syringa vulgaris', 'Lilac', '3-7', '5 gal', '42.00', 'Purple', 'Well drained', 'Fragrant spring flowers.', '8-15 ft', '15 ft', '6-12 ft', 'Vendor', 'www.vendor.example', 'http://www.vendor.example/images/thumbs/105.png', 'http://www.vendor.example/images/105.png'),
+	(6, 106, 31, 'Black-eyed Susan', 'Rudbeckia hirta', 'Black-eyed Susan', '3-7', '1 gal', '12.50', 'Yellow', 'Average', 'Long blooming perennial.', '1-3 ft', '3 ft', '1-2 ft', 'Vendor', 'www.vendor.example', 'http://www.vendor.example/images/thumbs/106.png', 'http://www.vendor.example/images/106.png'),
+	(7, 107, 31, 'Purple Coneflower', 'Echinacea purpurea', 'Coneflower', '3-8', '1 gal', '11.00', 'Purple', 'Well drained', 'Drought tolerant perennial.', '2-4 ft', '4 ft', '1-2 ft', 'Vendor', 'www.vendor.example', 'http://www.vendor.example/images/thumbs/107.png', 'http://www.vendor.example/images/107.png'),
+	(8, 108, 41, 'Holland Paver', NULL, 'Holland Paver', NULL, 'per sq ft', '4.25', 'Red', NULL, 'Concrete paver.', NULL, NULL, NULL, 'Vendor', 'www.vendor.example', 'http://www.vendor.example/images/thumbs/108.png', 'http://www.vendor.example/images/108.png'),
+	(9, 109, 42, 'Steel Edging', NULL, 'Steel Edging', NULL, 'per ft', '2.75', 'Black', NULL, 'Steel landscape edging.', NULL, NULL, NULL, 'Vendor', 'www.vendor.example', 'http://www.vendor.example/images/thumbs/109.png', 'http://www.vendor.example/images/109.png');
+INSERT INTO Favorites VALUES (1), (2), (4), (5), (6), (7);
+INSERT INTO Symbols (ObjectID, SymbolName) VALUES (1, 'tree_1'), (2, 'tree'), (4, 'shrub_2'), (5, 'shrub'), (6, 'flower_3'), (7, 'flower');
+INSERT INTO Info VALUES ('Vendor Nursery', '100 Garden Way', NULL, 'Springfield', 'IL', '62701', '555-0100', 'Pat Green', '24.0.1');
