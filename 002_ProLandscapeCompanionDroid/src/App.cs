@@ -38,7 +38,7 @@ namespace ProPresenter
 		}
 
 		public static string cacheDir, libraryDir, baseDir, regDir, documentDir, appdataDir, thumbnailDir, symbolDir, presentationDir;
-		public static string sdcardFolder = "Landscape Designs";
+		public static string sdcardFolder = "PRO Landscape Contractor";
 		public static string thumbFolder = "Thumbnails";
 		public static string symbolFolder = "Symbols";
 		public static string presentationFolder = "Presentations";

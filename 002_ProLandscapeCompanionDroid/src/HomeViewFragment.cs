@@ -16,8 +16,8 @@ namespace ProLandscapeCompanion.Droid
 	public class HomeViewFragment : MXFragmentView<HomeInfo>
 	{
 		TextView accountText = null;
-		// The permissions are asked once from here; after a refusal MainActivity's alert asks again.
-		static bool bAsked = false;
+		static readonly string[] accountFields = { "Name", "Company", "Address1", "Address2", "City", "State", "Zip", "Phone", "UserEmail", "Salesperson", "SalespersonEmail" };
+		static readonly string[] accountLabels = { "Name", "Company", "Address 1", "Address 2", "City", "State", "Zip", "Phone", "Email", "Salesperson", "Salesperson Email" };
 
 		public HomeViewFragment()
 		{
@@ -58,9 +58,9 @@ namespace ProLandscapeCompanion.Droid
 					App.bPermissionsRun = true;
 					FirstRun();
 				}
-				else if (!bAsked)
+				else if (App.bFirstRun)
 				{
-					bAsked = true;
+					// asked once from here (TryToGetPermissions clears bFirstRun); after a refusal MainActivity's alert asks again
 					_ = MainActivity.GetPermissionFirst();
 				}
 			}
@@ -121,18 +121,59 @@ namespace ProLandscapeCompanion.Droid
 
 			App.bCanRun = true;
 			Render();
+
+			// files of the old external folder are migrated once the user picks it (J25)
+			string sExternal = Android.OS.Environment.ExternalStorageDirectory.ToString();
+			string sDocuments = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDocuments).Path;
+			if (MainActivity.StorageUri == null && (System.IO.Directory.Exists(System.IO.Path.Combine(sExternal, App.sdcardFolder))
+				|| System.IO.Directory.Exists(System.IO.Path.Combine(sDocuments, App.sdcardFolder))))
+				MainActivity.StartBrowser();
 		}
 
-		// issue 7: the Android.Dialog form of the contact fields, saved by Settings.Write.
+		/// <summary>
+		/// The contact fields the quote uses, saved in App.Settings by Settings.Write.
+		/// </summary>
 		public void AccountDialog()
 		{
-			throw new NotImplementedException();
+			Android.App.Dialog dialog = null;
+			var fields = new Android.Dialog.Section("Contact Information");
+			var entries = new Android.Dialog.EntryElement[accountFields.Length];
+			for (int i = 0; i < accountFields.Length; i++)
+			{
+				entries[i] = new Android.Dialog.EntryElement(accountLabels[i] + ":", (string)typeof(AppSettings).GetField(accountFields[i]).GetValue(App.Settings));
+				entries[i].Hint = accountLabels[i];
+				fields.Add(entries[i]);
+			}
+			var buttons = new Android.Dialog.Section();
+			buttons.Add(new Android.Dialog.ButtonElement("Save", delegate
+			{
+				for (int i = 0; i < accountFields.Length; i++)
+					typeof(AppSettings).GetField(accountFields[i]).SetValue(App.Settings, entries[i].Value ?? "");
+				App.Settings.Write();
+				dialog.Dismiss();
+				Render();
+			}));
+			buttons.Add(new Android.Dialog.ButtonElement("Cancel", delegate { dialog.Dismiss(); }));
+
+			var list = new ListView(Activity);
+			list.Adapter = new Android.Dialog.DialogAdapter(Activity, new Android.Dialog.RootElement("Account") { fields, buttons });
+			dialog = new Android.App.Dialog(Activity);
+			dialog.SetTitle("Account Settings");
+			dialog.SetContentView(list);
+			dialog.Window.SetLayout((int)(Resources.DisplayMetrics.WidthPixels * 0.6), Resources.DisplayMetrics.HeightPixels);
+			dialog.Show();
 		}
 
-		// issue 7: a chooser of the three help files that calls MainActivity.ShowHelpFile(1|2|3).
+		/// <summary>
+		/// A chooser of the three help files.
+		/// </summary>
 		public void PresentHelpOptions()
 		{
-			throw new NotImplementedException();
+			var builder = new AlertDialog.Builder(Activity);
+			builder.SetTitle("Help");
+			builder.SetItems(new[] { "User Guide", "Hardiness Zones", "About" }, (s, e) => MainActivity.ShowHelpFile(e.Which + 1));
+			builder.SetNegativeButton("Cancel", (s, e) => { });
+			builder.Create().Show();
 		}
 	}
 }

@@ -27,6 +27,7 @@ namespace ProLandscapeCompanion.Droid
 		public int nDisplayHeight = 0;
 		public DesignItemView selectedView = null;
 		PopoverExpandableListView pelv = null;
+		FrameLayout designLayout = null;
 
 		public InteractiveDesignActivity()
 		{
@@ -56,9 +57,9 @@ namespace ProLandscapeCompanion.Droid
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
 			nDisplayHeight = Resources.DisplayMetrics.HeightPixels;
-			FrameLayout layout = new FrameLayout(container.Context);
-			layout.SetBackgroundColor(Color.Gray);
-			return layout;
+			designLayout = new FrameLayout(container.Context);
+			designLayout.SetBackgroundColor(Color.Gray);
+			return designLayout;
 		}
 
 		public override void OnStart()
@@ -73,6 +74,20 @@ namespace ProLandscapeCompanion.Droid
 			if (MainActivity.designView == this)
 				MainActivity.designView = null;
 			base.OnDestroyView();
+		}
+
+		/// <summary>Places a picked product or catalogue image (its file item.ImageDirectory/item.ImageFileName) on the design, selected.</summary>
+		public DesignItemView AddDesignItem(DesignItem item, Bitmap image)
+		{
+			if (item.Width <= 0) { item.Width = image.Width; item.Height = image.Height; }
+			DesignItemView v = new DesignItemView(Activity, item);
+			v.SetImageBitmap(image);
+			Model.Items.Add(item);
+			designLayout.AddView(v);
+			selectedView = v;
+			MainActivity.ShowObjectIcon();
+			bIsDirty = true;
+			return v;
 		}
 
 		/// <summary>The product gallery popover, null until ShowGallery opens it.</summary>

@@ -1,19 +1,23 @@
 using System;
+using System.Linq;
 using Android.Graphics;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
 using MonoCross.Droid;
+using MonoCross.Navigation;
 using ProPresenter;
 
 namespace ProLandscapeCompanion.Droid
 {
 	/// <summary>
-	/// The saved designs of the documents folder (a MonoCross fragment view despite its name).
+	/// The saved designs of the documents folder (a MonoCross fragment view despite its name): a tap
+	/// opens the design, a long press (or a tap in delete mode) deletes it after an alert.
 	/// </summary>
 	public class InteractiveDesignListActivity : MXFragmentView<InteractiveDesignList>
 	{
-		LinearLayout listLayout = null;
+		ListView listView = null;
+		bool bDeleteMode = false;
 
 		public InteractiveDesignListActivity()
 		{
@@ -21,10 +25,19 @@ namespace ProLandscapeCompanion.Droid
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			listLayout = new LinearLayout(container.Context);
-			listLayout.Orientation = Orientation.Vertical;
-			listLayout.SetBackgroundColor(Color.White);
-			return listLayout;
+			listView = new ListView(container.Context);
+			listView.SetBackgroundColor(Color.White);
+			listView.ItemClick += (s, e) =>
+			{
+				if (bDeleteMode)
+				{
+					bDeleteMode = false;
+					AskDelete(Model.Files[e.Position]);
+				}
+				else MXContainer.Navigate(this, "InteractiveDesigns/" + Uri.EscapeDataString(System.IO.Path.GetFileName(Model.Files[e.Position])));
+			};
+			listView.ItemLongClick += (s, e) => AskDelete(Model.Files[e.Position]);
+			return listView;
 		}
 
 		public override void OnStart()
@@ -41,41 +54,37 @@ namespace ProLandscapeCompanion.Droid
 		{
 			if (MainActivity.designList == this)
 				MainActivity.designList = null;
-			listLayout = null;
+			listView = null;
 			base.OnDestroyView();
 		}
 
-		// issue 7: rows that open the design (single-design URL), or delete it in delete mode.
 		public override void Render()
 		{
-			if (listLayout == null || Model == null) return;
-			listLayout.RemoveAllViews();
-			foreach (string sFile in Model.Files)
-			{
-				TextView row = new TextView(listLayout.Context);
-				row.Text = System.IO.Path.GetFileNameWithoutExtension(sFile);
-				row.TextSize = 20f;
-				row.SetTextColor(Color.Black);
-				listLayout.AddView(row);
-			}
+			if (listView == null || Model == null) return;
+			listView.Adapter = new ArrayAdapter<string>(listView.Context, Android.Resource.Layout.SimpleListItem1, Model.Files.Select(f => System.IO.Path.GetFileNameWithoutExtension(f)).ToList());
 		}
 
-		// issue 7: opens an empty design.
+		void AskDelete(string sFile)
+		{
+			PresentationListFragement.AskDelete(Activity, "Design", System.IO.Path.GetFileNameWithoutExtension(sFile), sFile, () => { Model.Files.Remove(sFile); Render(); });
+		}
+
 		public void NewDesign()
 		{
-			throw new NotImplementedException();
+			MXContainer.Navigate(this, "InteractiveDesigns/New");
 		}
 
-		// issue 7: the next tap deletes the design after an alert.
+		/// <summary>
+		/// The next tap deletes the design after an alert.
+		/// </summary>
 		public void SetDeleteMode()
 		{
-			throw new NotImplementedException();
+			bDeleteMode = true;
 		}
 
-		// issue 7: hands the design files to the Dropbox app (send-multiple intent).
 		public void StartDropBox()
 		{
-			throw new NotImplementedException();
+			PresentationListFragement.SendToDropbox(Activity, Model.Files);
 		}
 	}
 }

@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.App;
+using Android.Content;
 using Android.Graphics;
 using Android.OS;
 using Android.Views;
@@ -9,11 +13,13 @@ using ProPresenter;
 namespace ProLandscapeCompanion.Droid
 {
 	/// <summary>
-	/// The presentation files of the presentations folder (the misspelt name is the code's).
+	/// The presentation files of the presentations folder (the misspelt name is the code's): a tap
+	/// opens one in a viewer, a long press (or a tap in delete mode) deletes it after an alert.
 	/// </summary>
 	public class PresentationListFragement : MXFragmentView<PresentationList>
 	{
-		LinearLayout listLayout = null;
+		ListView listView = null;
+		bool bDeleteMode = false;
 
 		public PresentationListFragement()
 		{
@@ -21,10 +27,20 @@ namespace ProLandscapeCompanion.Droid
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			listLayout = new LinearLayout(container.Context);
-			listLayout.Orientation = Orientation.Vertical;
-			listLayout.SetBackgroundColor(Color.White);
-			return listLayout;
+			listView = new ListView(container.Context);
+			listView.SetBackgroundColor(Color.White);
+			listView.ItemClick += (s, e) =>
+			{
+				Presentation p = Model.Items[e.Position];
+				if (bDeleteMode)
+				{
+					bDeleteMode = false;
+					AskDelete(Activity, "Presentation", p.Name, p.FileName, () => { Model.Items.Remove(p); Render(); });
+				}
+				else Open(p);
+			};
+			listView.ItemLongClick += (s, e) => { Presentation p = Model.Items[e.Position]; AskDelete(Activity, "Presentation", p.Name, p.FileName, () => { Model.Items.Remove(p); Render(); }); };
+			return listView;
 		}
 
 		public override void OnStart()
@@ -39,35 +55,79 @@ namespace ProLandscapeCompanion.Droid
 		{
 			if (MainActivity.presentationList == this)
 				MainActivity.presentationList = null;
-			listLayout = null;
+			listView = null;
 			base.OnDestroyView();
 		}
 
-		// issue 7: rows that open the file in a viewer (and delete it in delete mode).
 		public override void Render()
 		{
-			if (listLayout == null || Model == null) return;
-			listLayout.RemoveAllViews();
-			foreach (Presentation p in Model.Items)
+			if (listView == null || Model == null) return;
+			listView.Adapter = new ArrayAdapter<string>(listView.Context, Android.Resource.Layout.SimpleListItem1, Model.Items.Select(p => p.Name + "  (" + p.Type + ")").ToList());
+		}
+
+		void Open(Presentation p)
+		{
+			Intent intent = new Intent(Intent.ActionView);
+			intent.SetDataAndType(Android.Net.Uri.FromFile(new Java.IO.File(p.FileName)), p.Type == PresentionType.PDF ? "application/pdf" : p.Type == PresentionType.Movie ? "video/*" : "image/*");
+			try
 			{
-				TextView row = new TextView(listLayout.Context);
-				row.Text = p.Name;
-				row.TextSize = 20f;
-				row.SetTextColor(Color.Black);
-				listLayout.AddView(row);
+				StartActivity(intent);
+			}
+			catch (ActivityNotFoundException)
+			{
+				Toast.MakeText(Activity, "No app on this device can show " + p.Name + ".", ToastLength.Long).Show();
 			}
 		}
 
-		// issue 7: the next tap deletes the file after an alert.
+		/// <summary>
+		/// The next tap deletes the file after an alert.
+		/// </summary>
 		public void SetDeleteMode()
 		{
-			throw new NotImplementedException();
+			bDeleteMode = true;
 		}
 
-		// issue 7: hands the files to the Dropbox app (send-multiple intent).
 		public void StartDropBox()
 		{
-			throw new NotImplementedException();
+			SendToDropbox(Activity, Model.Items.Select(p => p.FileName));
+		}
+
+		/// <summary>
+		/// Asks before deleting sFile; on Delete removes it and calls deleted.
+		/// </summary>
+		internal static void AskDelete(Context context, string sKind, string sName, string sFile, Action deleted)
+		{
+			var builder = new AlertDialog.Builder(context);
+			builder.SetTitle("Delete " + sKind);
+			builder.SetMessage("Permanently delete '" + sName + "'?");
+			builder.SetPositiveButton("Delete", (s, e) => { System.IO.File.Delete(sFile); deleted(); });
+			builder.SetNegativeButton("Cancel", (s, e) => { });
+			builder.Create().Show();
+		}
+
+		/// <summary>
+		/// Hands the files to the Dropbox app (a send-multiple intent).
+		/// </summary>
+		internal static void SendToDropbox(Activity activity, IEnumerable<string> files)
+		{
+			var uris = files.Select(f => (IParcelable)Android.Net.Uri.FromFile(new Java.IO.File(f))).ToList();
+			if (uris.Count == 0)
+			{
+				Toast.MakeText(activity, "No files to send to Dropbox.", ToastLength.Long).Show();
+				return;
+			}
+			Intent intent = new Intent(Intent.ActionSendMultiple);
+			intent.SetType("*/*");
+			intent.SetPackage("com.dropbox.android");
+			intent.PutParcelableArrayListExtra(Intent.ExtraStream, uris);
+			try
+			{
+				activity.StartActivity(intent);
+			}
+			catch (ActivityNotFoundException)
+			{
+				Toast.MakeText(activity, "Dropbox is not installed on this device.", ToastLength.Long).Show();
+			}
 		}
 	}
 }

@@ -12,32 +12,36 @@ namespace Rebex.Net
 	public class Ftp : IDisposable
 	{
 		FtpClient client;
+		string host;
+		int port;
 
-		public bool IsConnected { get { return client != null && client.IsConnected; } }
+		public bool IsConnected { get { return client != null ? client.IsConnected : host != null; } }
 
 		public void Connect(string serverName) { Connect(serverName, 21); }
 
+		/// <summary>
+		/// Checks that the server answers; the FTP session itself opens at Login (FluentFTP reads the
+		/// working directory while connecting, which a server refuses before the login).
+		/// </summary>
 		public void Connect(string serverName, int serverPort)
 		{
 			Run(() =>
 			{
-				client = new FtpClient(serverName, serverPort);
-				client.Config.ConnectTimeout = 15000;
-				client.Config.DataConnectionType = FtpDataConnectionType.AutoPassive;
-				// Connect with no login: Login sends USER/PASS, as Rebex does.
-				client.Credentials = null;
-				client.Connect();
+				using (var probe = new System.Net.Sockets.TcpClient())
+					if (!probe.ConnectAsync(serverName, serverPort).Wait(15000)) throw new TimeoutException("Timed out connecting to " + serverName);
 			});
+			host = serverName;
+			port = serverPort;
 		}
 
 		public void Login(string userName, string password)
 		{
 			Run(() =>
 			{
-				client.Credentials = new System.Net.NetworkCredential(userName, password);
-				var reply = client.Execute("USER " + userName);
-				if (reply.Code == "331") reply = client.Execute("PASS " + password);
-				if (!reply.Success) throw new FtpException(reply.Code + " " + reply.Message, null);
+				client = new FtpClient(host, userName, password, port);
+				client.Config.ConnectTimeout = 15000;
+				client.Config.DataConnectionType = FtpDataConnectionType.AutoPassive;
+				client.Connect();
 			});
 		}
 
@@ -49,7 +53,7 @@ namespace Rebex.Net
 		{
 			Run(() =>
 			{
-				if (client.DownloadFile(localPath, remotePath) != FtpStatus.Success) throw new FtpException("Download failed: " + remotePath, null);
+				if (client.DownloadFile(localPath, remotePath, FtpLocalExists.Overwrite) != FtpStatus.Success) throw new FtpException("Download failed: " + remotePath, null);
 			});
 			return new System.IO.FileInfo(localPath).Length;
 		}
@@ -63,7 +67,7 @@ namespace Rebex.Net
 			return new System.IO.FileInfo(localPath).Length;
 		}
 
-		public void Disconnect() { if (IsConnected) Run(() => client.Disconnect()); }
+		public void Disconnect() { if (client != null && client.IsConnected) Run(() => client.Disconnect()); host = null; }
 
 		public void Dispose() { if (client != null) client.Dispose(); client = null; }
 

@@ -7,7 +7,6 @@ using Xunit;
 namespace ProLandscapeCompanion.Tests
 {
 	/// <summary>ObjectFinder over a mobile database built from the shipped schema and the vendor server's rows, in a temp folder.</summary>
-	[Collection("App")]
 	public class ObjectFinderTests : IDisposable
 	{
 		readonly string dir = Path.Combine(Path.GetTempPath(), "objectfinder-" + Guid.NewGuid().ToString("N"));
