@@ -12,7 +12,7 @@ namespace ProLandscapeCompanion.Droid
 	/// The design screen: a background photo with design objects placed over it (a MonoCross
 	/// fragment view despite its name).
 	/// </summary>
-	public class InteractiveDesignActivity : MXFragmentView<InteractiveDesign>
+	public partial class InteractiveDesignActivity : MXFragmentView<InteractiveDesign>
 	{
 		public bool bCancelExit = false;
 		public bool bIsDirty = false;
@@ -59,6 +59,7 @@ namespace ProLandscapeCompanion.Droid
 			nDisplayHeight = Resources.DisplayMetrics.HeightPixels;
 			designLayout = new FrameLayout(container.Context);
 			designLayout.SetBackgroundColor(Color.Gray);
+			CreateDesignViews();
 			return designLayout;
 		}
 
@@ -76,67 +77,134 @@ namespace ProLandscapeCompanion.Droid
 			base.OnDestroyView();
 		}
 
-		/// <summary>Places a picked product or catalogue image (its file item.ImageDirectory/item.ImageFileName) on the design, selected.</summary>
-		public DesignItemView AddDesignItem(DesignItem item, Bitmap image)
-		{
-			if (item.Width <= 0) { item.Width = image.Width; item.Height = image.Height; }
-			DesignItemView v = new DesignItemView(Activity, item);
-			v.SetImageBitmap(image);
-			Model.Items.Add(item);
-			designLayout.AddView(v);
-			selectedView = v;
-			MainActivity.ShowObjectIcon();
-			bIsDirty = true;
-			return v;
-		}
-
 		/// <summary>The product gallery popover, null until ShowGallery opens it.</summary>
 		public PopoverExpandableListView GetPELV()
 		{
 			return pelv;
 		}
 
-		// issue 8: ask to save before leaving, then carry out the pending navigation (b...Pressed).
-		public void ShowSaveDialog() { throw new NotImplementedException(); }
-		// issue 8: the back key / home action: save prompt when dirty, else back to the list.
-		public void DoBackKey() { throw new NotImplementedException(); }
-		// issue 8: camera or gallery; the picked photo becomes the background.
-		public void ShowCameraDialog() { throw new NotImplementedException(); }
-		// issue 8: turns the background (the code passes 3 and 6).
-		public void RotateBackground(int nRotation) { throw new NotImplementedException(); }
-		// issue 8: the background stops (or starts) following touches.
-		public void SetBackgroundLock(bool bLock) { throw new NotImplementedException(); }
-		// issue 8: zooms the design in.
-		public void DoZoom(bool bFromPinch) { throw new NotImplementedException(); }
-		// issue 8: the product gallery popover (GetPELV); a tap places the product.
-		public void ShowGallery() { throw new NotImplementedException(); }
-		// issue 8: checks the mobile database (MainActivity.GetMobileDatabase), then the image library.
-		public void ShowImageLibraryDialogWithProgress() { throw new NotImplementedException(); }
-		// issue 8: the image library dialog (HttpImageExpandableListView, HttpImageGridView).
-		public void ShowImageLibraryDialog(bool bDownloaded) { throw new NotImplementedException(); }
-		// issue 8: the tools of the selected object.
-		public void ShowToolsDialog() { throw new NotImplementedException(); }
-		public void DismissToolsDialog() { throw new NotImplementedException(); }
-		// issue 8: lists of the objects to lock, hide, select.
-		public void ShowLockDialog() { throw new NotImplementedException(); }
-		public void ShowHideDialog() { throw new NotImplementedException(); }
-		public void ShowSelectDialog() { throw new NotImplementedException(); }
-		// issue 8: "back to top": the selected object moves in front of the others.
-		public void MakeBeforeObject(bool bFirst, bool bSecond) { throw new NotImplementedException(); }
-		// issue 8: pattern and scissor mode.
-		public void CancelPattern() { throw new NotImplementedException(); }
-		public void CancelLastPoint() { throw new NotImplementedException(); }
-		public void InvalidateDesignView() { throw new NotImplementedException(); }
-		public void PresentScissorOptions() { throw new NotImplementedException(); }
-		// issue 8: save / save as (names checked with GetInvalidFileNameCharacters).
-		public void ShowSaveChoiceDialog() { throw new NotImplementedException(); }
-		// issue 8: email the design image or save it to the gallery.
-		public void ShowSendDesignDialog() { throw new NotImplementedException(); }
-		// issue 8: a send intent with the design image.
-		public void CreateShareIntent() { throw new NotImplementedException(); }
-		// issue 8: a price list of the design's objects with the total.
-		public void ShowInstantProposalWithProgress(InteractiveDesignActivity ida) { throw new NotImplementedException(); }
-		// issue 8: the settings the design screen reads.
-		public void ShowSettingsDialog() { throw new NotImplementedException(); }
+		/// <summary>The product gallery popover (GetPELV) of the favourites; a tap places the product.</summary>
+		public void ShowGallery()
+		{
+			// The media action toggles the gallery.
+			if (pelv != null && pelv.IsShowing)
+			{
+				pelv.Dismiss();
+				return;
+			}
+			var favorites = ObjectFinder.Instance.GetFavoriteObjects();
+			if (favorites.Count == 0)
+			{
+				Toast.MakeText(Activity, "Couldn't open product gallery - no favorites in database", ToastLength.Long).Show();
+				return;
+			}
+			int nSize = (int)(Resources.DisplayMetrics.HeightPixels * 0.1375f);
+			var products = new System.Collections.Generic.List<Product>();
+			foreach (LandscapeFavObject fav in favorites)
+			{
+				bool bFill;
+				// The favourite's symbol, else the generic image of its plant type (as the plan's symbol gallery).
+				int nGeneric = fav.nCategoryID == 2 ? Resource.Drawable.hydrangea_600w : fav.nCategoryID == 3 ? Resource.Drawable.black_eyed_susan : Resource.Drawable.serviceberry_generic;
+				Bitmap image = XamSvg.SvgFactory.GetBitmap(Resources, fav.SymbolID, nSize, nSize, out bFill, null) ?? BitmapFactory.DecodeResource(Resources, nGeneric);
+				products.Add(new Product { Name = fav.Name, Category = fav.Category, nObjectID = fav.ObjectID, Image = image });
+			}
+			if (pelv == null)
+			{
+				pelv = new PopoverExpandableListView(Activity, this);
+				pelv.expandableListView.ChildClick += (sender, e) =>
+				{
+					Product product = pelv.iela.GetSelectedProduct();
+					if (product == null || product.Image == null) return;
+					pelv.Dismiss();
+					Toast.MakeText(Activity, product.Name, ToastLength.Short).Show();
+					AddDesignItem(new DesignItem { Name = product.Name, Common = product.Name, ObjectID = product.nObjectID, Type = "Product", ImageFileName = "product_" + product.nObjectID + ".png" }, product.Image);
+				};
+			}
+			pelv.GetData(products, nSize);
+			pelv.PopoverSize = new Rect(0, 0, (int)fGalleryWidth, View.Height);
+			pelv.Window.SetBackgroundDrawableResource(Resource.Drawable.background_bottom);
+			pelv.Window.SetLayout((int)fGalleryWidth, View.Height);
+			pelv.Window.Attributes.Gravity = GravityFlags.Left | GravityFlags.Top;
+			pelv.Window.Attributes.X = 0;
+			pelv.Window.Attributes.Y = nDisplayHeight - View.Height;
+			pelv.SetCanceledOnTouchOutside(true);
+			pelv.Show();
+		}
+		/// <summary>Checks the mobile database (MainActivity.GetMobileDatabase), then opens the image library.</summary>
+		public void ShowImageLibraryDialogWithProgress()
+		{
+			App.ShowLoadingView("Loading Image Library\nPlease wait...", Activity);
+			View.Post(() =>
+			{
+				bool bReady;
+				try { bReady = MainActivity.GetMobileDatabase(Activity, View, this); }
+				finally { App.DisposeLoadingView(); }
+				// Otherwise GetMobileDatabase asks to download it and opens the library once downloaded.
+				if (bReady) ShowImageLibraryDialog(false);
+			});
+		}
+		/// <summary>The image library: categories and name search, then a grid of catalogue images; a pick places the image.</summary>
+		public void ShowImageLibraryDialog(bool bDownloaded)
+		{
+			var categories = ObjectFinder.Instance.GetCategories();
+			if (categories.Count == 0)
+			{
+				App.ShowAlertDialog("Image Library", "The mobile database has no image library.\nPlease download the current mobile database.", false);
+				return;
+			}
+			if (bDownloaded) Toast.MakeText(Activity, "Mobile database downloaded", ToastLength.Short).Show();
+			int nSize = (int)(100 * Resources.DisplayMetrics.Density);
+			var library = new HttpImageExpandableListView(Activity, this);
+			library.GetData(categories, nSize);
+			library.exitButton.Click += (sender, e) => library.Dismiss();
+			library.expandableListView.ChildClick += (sender, e) =>
+			{
+				LandscapeSubCategory sub = categories[e.GroupPosition].SubCategories[e.ChildPosition];
+				ShowGrid(ObjectFinder.Instance.GetObjects(sub.SubCategoryId), sub.SubCategoryName, null);
+			};
+			library.searchView.QueryTextSubmit += (sender, e) => ShowGrid(ObjectFinder.Instance.FindObjects(e.Query), null, e.Query);
+			library.Show();
+
+			void ShowGrid(System.Collections.Generic.List<LandscapeObject> list, string sCategory, string sSearch)
+			{
+				if (list.Count == 0) list.Add(new LandscapeObject { Name = "No results found" });
+				var grid = new HttpImageGridView(Activity, this);
+				grid.gridView.SetColumnWidth(nSize);
+				grid.GetData(list, sCategory, sSearch);
+				grid.httpexitButton.Click += (sender, e) => grid.Dismiss();
+				grid.httpcancelButton.Click += (sender, e) => { grid.Dismiss(); library.Dismiss(); };
+				grid.gridView.ItemClick += (sender, e) =>
+				{
+					LandscapeObject o = list[e.Position];
+					if (!string.IsNullOrEmpty(o.RemoteImageUrl)) Pick(o, grid);
+				};
+				grid.Show();
+			}
+
+			// The catalogue image loads off the UI thread, then is placed and the library closes.
+			void Pick(LandscapeObject o, HttpImageGridView grid)
+			{
+				App.ShowLoadingView("Loading Image\nPlease wait...", Activity);
+				System.Threading.Tasks.Task.Run(() =>
+				{
+					Bitmap image = null;
+					try { image = BitmapFactory.DecodeStream(new System.IO.MemoryStream(HttpImageListAdapter.Http.GetByteArrayAsync(o.RemoteImageUrl).Result)); }
+					catch { }
+					Activity.RunOnUiThread(() =>
+					{
+						App.DisposeLoadingView();
+						if (image == null)
+						{
+							Toast.MakeText(Activity, "Unable to load the image of " + o.Name, ToastLength.Long).Show();
+							return;
+						}
+						grid.Dismiss();
+						library.Dismiss();
+						AddDesignItem(new DesignItem { Name = o.Name, Common = o.Name, Botanical = o.Botanical, ObjectID = o.ObjectID, PictureIndex = o.PictureID, Type = "Image",
+							ImageFileName = System.IO.Path.GetFileName(new Uri(o.RemoteImageUrl).LocalPath) }, image);
+					});
+				});
+			}
+		}
 	}
 }

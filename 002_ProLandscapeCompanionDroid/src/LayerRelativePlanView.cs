@@ -1407,21 +1407,20 @@ namespace ProLandscapeCompanion.Droid
                             bool bMoved = true;
                             for (int nCount = 0; nCount < _pvf.propertyPoints.Count; nCount++)
                             {
-                                Point ptT = _pvf.propertyPoints[nCount];
+                                Point ptT = new Point(_pvf.propertyPoints[nCount]);
                                 if (ptT.X == -1 && ptT.Y == -1) continue;
 
                                 ptT.X += (int)fx;
                                 ptT.Y += (int)fy;
                                 if (!(ptT.X >= 0 && ptT.Y >= 0 && ptT.X <= this.GetChildAt(0).Width && ptT.Y <= this.GetChildAt(0).Height)) bMoved = false;
                             }
-                            bMoved = false;
                             if (bMoved && _pvf.nMoveIndex != -1 && _pvf.Ppa.Count > 0 && _pvf.nMoveIndex < _pvf.Ppa.Count)
                             {
                                 _pvf.bIsDirty = true;
                                 for (int nCount = 0; nCount < _pvf.Ppa[_pvf.nMoveIndex].Points.Count; nCount++)
                                 {
                                     Point ptT = _pvf.Ppa[_pvf.nMoveIndex].Points[nCount];
-                                    if (ptT.X == -1 && ptT.Y == -1) continue;
+                                    if ((ptT.X == -1 && ptT.Y == -1) || _pvf.Ppa[_pvf.nMoveIndex].Points.FindIndex(p => p == ptT) < nCount) continue;
                                     if (fx != 0 || fy != 0)
                                     {
                                         Point ptPP = _pvf.Ppa[_pvf.nMoveIndex].Points[nCount];
@@ -1582,21 +1581,20 @@ namespace ProLandscapeCompanion.Droid
                             bool bMoved = true;
                             for (int nCount = 0; nCount < _pvf.housePoints.Count; nCount++)
                             {
-                                Point ptT = _pvf.housePoints[nCount];
+                                Point ptT = new Point(_pvf.housePoints[nCount]);
                                 if (ptT.X == -1 && ptT.Y == -1) continue;
 
                                 ptT.X += (int)fx;
                                 ptT.Y += (int)fy;
                                 if (!(ptT.X >= 0 && ptT.Y >= 0 && ptT.X <= this.GetChildAt(0).Width && ptT.Y <= this.GetChildAt(0).Height)) bMoved = false;
                             }
-                            bMoved = false;
                             if (bMoved && _pvf.nMoveIndex != -1 && _pvf.Hpa.Count > 0 && _pvf.nMoveIndex < _pvf.Hpa.Count)
                             {
                                 _pvf.bIsDirty = true;
                                 for (int nCount = 0; nCount < _pvf.Hpa[_pvf.nMoveIndex].Points.Count; nCount++)
                                 {
                                     Point ptT = _pvf.Hpa[_pvf.nMoveIndex].Points[nCount];
-                                    if (ptT.X == -1 && ptT.Y == -1) continue;
+                                    if ((ptT.X == -1 && ptT.Y == -1) || _pvf.Hpa[_pvf.nMoveIndex].Points.FindIndex(p => p == ptT) < nCount) continue;
                                     if (fx != 0 || fy != 0)
                                     {
                                         Point ptPP = _pvf.Hpa[_pvf.nMoveIndex].Points[nCount];
@@ -1747,21 +1745,20 @@ namespace ProLandscapeCompanion.Droid
                             bool bMoved = true;
                             for (int nCount = 0; nCount < _pvf.paverPoints.Count; nCount++)
                             {
-                                Point ptT = _pvf.paverPoints[nCount];
+                                Point ptT = new Point(_pvf.paverPoints[nCount]);
                                 if (ptT.X == -1 && ptT.Y == -1) continue;
 
                                 ptT.X += (int)fx;
                                 ptT.Y += (int)fy;
                                 if (!(ptT.X >= 0 && ptT.Y >= 0 && ptT.X <= this.GetChildAt(0).Width && ptT.Y <= this.GetChildAt(0).Height)) bMoved = false;
                             }
-                            bMoved = false;
                             if (bMoved && _pvf.nMoveIndex != -1 && _pvf.Vpa.Count > 0 && _pvf.nMoveIndex < _pvf.Vpa.Count)
                             {
                                 _pvf.bIsDirty = true;
                                 for (int nCount = 0; nCount < _pvf.Vpa[_pvf.nMoveIndex].Points.Count; nCount++)
                                 {
                                     Point ptT = _pvf.Vpa[_pvf.nMoveIndex].Points[nCount];
-                                    if (ptT.X == -1 && ptT.Y == -1) continue;
+                                    if ((ptT.X == -1 && ptT.Y == -1) || _pvf.Vpa[_pvf.nMoveIndex].Points.FindIndex(p => p == ptT) < nCount) continue;
                                     if (fx != 0 || fy != 0)
                                     {
                                         Point ptPP = _pvf.Vpa[_pvf.nMoveIndex].Points[nCount];
@@ -1902,21 +1899,20 @@ namespace ProLandscapeCompanion.Droid
                             bool bMoved = true;
                             for (int nCount = 0; nCount < _pvf.edgingPoints.Count; nCount++)
                             {
-                                Point ptT = _pvf.edgingPoints[nCount];
+                                Point ptT = new Point(_pvf.edgingPoints[nCount]);
                                 if (ptT.X == -1 && ptT.Y == -1) continue;
 
                                 ptT.X += (int)fx;
                                 ptT.Y += (int)fy;
                                 if (!(ptT.X >= 0 && ptT.Y >= 0 && ptT.X <= this.GetChildAt(0).Width && ptT.Y <= this.GetChildAt(0).Height)) bMoved = false;
                             }
-                            bMoved = false;
                             if (bMoved && _pvf.nMoveIndex != -1 && _pvf.Epa.Count > 0 && _pvf.nMoveIndex < _pvf.Epa.Count)
                             {
                                 _pvf.bIsDirty = true;
                                 for (int nCount = 0; nCount < _pvf.Epa[_pvf.nMoveIndex].Points.Count; nCount++)
                                 {
                                     Point ptT = _pvf.Epa[_pvf.nMoveIndex].Points[nCount];
-                                    if (ptT.X == -1 && ptT.Y == -1) continue;
+                                    if ((ptT.X == -1 && ptT.Y == -1) || _pvf.Epa[_pvf.nMoveIndex].Points.FindIndex(p => p == ptT) < nCount) continue;
                                     if (fx != 0 || fy != 0)
                                     {
                                         Point ptPP = _pvf.Epa[_pvf.nMoveIndex].Points[nCount];

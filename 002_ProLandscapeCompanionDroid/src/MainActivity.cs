@@ -1074,7 +1074,7 @@ Xamarin.Essentials.Email.ComposeAsync(message);
                     if (designView == null)
                         return false;
 
-                    if (designView.GetType () == typeof(InteractiveDesignActivity)) designView.RotateBackground(3);
+                    if (designView.GetType () == typeof(InteractiveDesignActivity)) designView.RotateBackground(8);
                         
                     break;
 

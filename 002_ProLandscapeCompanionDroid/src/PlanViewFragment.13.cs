@@ -36,7 +36,7 @@ namespace ProLandscapeCompanion.Droid
     {
         private sealed partial class er
         {
-            PlanViewFragment amm;   // the fragment whose quote state this editor changes
+            internal PlanViewFragment amm;   // the fragment whose quote state this editor changes
             ListView lv2;
             Dialog dialog2 => amm.dialog2;
             EntryElement size => amm.size;

@@ -119,15 +119,15 @@ namespace ProLandscapeCompanion.Droid
                         if (propertyPoints != null && propertyPoints.Count > 0)//property exists so select edit
                         {
                             nDrawMode = 2;
-                            // The action-bar icons mirror the mode: icon 1 is draw and icon 5 is
-                            // edit, and the "_off" art marks whichever mode is inactive.
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar1, Resource.Drawable.draw_off);
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar5, Resource.Drawable.edit);
+                            // The action-bar icons mirror the mode: the "_off" art marks whichever
+                            // of draw and edit mode is inactive.
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
                         }
                         else //none, so select draw icon
                         {
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar1, Resource.Drawable.draw);
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar5, Resource.Drawable.edit_off);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         }
                         // pop.Update is called after changing the pattern mode so the popup
                         // window's state is refreshed along with it.
@@ -236,13 +236,13 @@ namespace ProLandscapeCompanion.Droid
                         if (housePoints != null && housePoints.Count > 0)//house exists so select edit
                         {
                             nDrawMode = 4;
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar1, Resource.Drawable.draw_off);
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar5, Resource.Drawable.edit);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
                         }
                         else //none, so select draw icon
                         {
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar1, Resource.Drawable.draw);
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar5, Resource.Drawable.edit_off);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         }
                         bPatternMode = true;
                         pop.Update();
@@ -349,13 +349,13 @@ namespace ProLandscapeCompanion.Droid
                         if (plantPolygon != null && plantArray != null && plantArray.Points.Count > 0)//plants exist so select edit
                         {
                             nDrawMode = 6;
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar1, Resource.Drawable.draw_off);
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar5, Resource.Drawable.edit);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
                         }
                         else //none, so select draw icon
                         {
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar1, Resource.Drawable.draw);
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar5, Resource.Drawable.edit_off);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                             //verify plant symbol selected for drawing
                             if (App.Settings.CurrentID < 1)
                             {
@@ -468,13 +468,13 @@ namespace ProLandscapeCompanion.Droid
                         if (paverPoints != null && paverPoints.Count > 0)//hardscape shape exists so select edit
                         {
                             nDrawMode = 10;
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar1, Resource.Drawable.draw_off);
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar5, Resource.Drawable.edit);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
                         }
                         else //none, so select draw icon
                         {
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar1, Resource.Drawable.draw);
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar5, Resource.Drawable.edit_off);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         }
                         bPatternMode = true;
                         pop.Update();
@@ -579,13 +579,13 @@ namespace ProLandscapeCompanion.Droid
                         if (edgingPoints != null && edgingPoints.Count > 0)//edging shapes exist so select edit
                         {
                             nDrawMode = 8;
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar1, Resource.Drawable.draw_off);
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar5, Resource.Drawable.edit);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
                         }
                         else//none, so select draw icon
                         {
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar1, Resource.Drawable.draw);
-                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.mylegacyBar5, Resource.Drawable.edit_off);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
+                            MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         }
                         bPatternMode = true;
                         pop.Update();

@@ -548,8 +548,8 @@ namespace ProLandscapeCompanion.Droid
 									{
 										popover.Dismiss();
 										ResetZoom();
-										MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.legacybar_action_selectobject, Resource.Drawable.ic_select);
-										MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.legacybar_action_addemitter, Resource.Drawable.ic_add_icon);
+										MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
+										MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
 									});
 
 									((LayerRelativePlanView)oLayerView).AddGalleryObject(0f, 0f, oProduct);
@@ -608,8 +608,8 @@ namespace ProLandscapeCompanion.Droid
 									Activity.RunOnUiThread(() =>
 									{
 										popover.Dismiss();
-										MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.legacybar_action_selectobject, Resource.Drawable.ic_select);
-										MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.legacybar_action_addemitter, Resource.Drawable.ic_add_icon);
+										MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
+										MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
 									});
 								}
 							}

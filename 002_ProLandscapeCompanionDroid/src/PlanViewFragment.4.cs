@@ -1382,6 +1382,13 @@ namespace ProLandscapeCompanion.Droid
 
 					DialogAdapter adapter = new DialogAdapter(this.View.Context, root, null);
 					proposalList.Adapter = adapter;
+					// A long press on a row opens its editors: quantity, price and size (.12) for a plant, the price (.13) for edging.
+					proposalList.ItemLongClick += (s, a) =>
+					{
+						e = adapter.ElementAtIndex(a.Position) as ImageStringElement;
+						if (e != null && e.sName == "Edging") new EdgingPriceItem { e = e, quote = this }.Element_Click(s, a);
+						else if (e != null) EditDeleteItem(s, a);
+					};
 
 					fl.AddView(proposalList);
 					dlg.AddContentView(fl, new ViewGroup.LayoutParams((int)(nDWidth), nDHeight));
@@ -1404,7 +1411,7 @@ namespace ProLandscapeCompanion.Droid
 		}
 
 		/// <summary>
-		/// Resizes the plan layer's layout box to the display size times the scale factor and then
+		/// Resizes the plan layer's layout box to the canvas size (1.5 times the display) times the scale factor and then
 		/// applies the same scale to the view. Only a LayerRelativePlanView child is changed.
 		/// </summary>
 		public void DoZoom(bool bFromPinch=false)
@@ -1418,8 +1425,8 @@ namespace ProLandscapeCompanion.Droid
 				float nHeight = 0;
 				int nIDTxtLine = 0;
 
-				nWidth = (float)nDisplayWidth * scaleFactor;
-				nHeight = (float)nDisplayHeight * scaleFactor;
+				nWidth = (float)nDisplayWidth * 1.5f * scaleFactor;
+				nHeight = (float)nDisplayHeight * 1.5f * scaleFactor;
 
 				tView.LayoutParameters = new FrameLayout.LayoutParams((int)nWidth, (int)nHeight + nIDTxtLine);
 				// These offsets are the size lost by scaling. They are computed here but not

@@ -625,9 +625,10 @@ namespace ProLandscapeCompanion.Droid
                 isenew.FontSizeLarge = 24;
                 isenew.FontSizeSmall = 14;
                 isenew.TextTop = "Start a New Plan";
-                // This only closes the dialog. No new plan is created here.
+                // Closes the dialog and asks to start a new plan (PlanListDialog.NewPlan_Click clears the canvas).
                 isenew.Click += delegate {
                     if (dialog != null) { dialog.Dismiss(); }
+                    new PlanListDialog { fragment = this }.NewPlan_Click(isenew, EventArgs.Empty);
                 };
  
                 iSection.Add(isenew);
@@ -674,7 +675,6 @@ namespace ProLandscapeCompanion.Droid
                                 if (!bDeletePlan)
                                 {
                                     OpenPlanXml(sTemp);
-                                    Title = sFile;
                                 }
                                 else
                                 {

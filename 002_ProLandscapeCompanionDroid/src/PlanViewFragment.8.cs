@@ -339,8 +339,8 @@ namespace ProLandscapeCompanion.Droid
                     }
 
                     // When no shape is left, the list, midpoints and groups are released. The
-                    // polygon view is then taken off the scroll view and drawing restarts in mode
-                    // 1 with the add and bin icons reset.
+                    // polygon view is then taken off the plan view and drawing restarts in mode
+                    // 1 with the draw and edit icons reset.
                     if (propertyPolygon != null && (Ppa == null || Ppa.Count < 1))
                     {
                         if (propertyPoints != null)
@@ -366,11 +366,11 @@ namespace ProLandscapeCompanion.Droid
                         BuildPropertyArray(App.Settings.CloseShape);
 
                         propertyPolygon.Invalidate();
-                        (this.View as HVScrollView).RemoveView(propertyPolygon);
+                        ((ViewGroup)propertyPolygon.Parent).RemoveView(propertyPolygon);
                         propertyPolygon = null;
                         nDrawMode = 1;
-                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.legacyAction1, Resource.Drawable.icon_plus_blue);
-                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.legacyAction2, Resource.Drawable.icon_bin_blue);
+                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
+                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                     }
                     // When shapes remain, they are rebuilt with the user's close setting. This
                     // replaces the unclosed split made above.
@@ -475,11 +475,11 @@ namespace ProLandscapeCompanion.Droid
                         BuildHouseArray(App.Settings.CloseShape);
 
                         housePolygon.Invalidate();
-                        (this.View as HVScrollView).RemoveView(housePolygon);
+                        ((ViewGroup)housePolygon.Parent).RemoveView(housePolygon);
                         housePolygon = null;
                         nDrawMode = 3;
-                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.legacyAction1, Resource.Drawable.icon_plus_blue);
-                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.legacyAction2, Resource.Drawable.icon_bin_blue);
+                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
+                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                     }
                     if (housePolygon != null)
                     {
@@ -580,11 +580,11 @@ namespace ProLandscapeCompanion.Droid
                         BuildPaverArray(App.Settings.CloseShape);
 
                         paverPolygon.Invalidate();
-                        (this.View as HVScrollView).RemoveView(paverPolygon);
+                        ((ViewGroup)paverPolygon.Parent).RemoveView(paverPolygon);
                         paverPolygon = null;
                         nDrawMode = 9;
-                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.legacyAction1, Resource.Drawable.icon_plus_blue);
-                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.legacyAction2, Resource.Drawable.icon_bin_blue);
+                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
+                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                     }
                     if (paverPolygon != null)
                     {
@@ -677,11 +677,11 @@ namespace ProLandscapeCompanion.Droid
                         BuildEdgeArray();
                         
                         edgingPolygon.Invalidate();
-                        (this.View as HVScrollView).RemoveView(edgingPolygon);
+                        ((ViewGroup)edgingPolygon.Parent).RemoveView(edgingPolygon);
                         edgingPolygon = null;
                         nDrawMode = 7;
-                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.legacyAction1, Resource.Drawable.icon_plus_blue);
-                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.legacyAction2, Resource.Drawable.icon_bin_blue);
+                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
+                        MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                     }
                     if (edgingPolygon != null)
                     {

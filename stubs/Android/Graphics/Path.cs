@@ -13,6 +13,8 @@ namespace Android.Graphics
 		public void QuadTo(float x1, float y1, float x2, float y2) { SKPath.QuadTo(x1, y1, x2, y2); }
 		public void CubicTo(float x1, float y1, float x2, float y2, float x3, float y3) { SKPath.CubicTo(x1, y1, x2, y2, x3, y3); }
 		public void Close() { SKPath.Close(); }
+		public enum FillType { Winding, EvenOdd, InverseWinding, InverseEvenOdd }
+		public void SetFillType(FillType ft) { SKPath.FillType = (SKPathFillType)(int)ft; }
 		public void Reset() { SKPath.Reset(); }
 		public void AddPath(Path src) { SKPath.AddPath(src.SKPath); }
 		public void ComputeBounds(RectF bounds, bool exact)

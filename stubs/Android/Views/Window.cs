@@ -116,7 +116,7 @@ namespace Android.Views
 				if (decor == null)
 				{
 					decor = new FrameLayout(Context) { Id = ContentId };
-					if (IsFloating) decor.SetBackgroundColor(Color.White);
+					decor.SetBackgroundColor(Color.White);  // the theme's window background (light)
 				}
 				return decor;
 			}
