@@ -1539,6 +1539,7 @@ namespace ProLandscapeCompanion.Droid
                                             if (ptT.X == -1 && ptT.Y == -1) continue;
 
                                             Point ptT1 = _pvf.propertyPoints[nCount + 1];
+                                            if (ptT1.X == -1 && ptT1.Y == -1) continue;
                                             float fDiffx = ptT.X - ptT1.X;
                                             float fDiffy = ptT.Y - ptT1.Y;
 
@@ -1703,6 +1704,7 @@ namespace ProLandscapeCompanion.Droid
                                             if (ptT.X == -1 && ptT.Y == -1) continue;
 
                                             Point ptT1 = _pvf.housePoints[nCount + 1];
+                                            if (ptT1.X == -1 && ptT1.Y == -1) continue;
                                             float fDiffx = ptT.X - ptT1.X;
                                             float fDiffy = ptT.Y - ptT1.Y;
 
@@ -2136,6 +2138,7 @@ namespace ProLandscapeCompanion.Droid
                                 if (ptT.X == -1 && ptT.Y == -1) continue;
 
                                 Point ptT1 = _pvf.propertyPoints[nCount + 1];
+                                if (ptT1.X == -1 && ptT1.Y == -1) continue;
                                 float fDiffx = ptT.X - ptT1.X;
                                 float fDiffy = ptT.Y - ptT1.Y;
 
@@ -2184,6 +2187,7 @@ namespace ProLandscapeCompanion.Droid
                                 if (ptT.X == -1 && ptT.Y == -1) continue;
 
                                 Point ptT1 = _pvf.housePoints[nCount + 1];
+                                if (ptT1.X == -1 && ptT1.Y == -1) continue;
                                 float fDiffx = ptT.X - ptT1.X;
                                 float fDiffy = ptT.Y - ptT1.Y;
 

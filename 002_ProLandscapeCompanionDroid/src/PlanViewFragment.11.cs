@@ -291,7 +291,7 @@ namespace ProLandscapeCompanion.Droid
 
                             if (bmp != null)
                             {
-                                ImageStringElement element = new ImageStringElement(bmp);
+                                SymbolElement element = new SymbolElement(bmp);
                                 element.Click += delegate
                                 {
                                     nSymbolChangeID = nRid;
@@ -301,8 +301,8 @@ namespace ProLandscapeCompanion.Droid
                                         if (ProPresenter.ObjectFinder.Instance.DeleteSymbol(nObjectID))
                                         {
                                             ProPresenter.ObjectFinder.Instance.CreateSymbol(nObjectID, nSymbolChangeID);
-                                            // the drawn plants take the new symbol; the gallery rebuilds on its next opening
-                                            _ = ChangePlanSymbol(nObjectID, nSymbolChangeID, sName);
+                                            // the drawn plants and the gallery's symbols take the new symbol
+                                            ElementOnSelected(element);
                                         }
                                     }
                                 };

@@ -982,11 +982,10 @@ namespace ProLandscapeCompanion.Droid
                 eCurrentSymbol.Click += delegate
                 {
                     string msg = "Current Drawing Symbol:\n" + App.Settings.CurrentName;
-                    // When no symbol name is set, msg is changed but never shown, so nothing tells
-                    // the user about the empty state.
                     if (String.IsNullOrEmpty(App.Settings.CurrentName))
                     {
                         msg = "No Current Symbol Selected to Draw\nSelect an object from the Favorites symbol gallery";
+                        Toast.MakeText(this.View.Context, msg, ToastLength.Long).Show();
 
                     }
                     else

@@ -63,11 +63,9 @@ namespace ProLandscapeCompanion.Droid
                                 // appending its start point.
                                 if (x == (propertyPoints.Count - 1))
                                 {
+                                    tempPoints.Add(propertyPoints[x]);
                                     if (propertyPoints[x] != previous)
-                                    {
-                                        tempPoints.Add(propertyPoints[x]);
                                         tempPoints.Add(previous);
-                                    }
                                 }
                                 else
                                     tempPoints.Add(propertyPoints[x]);
@@ -182,11 +180,9 @@ namespace ProLandscapeCompanion.Droid
                             {
                                 if (x == (housePoints.Count - 1))
                                 {
+                                    tempPoints.Add(housePoints[x]);
                                     if (housePoints[x] != previous)
-                                    {
-                                        tempPoints.Add(housePoints[x]);
                                         tempPoints.Add(previous);
-                                    }
                                 }
                                 else
                                     tempPoints.Add(housePoints[x]);

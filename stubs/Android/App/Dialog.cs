@@ -27,6 +27,7 @@ namespace Android.App
 			Context = context;
 			OwnerActivity = context as Activity;
 			Window = new Window(context, AndroidHost.IsFloatingTheme(themeResId));
+			if (!Window.IsFloating) Window.DecorView.SetBackgroundColor(Color.White);  // a full-screen theme's window background
 			noTitle = AndroidHost.IsNoTitleTheme(themeResId);
 			float d = AndroidHost.Density;
 			root = new LinearLayout(context) { Orientation = Orientation.Vertical };

@@ -116,7 +116,7 @@ namespace Android.Views
 				if (decor == null)
 				{
 					decor = new FrameLayout(Context) { Id = ContentId };
-					decor.SetBackgroundColor(Color.White);  // the theme's window background (light)
+					if (IsFloating) decor.SetBackgroundColor(Color.White);
 				}
 				return decor;
 			}
