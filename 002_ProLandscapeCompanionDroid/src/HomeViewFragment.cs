@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Android.App;
 using Android.Graphics;
 using Android.OS;
@@ -48,20 +49,20 @@ namespace ProLandscapeCompanion.Droid
 		{
 			base.OnResume();
 
-			// TryToGetPermissions asks nothing when the permissions are already granted, so the
-			// first run is started here in that case; otherwise OnRequestPermissionsResult starts it.
+			// With the permissions granted the first run starts here; otherwise they are asked once from here
+			// and OnRequestPermissionsResult starts it (after a refusal MainActivity's alert asks again).
+			string[] permissions = { Android.Manifest.Permission.ReadExternalStorage, Android.Manifest.Permission.WriteExternalStorage, Android.Manifest.Permission.Camera };
 			if (!App.bPermissionsRun)
 			{
-				if (Granted(Android.Manifest.Permission.ReadExternalStorage) && Granted(Android.Manifest.Permission.WriteExternalStorage)
-					&& Granted(Android.Manifest.Permission.Camera))
+				if (permissions.All(p => App._lastcontext.CheckSelfPermission(p) == Android.Content.PM.Permission.Granted))
 				{
 					App.bPermissionsRun = true;
 					FirstRun();
 				}
 				else if (App.bFirstRun)
 				{
-					// asked once from here (TryToGetPermissions clears bFirstRun); after a refusal MainActivity's alert asks again
-					_ = MainActivity.GetPermissionFirst();
+					App.bFirstRun = false;
+					Activity.RequestPermissions(permissions, 0);
 				}
 			}
 
@@ -74,11 +75,6 @@ namespace ProLandscapeCompanion.Droid
 				MainActivity.homeView = null;
 			accountText = null;
 			base.OnDestroyView();
-		}
-
-		bool Granted(string permission)
-		{
-			return App._lastcontext.CheckSelfPermission(permission) == Android.Content.PM.Permission.Granted;
 		}
 
 		public override void Render()

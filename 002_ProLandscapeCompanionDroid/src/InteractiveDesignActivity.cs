@@ -68,12 +68,14 @@ namespace ProLandscapeCompanion.Droid
 			base.OnStart();
 			MainActivity.designView = this;
 			MainActivity.SetDesignViewBar();
+			MainActivity._legacybar.Title = string.IsNullOrEmpty(Model.Name) ? "New Design" : Model.Name;
 		}
 
 		public override void OnDestroyView()
 		{
 			if (MainActivity.designView == this)
 				MainActivity.designView = null;
+			MainActivity._legacybar.Title = "PRO Landscape Contractor";
 			base.OnDestroyView();
 		}
 
