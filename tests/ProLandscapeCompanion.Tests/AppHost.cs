@@ -20,9 +20,13 @@ namespace ProLandscapeCompanion.Tests
 			ProPresenter.App.bCanRun = false;
 			ProPresenter.App.bFirstRun = true;
 			ProPresenter.App.bPermissionsRun = false;
+			ProPresenter.App.bIsInTrial = true;
+			MainActivity.homeView = null; MainActivity.planView = null; MainActivity.designView = null;
+			MainActivity.designList = null; MainActivity.presentationList = null;
+			ProPresenter.App.Settings = new ProPresenter.AppSettings();
 			AndroidHost.Install(typeof(MainActivity).Assembly, AppContext.BaseDirectory, DataDir);
 			AndroidHost.Start();
-			AndroidHost.Pump();
+			for (int i = 0; i < 50 && !ProPresenter.App.bCanRun; i++) AndroidHost.Pump(100, 1000);
 		}
 	}
 }

@@ -26,12 +26,14 @@ namespace ProLandscapeCompanion.Tests
 		public void J14_GetDatabaseDownloadsFromTheVendorServerAndWithoutItShowsNoInternetAccess()
 		{
 			AppHost.Start();
-			var main = (MainActivity)AndroidHost.CurrentActivity;
-			var view = main.Window.DecorView;
 			string db = Path.Combine(App.appdataDir, App.DBFile);
+			if (File.Exists(db)) File.Delete(db);
+			Assert.True(AndroidHost.DropDown(2));
+			Assert.True(AndroidHost.ChooseMenu("action_new_mi"));
+			AndroidHost.Pump();
 
-			// the overflow's call (action_getdatabase_mi): the app's confirm dialog, then OK
-			MainActivity.GetMobileDatabase(main, view, null, true);
+			// the design screen's overflow "get database": the app's confirm dialog, then OK
+			Assert.True(AndroidHost.ChooseMenu("action_getdatabase_mi"));
 			Assert.Contains("Press OK To download", AndroidHost.Describe());
 			Assert.True(AndroidHost.Tap("OK"));
 			Assert.Contains("No Internet Access", AndroidHost.Describe());
@@ -40,7 +42,7 @@ namespace ProLandscapeCompanion.Tests
 
 			using (Vendor.Start(dir))
 			{
-				MainActivity.GetMobileDatabase(main, view, null, true);
+				Assert.True(AndroidHost.ChooseMenu("action_getdatabase_mi"));
 				Assert.True(AndroidHost.Tap("OK"));
 				AndroidHost.Pump(1500, 30000);
 				Assert.True(File.Exists(db));
