@@ -25,7 +25,9 @@ namespace ProLandscapeCompanion.Tests
 		{
 			if (Directory.Exists(vendorDir)) Directory.Delete(vendorDir, true);
 			File.Delete(Path.Combine(App.appdataDir, App.DBFile));
-			if (settings != null) { File.WriteAllBytes(AppSettings.FileName, settings); App.Settings.Read(); }
+			if (settings != null) File.WriteAllBytes(AppSettings.FileName, settings); else File.Delete(AppSettings.FileName);
+			App.Settings = new AppSettings();
+			App.Settings.Read();
 		}
 
 		/// <summary>The plan screen of a fresh install with the mobile database in place, the help alert closed.</summary>
@@ -33,7 +35,7 @@ namespace ProLandscapeCompanion.Tests
 		{
 			MainActivity.planView = null;   // a new process starts without the last test's plan
 			AppHost.Start();
-			settings = File.ReadAllBytes(AppSettings.FileName);
+			settings = File.Exists(AppSettings.FileName) ? File.ReadAllBytes(AppSettings.FileName) : null;
 			VendorServer.Server.BuildDatabase(Path.Combine(App.appdataDir, App.DBFile));
 			Assert.True(AndroidHost.DropDown(3));
 			AndroidHost.Tap("OK");
