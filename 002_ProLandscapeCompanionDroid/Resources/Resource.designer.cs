@@ -30,13 +30,10 @@ namespace ProLandscapeCompanion.Droid
 			public const int deletemode_light = 0x7f020015;
 			public const int deleteplan_light = 0x7f020016;
 			public const int designsettings_light = 0x7f020017;
-			public const int draw = 0x7f020018;
-			public const int draw_off = 0x7f020019;
 			public const int drawmode_off = 0x7f02001a;
 			public const int drawmode_on = 0x7f02001b;
 			public const int edgingline = 0x7f02001c;
 			public const int edit = 0x7f02001d;
-			public const int edit_off = 0x7f02001e;
 			public const int editmode_off = 0x7f02001f;
 			public const int editmode_on = 0x7f020020;
 			public const int email_light = 0x7f020021;
@@ -48,10 +45,6 @@ namespace ProLandscapeCompanion.Droid
 			public const int hide_light = 0x7f020027;
 			public const int houseline = 0x7f020028;
 			public const int hydrangea_600w = 0x7f020029;
-			public const int ic_add_icon = 0x7f02002a;
-			public const int ic_select = 0x7f02002b;
-			public const int icon_bin_blue = 0x7f02002c;
-			public const int icon_plus_blue = 0x7f02002d;
 			public const int info = 0x7f02002e;
 			public const int landscape_select_bkcolor2_background = 0x7f02002f;
 			public const int lock_light = 0x7f020030;
@@ -146,14 +139,8 @@ namespace ProLandscapeCompanion.Droid
 			public const int httptitle_bar = 0x7f080034;
 			public const int imgArrow = 0x7f080035;
 			public const int iv_arrow = 0x7f080036;
-			public const int legacyAction1 = 0x7f080037;
-			public const int legacyAction2 = 0x7f080038;
 			public const int legacyBar = 0x7f080039;
-			public const int legacybar_action_addemitter = 0x7f08003a;
-			public const int legacybar_action_selectobject = 0x7f08003b;
 			public const int main_relative_layout = 0x7f08003c;
-			public const int mylegacyBar1 = 0x7f08003d;
-			public const int mylegacyBar5 = 0x7f08003e;
 			public const int parent = 0x7f08003f;
 		}
 		public partial class Layout
