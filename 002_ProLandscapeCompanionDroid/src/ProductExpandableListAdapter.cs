@@ -9,15 +9,25 @@ namespace ProLandscapeCompanion.Droid
 	/// <summary>
 	/// The product gallery list: one group per category, a row (image and name) per product.
 	/// </summary>
-	public class ProductExpandableListAdapter : BaseExpandableListAdapter
+	public class ProductExpandableListAdapter : ProductExpandableListAdapter<Product>
+	{
+		public ProductExpandableListAdapter(LayoutInflater inflater, List<Product> list, int nGallerySize) : base(inflater, list, nGallerySize)
+		{
+		}
+	}
+
+	/// <summary>
+	/// A gallery list of products or plan symbols: one group per category, a row (image and name) per item.
+	/// </summary>
+	public class ProductExpandableListAdapter<T> : BaseExpandableListAdapter where T : Product
 	{
 		LayoutInflater _inflater;
 		int _nGallerySize;
 		List<string> categories;
-		List<List<Product>> products;
-		Product selectedProduct = null;
+		List<List<T>> products;
+		T selectedProduct = null;
 
-		public ProductExpandableListAdapter(LayoutInflater inflater, List<Product> list, int nGallerySize)
+		public ProductExpandableListAdapter(LayoutInflater inflater, List<T> list, int nGallerySize)
 		{
 			_inflater = inflater;
 			_nGallerySize = nGallerySize;
@@ -26,7 +36,7 @@ namespace ProLandscapeCompanion.Droid
 		}
 
 		/// <summary>The row the user touched last (the list's handlers pass no position).</summary>
-		public Product GetSelectedProduct()
+		public T GetSelectedProduct()
 		{
 			return selectedProduct;
 		}
@@ -52,7 +62,7 @@ namespace ProLandscapeCompanion.Droid
 
 		public override View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent)
 		{
-			Product product = products[groupPosition][childPosition];
+			T product = products[groupPosition][childPosition];
 
 			LinearLayout row = new LinearLayout(parent.Context);
 			row.Orientation = Orientation.Horizontal;
