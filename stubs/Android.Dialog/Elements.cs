@@ -236,9 +236,10 @@ namespace Android.Dialog
 		public ImageStringElement(Bitmap image, EventHandler tapped) : base(null) { this.image = image; if (tapped != null) Tapped += tapped; }
 		public ImageStringElement(string caption, string value) : base(caption) { TextTop = caption; TextBottom = value; }
 
-		public string TextTop { get; set; }
-		public string TextBottom { get; set; }
-		public string TextRight { get; set; }
+		string textTop, textBottom, textRight;
+		public string TextTop { get { return textTop; } set { textTop = value; if (view != null) UpdateView(); } }
+		public string TextBottom { get { return textBottom; } set { textBottom = value; if (view != null) UpdateView(); } }
+		public string TextRight { get { return textRight; } set { textRight = value; if (view != null) UpdateView(); } }
 		public bool TextTopBold { get; set; }
 		public bool TextRightBold { get; set; }
 		public float FontSizeLarge { get; set; }

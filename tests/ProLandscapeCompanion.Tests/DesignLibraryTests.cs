@@ -27,7 +27,6 @@ namespace ProLandscapeCompanion.Tests
 			ObjectFinder.DatabaseFile = db;  // as App.InitFolders sets it (other tests point it elsewhere)
 			Assert.True(AndroidHost.DropDown(2));
 			Assert.True(AndroidHost.ChooseMenu("action_new_mi"), AndroidHost.Describe());
-			AndroidHost.LayoutAll();  // the screen shows before the user acts on it
 			var ida = MainActivity.designView;
 			Assert.NotNull(ida);
 			return ida;
@@ -85,14 +84,14 @@ namespace ProLandscapeCompanion.Tests
 			Assert.True(PumpUntil(() => Top<HttpImageExpandableListView>() != null));
 			var library = Top<HttpImageExpandableListView>();
 
-			library.searchView.SetQuery("acer", true);  // the keyboard's search key; botanical names match too
+			Assert.True(AndroidHost.SetText("httpsearchview", "acer"));  // botanical names match too
 			var grid = Top<HttpImageGridView>();
 			Assert.Equal("1 results for search 'acer'", grid.textView.Text);
 			Assert.Equal(new[] { "Red Maple" }, grid.hila.list.Select(o => o.Name));
 			Assert.True(AndroidHost.Tap("Back"));
 			Assert.Same(library, Top<HttpImageExpandableListView>());
 
-			library.searchView.SetQuery("zzz", true);
+			Assert.True(AndroidHost.SetText("httpsearchview", "zzz"));
 			Assert.Equal("No results found", Top<HttpImageGridView>().textView.Text);
 			Assert.True(AndroidHost.Tap("No results found"));
 			Assert.NotNull(Top<HttpImageGridView>());

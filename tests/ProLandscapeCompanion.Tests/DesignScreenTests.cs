@@ -67,7 +67,6 @@ namespace ProLandscapeCompanion.Tests
 		/// <summary>Screen point of a design point (the background fitted into the design view, zoom 1, no pan).</summary>
 		static (float, float) Screen(float x, float y, int bw = 400, int bh = 200)
 		{
-			AndroidHost.LayoutAll();
 			var v = Design.View;
 			var loc = new int[2];
 			v.GetLocationOnScreen(loc);

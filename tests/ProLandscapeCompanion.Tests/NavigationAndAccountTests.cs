@@ -44,7 +44,8 @@ namespace ProLandscapeCompanion.Tests
 			AndroidHost.DropDown(3);
 			Assert.IsType<PlanViewFragment>(Screen);
 			Assert.True(AndroidHost.Tap("OK"));   // the plan's tip
-			AndroidHost.DropDown(0);
+			AndroidHost.Back();   // past the plan's tool popups, which take no keys
+			Assert.IsType<HomeViewFragment>(Screen);
 			Assert.IsType<HomeViewFragment>(Screen);
 			AndroidHost.DropDown(1);
 			AndroidHost.Back();

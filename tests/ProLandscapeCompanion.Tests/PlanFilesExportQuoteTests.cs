@@ -52,7 +52,6 @@ namespace ProLandscapeCompanion.Tests
 		/// <summary>Taps the plan's tool button showing this drawable.</summary>
 		static void Tool(int drawable)
 		{
-			AndroidHost.LayoutAll();
 			AndroidHost.TapView(AndroidHost.VisibleWindows().SelectMany(w => Tree(w.WindowView)).OfType<ImageView>().First(i => i.ImageResource == drawable && i.IsShown));
 			AndroidHost.Pump(600, 10000);
 		}
@@ -218,6 +217,7 @@ namespace ProLandscapeCompanion.Tests
 			Assert.True(AndroidHost.Tap("OK"));
 			Assert.Equal(3, plan.plantArray.Name.Count(n => n == "Apple Serviceberry"));
 			Assert.Contains("Total: " + string.Format("{0:C}", 267 + 10.0), AndroidHost.Describe());
+			Assert.NotNull(AndroidHost.FindText(string.Format("{0:C}", 267.0)));   // the row's line total
 
 			Assert.True(AndroidHost.Tap("Email"));
 			var mail = (Intent)LastIntent().GetParcelableExtra(Intent.ExtraIntent);
@@ -308,7 +308,6 @@ namespace ProLandscapeCompanion.Tests
 			{
 				Assert.True(AndroidHost.TapView(AndroidHost.FindText(row), 600));
 				AndroidHost.Pump();
-				AndroidHost.LayoutAll();
 				AndroidHost.TapView(AndroidHost.FindViewsByText(AndroidHost.VisibleWindows().Last().WindowView, choice).Last());   // the row, not the title
 				AndroidHost.Pump(600, 10000);
 				Assert.True(AndroidHost.SetText(old, value));

@@ -31,6 +31,7 @@ namespace ProLandscapeCompanion.Tests
 			AndroidHost.Tap("OK");
 			pv = MainActivity.planView;
 			Assert.NotNull(pv);
+			Drag(900, 600, 1200, 900);	// the plan shows centred: the user scrolls its top left into view
 			var s = App.Settings;
 			s.Snap1 = s.Snap3 = s.Scale1 = s.Scale3 = s.Scale4 = s.ShowMetric = false;
 			s.Snap2 = s.Scale2 = true;
@@ -39,7 +40,6 @@ namespace ProLandscapeCompanion.Tests
 
 		static void Layer(int row)
 		{
-			AndroidHost.LayoutAll();
 			var v = ((ListView)AndroidHost.VisibleWindows().OfType<PopupWindow>().First().ContentView).GetChildAt(row);
 			var loc = new int[2];
 			v.GetLocationOnScreen(loc);
@@ -51,7 +51,6 @@ namespace ProLandscapeCompanion.Tests
 		// plan point -> display point: plan coordinates are those of the canvas image (child 0 of the layer view)
 		int[] Screen(int x, int y)
 		{
-			AndroidHost.LayoutAll();
 			var loc = new int[2];
 			Canvas.GetChildAt(0).GetLocationOnScreen(loc);
 			return new[] { loc[0] + x, loc[1] + y };

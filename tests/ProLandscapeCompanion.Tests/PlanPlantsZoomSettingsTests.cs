@@ -42,7 +42,6 @@ namespace ProLandscapeCompanion.Tests
 		// popup 1 = plant tools (2 gallery, 3 symbol dialog, 4 current symbol, 5 quote)
 		static void Press(int popup, int row, long hold = 50)
 		{
-			AndroidHost.LayoutAll();
 			var list = AndroidHost.Descendants(((IHostWindow)AndroidHost.VisibleWindows().OfType<PopupWindow>().ElementAt(popup)).WindowView).OfType<ListView>().First();
 			AndroidHost.TapView(list.GetChildAt(row), hold);
 			AndroidHost.Pump(800);
@@ -51,7 +50,6 @@ namespace ProLandscapeCompanion.Tests
 		// plan point (pixels of the canvas image) -> display point, at the canvas' zoom (scaled from its top left)
 		int[] Screen(int x, int y)
 		{
-			AndroidHost.LayoutAll();
 			var loc = new int[2];
 			Canvas().GetLocationOnScreen(loc);
 			float s = Canvas().ScaleX;
@@ -153,6 +151,8 @@ namespace ProLandscapeCompanion.Tests
 		{
 			OpenPlan();
 			var hv = (HVScrollView)pv.View;
+			Assert.Equal(hv.Width / 4, hv.ScrollX);   // the plan first shows centred, its tools below the bar
+			Assert.All(AndroidHost.VisibleWindows().OfType<PopupWindow>(), p => Assert.InRange(((IHostWindow)p).WindowY, MainActivity._legacybar.Height, 1080));
 			Press(0, 2);
 			Tap(600, 396);
 			Press(0, 2);

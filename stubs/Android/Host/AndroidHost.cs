@@ -67,12 +67,13 @@ namespace Android.Host
 
 		public static bool IsMainThread { get { return MainThread == null || Thread.CurrentThread == MainThread; } }
 
-		/// <summary>Runs every message that is due now; returns how many ran.</summary>
+		/// <summary>Runs every message that is due now, laying out before each; returns how many ran.</summary>
 		public static int PumpOnce()
 		{
 			int n = 0;
 			while (!Killed)
 			{
+				LayoutRequested();
 				Message next = null;
 				lock (queue)
 				{
@@ -87,6 +88,12 @@ namespace Android.Host
 				n++;
 			}
 			return n;
+		}
+
+		/// <summary>Lays out each visible window whose views asked for it, as the device does within a frame.</summary>
+		static void LayoutRequested()
+		{
+			foreach (var w in VisibleWindows()) if (w.WindowView.IsLayoutRequested) LayoutWindow(w);
 		}
 
 		/// <summary>Pumps the queue until it has been idle (no due message) for idleMillis, or timeoutMillis passed.</summary>

@@ -127,10 +127,11 @@ namespace Android.Host
 		}
 
 		// --- keys and menu
-		/// <summary>The back key: to the top dialog (cancel), popup (dismiss) or the current activity (OnKeyDown/OnKeyUp, OnBackPressed).</summary>
+		/// <summary>The back key: to the top dialog (cancel), focusable popup (dismiss) or the current activity (OnKeyDown/OnKeyUp, OnBackPressed);
+		/// a popup that is not focusable does not take keys.</summary>
 		public static void Back()
 		{
-			var top = VisibleWindows().LastOrDefault();
+			var top = VisibleWindows().LastOrDefault(w => !(w is PopupWindow p) || p.Focusable);
 			var down = new KeyEvent(KeyEventActions.Down, Keycode.Back);
 			var up = new KeyEvent(KeyEventActions.Up, Keycode.Back);
 			if (top is Dialog d) { d.DispatchKeyEvent(down); d.DispatchKeyEvent(up); }
@@ -185,7 +186,8 @@ namespace Android.Host
 			return true;
 		}
 
-		/// <summary>Types a value into the EditText with Resource.Id.idOrText, or showing that text or hint.</summary>
+		/// <summary>Types a value into the EditText or SearchView with Resource.Id.idOrText, or showing that text or hint;
+		/// a SearchView's query is then submitted, as the keyboard's search key does.</summary>
 		public static bool SetText(string idOrText, string value)
 		{
 			LayoutAll();
@@ -193,12 +195,14 @@ namespace Android.Host
 			int id = ResourceId("Id", idOrText);
 			foreach (var w in VisibleWindows().AsEnumerable().Reverse())
 			{
-				edit = (id != 0 ? w.WindowView.FindViewById(id) as EditText : null) ?? FindViewsByText(w.WindowView, idOrText).OfType<EditText>().FirstOrDefault();
+				var v = id != 0 ? w.WindowView.FindViewById(id) : null;
+				edit = v as EditText ?? (v as SearchView)?.edit ?? FindViewsByText(w.WindowView, idOrText).OfType<EditText>().FirstOrDefault();
 				if (edit != null) break;
 			}
 			if (edit == null) return false;
 			edit.RequestFocus();
-			edit.Text = value;
+			if (edit.Parent is SearchView search) search.SetQuery(value, true);
+			else edit.Text = value;
 			Pump();
 			return true;
 		}

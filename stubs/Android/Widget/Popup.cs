@@ -185,7 +185,7 @@ namespace Android.Widget
 			bool OnQueryTextSubmit(string query);
 		}
 
-		readonly EditText edit;
+		internal readonly EditText edit;
 		public SearchView(Context context) : this(context, null) { }
 		public SearchView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
