@@ -70,7 +70,7 @@ namespace ProLandscapeCompanion.Droid
 		public bool OnScale(ScaleGestureDetector detector)
 		{
 			float fOld = fScaleFactor;
-			fScaleFactor = Math.Max(0.5f, Math.Min(4f, fScaleFactor * detector.ScaleFactor));
+			fScaleFactor = Math.Max(1f, Math.Min(4f, fScaleFactor * detector.ScaleFactor));
 			View child = GetChildAt(0);
 			child.PivotX = 0;
 			child.PivotY = 0;

@@ -96,7 +96,7 @@ namespace ProLandscapeCompanion.Droid
 
 		/// <summary>
 		/// Runs once permissions are granted: makes the folders, reads the settings, loads the trial
-		/// state (a valid purchase licence ends it) and opens the other screens (App.bCanRun).
+		/// state (a valid purchase licence, or one the licence server grants, ends it) and opens the other screens (App.bCanRun).
 		/// </summary>
 		public void FirstRun()
 		{
@@ -109,6 +109,7 @@ namespace ProLandscapeCompanion.Droid
 				try
 				{
 					MainActivity.CheckLicense();
+					if (App.bIsInTrial) MainActivity.CheckEmergencyLicense();
 				}
 				catch
 				{

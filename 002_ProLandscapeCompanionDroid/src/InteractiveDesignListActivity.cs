@@ -45,6 +45,10 @@ namespace ProLandscapeCompanion.Droid
 			base.OnStart();
 			MainActivity.designList = this;
 			MainActivity.SetDesignListBar();
+			// The files as they are now, also when the back stack brings the list back after a design was saved.
+			var controller = new InteractiveDesignListController();
+			controller.Load(null);
+			Model = controller.Model;
 			Render();
 			// MainActivity opens "Finding existing designs" before navigating here.
 			App.DisposeLoadingView();

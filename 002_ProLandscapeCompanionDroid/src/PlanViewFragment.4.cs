@@ -1007,8 +1007,6 @@ namespace ProLandscapeCompanion.Droid
 						section.Add(item1);
 					}
 
-					// sTotal is fixed here. Later count edits change the header text but not this
-					// string, which the email, share and PDF texts reuse.
 					String sTotal = String.Format("{0:C}", fQuoteTotal);
 					sQuoteTitle = quotefor.Value;
 					text2.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sTotal;
@@ -1024,7 +1022,7 @@ namespace ProLandscapeCompanion.Droid
 						{
 							ProPresenter.App.Settings.Read();
 
-							String sQ = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sTotal;
+							String sQ = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + String.Format("{0:C}", fQuoteTotal);
 
 							Android.Content.Intent intent = new Android.Content.Intent(Android.Content.Intent.ActionSend);
 							intent.SetType("text/plain");
@@ -1109,7 +1107,7 @@ namespace ProLandscapeCompanion.Droid
 						try
 						{
 							String sQuoteFinalTotal = string.Empty;
-							sQuoteFinalTotal = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sTotal;
+							sQuoteFinalTotal = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + String.Format("{0:C}", fQuoteTotal) + Environment.NewLine + Environment.NewLine;
 
 							if (asObjectName.Count > 0)
 							{
@@ -1315,7 +1313,7 @@ namespace ProLandscapeCompanion.Droid
 						try
 						{
 							String sQuoteFinalTotal = string.Empty;
-							sQuoteFinalTotal = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sTotal;
+							sQuoteFinalTotal = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + String.Format("{0:C}", fQuoteTotal);
 
 							if (asObjectName.Count > 0)
 							{

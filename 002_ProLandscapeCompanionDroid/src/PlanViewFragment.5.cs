@@ -97,12 +97,11 @@ namespace ProLandscapeCompanion.Droid
                         if (bShowYesNo)
                         {
                             string sPlanPath = System.IO.Path.Combine(ProPresenter.App.documentDir, sName + ".plcx");
-                            // The prompt only informs the user. The save below runs whether or not
-                            // an answer is given.
+                            // Only Yes saves over the existing file; Cancel leaves it and this dialog as they are.
                             if (System.IO.File.Exists(sPlanPath))
                             {
                                 var builder = new Android.App.AlertDialog.Builder(View.Context);
-                                builder.SetPositiveButton("Yes", (a, b) => { builder.Dispose(); });
+                                builder.SetPositiveButton("Yes", (a, b) => { builder.Dispose(); Save(); });
                                 builder.SetNegativeButton("Cancel", (a, b) => { builder.Dispose(); });
 
                                 string s1 = "Plan Name '" + sName + "' Already Exists";
@@ -112,28 +111,33 @@ namespace ProLandscapeCompanion.Droid
                                 builder.SetMessage(s2);
                                 builder.SetCancelable(true);
                                 builder.Create().Show();
+                                return;
                             }
                         }
+                        Save();
 
-                        // Set before Dismiss so the DismissEvent handler sees it and clears the
-                        // dirty state.
-                        bSave = true;
-
-                        dialog.Dismiss();
-
-                        View.Invalidate();
-                        // Posted so the title updates after the dialog has been dismissed.
-                        View.Post(() =>
+                        void Save()
                         {
-                            MainActivity._legacybar.Title = sName;
+                            // Set before Dismiss so the DismissEvent handler sees it and clears the
+                            // dirty state.
+                            bSave = true;
 
-                            Title = sName;
-                        });
+                            dialog.Dismiss();
 
-                        // The file name is the entered name plus ".plcx". "Patio" becomes
-                        // documentDir/Patio.plcx.
-                        string sPlanName = System.IO.Path.Combine(ProPresenter.App.documentDir, sName + ".plcx");
-                        SavePlanXml(sPlanName);
+                            View.Invalidate();
+                            // Posted so the title updates after the dialog has been dismissed.
+                            View.Post(() =>
+                            {
+                                MainActivity._legacybar.Title = sName;
+
+                                Title = sName;
+                            });
+
+                            // The file name is the entered name plus ".plcx". "Patio" becomes
+                            // documentDir/Patio.plcx.
+                            string sPlanName = System.IO.Path.Combine(ProPresenter.App.documentDir, sName + ".plcx");
+                            SavePlanXml(sPlanName);
+                        }
                     }
                 }
             });
@@ -170,11 +174,11 @@ namespace ProLandscapeCompanion.Droid
                     else
                     {
                         string sPlanPath = System.IO.Path.Combine(ProPresenter.App.documentDir, sName + ".plcx");
-                        // The prompt only informs the user. The save below runs regardless.
+                        // Only Yes saves over the existing file; Cancel leaves it and this dialog as they are.
                         if (System.IO.File.Exists(sPlanPath))
                         {
                             var builder = new Android.App.AlertDialog.Builder(View.Context);
-                            builder.SetPositiveButton("Yes", (a, b) => { builder.Dispose(); });
+                            builder.SetPositiveButton("Yes", (a, b) => { builder.Dispose(); Save(); });
                             builder.SetNegativeButton("Cancel", (a, b) => { builder.Dispose(); });
 
                             string s1 = "Plan Name '" + sName + "' Already Exists";
@@ -184,22 +188,27 @@ namespace ProLandscapeCompanion.Droid
                             builder.SetMessage(s2);
                             builder.SetCancelable(true);
                             builder.Create().Show();
+                            return;
                         }
+                        Save();
 
-                        bSave = true;
-
-                        dialog.Dismiss();
-
-                        View.Invalidate();
-                        View.Post(() =>
+                        void Save()
                         {
-                            MainActivity._legacybar.Title = sName;
+                            bSave = true;
 
-                            Title = sName;
-                        });
+                            dialog.Dismiss();
 
-                        string sPlanName = System.IO.Path.Combine(ProPresenter.App.documentDir, sName + ".plcx");
-                        SavePlanXml(sPlanName);
+                            View.Invalidate();
+                            View.Post(() =>
+                            {
+                                MainActivity._legacybar.Title = sName;
+
+                                Title = sName;
+                            });
+
+                            string sPlanName = System.IO.Path.Combine(ProPresenter.App.documentDir, sName + ".plcx");
+                            SavePlanXml(sPlanName);
+                        }
                     }
                 }
 

@@ -24,9 +24,10 @@ namespace ProLandscapeCompanion.Tests
 		[Fact]
 		public void J7_NoLicenceKeepsTheTrialAndOnlyTheTestClearingTheFlagGetsThrough()
 		{
-			AppHost.Start();
+			using (Vendor.Start(dir)) AppHost.Start();   // in trial, the first run asks the licence server, which refuses
 			var view = AndroidHost.CurrentActivity.Window.DecorView;
 			Assert.True(App.bIsInTrial);
+			Assert.Empty(Directory.GetFiles(App.regDir));
 
 			// a purchase licence signed with some other key: the app's empty public key verifies nothing
 			using (var ec = ECDsa.Create(ECCurve.NamedCurves.nistP256))
@@ -40,17 +41,6 @@ namespace ProLandscapeCompanion.Tests
 				using (var file = File.Create(Path.Combine(App.documentDir, "purchase.lic"))) licence.Save(file);
 			}
 			Assert.False(MainActivity.CheckLicense());
-
-			using (Vendor.Start(dir))
-			{
-				using (var ftp = new Rebex.Net.Ftp())
-				{
-					ftp.Connect("ftp.licensing.example");
-					Assert.Throws<Rebex.Net.FtpException>(() => ftp.Login("LICENSE_FTP_USER", "LICENSE_FTP_PASSWORD"));
-				}
-				Assert.False(MainActivity.CheckEmergencyLicense());
-			}
-			Assert.Empty(Directory.GetFiles(App.regDir));
 			Assert.True(App.bIsInTrial);
 
 			Assert.False(MainActivity.IsPlanRegistered(view, 1));

@@ -80,6 +80,11 @@ namespace ProLandscapeCompanion.Tests
 			AndroidHost.DropDown(2);
 			AndroidHost.ChooseMenu("action_new_mi");
 			Assert.Equal("", Assert.IsType<InteractiveDesignActivity>(Screen).Model.FileName);
+			AndroidHost.ChooseMenu("action_save_mi");
+			Assert.True(AndroidHost.SetText("Design Name", "Patio"));
+			Assert.True(AndroidHost.Tap("Save As"));
+			AndroidHost.Back();
+			Assert.True(Shows("Patio"));   // back on the list, the design just saved is there
 		}
 
 		[Fact]

@@ -156,6 +156,24 @@ namespace ProLandscapeCompanion.Tests
 		}
 
 		[Fact]
+		public void SavingUnderAnExistingNameOverwritesOnlyOnYes()
+		{
+			var plan = OpenPlan();
+			Draw(Resource.Drawable.plant, (1300, 600));
+			var file = WriteOldPlan("Patio");
+			var old = File.ReadAllText(file);
+			Tool(Resource.Drawable.save);
+			Assert.True(AndroidHost.SetText("Plan Name", "Patio"));
+			Assert.True(AndroidHost.Tap("Save Plan As"));
+			Assert.True(AndroidHost.Tap("Cancel"));
+			Assert.Equal(old, File.ReadAllText(file));
+			Assert.True(AndroidHost.Tap("Save Plan As"));   // the save dialog still shows
+			Assert.True(AndroidHost.Tap("Yes"));
+			Assert.Equal(("Patio", "1"), (plan.Title, XDocument.Load(file).Root.Element("symbolTypes")?.Value));
+			Assert.DoesNotContain("[Save Plan As]", AndroidHost.Describe());
+		}
+
+		[Fact]
 		public void J23_ShareRowsWriteValidFilesAndHandThemToTheHost()
 		{
 			var plan = OpenPlan();
@@ -221,7 +239,7 @@ namespace ProLandscapeCompanion.Tests
 
 			Assert.True(AndroidHost.Tap("Email"));
 			var mail = (Intent)LastIntent().GetParcelableExtra(Intent.ExtraIntent);
-			Assert.Contains("3 Serviceberry " + string.Format("{0:C}", 89.0) + " 6-8 ft", mail.GetStringExtra(Intent.ExtraText));
+			Assert.Contains("Total: " + string.Format("{0:C}", 277.0) + "\n\n3 Serviceberry " + string.Format("{0:C}", 89.0) + " 6-8 ft", mail.GetStringExtra(Intent.ExtraText));
 
 			using (Task.Run(() => VendorServer.Server.StartAsync(vendorDir)).Result)
 			{
@@ -229,7 +247,7 @@ namespace ProLandscapeCompanion.Tests
 				Assert.True(AndroidHost.Tap("Share"));
 				PumpUntil(() => AndroidHost.Describe().Contains("This email was sent successfully."));
 			}
-			Assert.Contains("3 Serviceberry", File.ReadAllText(Path.Combine(vendorDir, "outbox", "mail-1.txt")));
+			Assert.Contains("Total: " + string.Format("{0:C}", 277.0) + "\n\n3 Serviceberry", File.ReadAllText(Path.Combine(vendorDir, "outbox", "mail-1.txt")));
 			Assert.True(File.Exists(Path.Combine(vendorDir, "outbox", "mail-1.png")));
 			AndroidHost.Tap("OK");
 

@@ -68,10 +68,10 @@ namespace ProLandscapeCompanion.Tests
 		}
 		string Plants() => string.Join(" ", pv.plantArray.Points.Select((p, i) => p.X + "," + p.Y + " " + pv.plantArray.Name[i]));
 		// symbol gallery: a tap sets the current symbol, a long press places it
-		static void Gallery(string plant, long hold = 50)
+		static void Gallery(string plant, long hold = 50, string group = "Trees")
 		{
 			Press(1, 2);
-			if (AndroidHost.FindText(plant) == null) AndroidHost.Tap("Trees");
+			if (AndroidHost.FindText(plant) == null) AndroidHost.Tap(group);
 			AndroidHost.TapView(AndroidHost.FindText(plant), hold);
 			AndroidHost.Pump(800);
 		}
@@ -89,19 +89,19 @@ namespace ProLandscapeCompanion.Tests
 			Gallery("Red Maple");
 			Assert.Equal(("Red Maple", Raw("tree")), (App.Settings.CurrentName, App.Settings.CurrentSymbolID));
 			Tap(300, 300);
-			Gallery("Apple Serviceberry", 600);
-			Assert.Equal("300,300 Red Maple 672,672 Apple Serviceberry", Plants());
+			Gallery("Common Lilac", 600, "Tall Shrubs");   // a shrub, placed with its own symbol
+			Assert.Equal(("300,300 Red Maple 672,672 Common Lilac", "Common Lilac", Raw("shrub")), (Plants(), App.Settings.CurrentName, pv.plantArray.SymbolID[1]));
 
 			AndroidHost.ChooseMenu("action_editmode_mi");
 			Assert.Equal(6, pv.nDrawMode);
 			Drag(Screen(300, 300), Screen(360, 420));
 			AndroidHost.ChooseMenu("action_copy_mi2");
-			Assert.Equal("360,420 Red Maple 672,672 Apple Serviceberry 410,470 Red Maple", Plants());
+			Assert.Equal("360,420 Red Maple 672,672 Common Lilac 410,470 Red Maple", Plants());
 			Press(1, 4);
 			Assert.NotNull(AndroidHost.FindText("Symbol: Red Maple"));
 			AndroidHost.Tap("OK");
 			AndroidHost.ChooseMenu("action_cancelpoint_plan_mi");
-			Assert.Equal("360,420 Red Maple 672,672 Apple Serviceberry", Plants());
+			Assert.Equal("360,420 Red Maple 672,672 Common Lilac", Plants());
 
 			// plant symbol dialog: the favourite's symbol changes in the database, on the drawn plants and in the gallery
 			Press(1, 3);
@@ -110,7 +110,7 @@ namespace ProLandscapeCompanion.Tests
 			AndroidHost.Tap("Tree: tree_1");
 			AndroidHost.Pump(800);
 			Assert.Equal(Raw("tree_1"), FavouriteSymbol("Red Maple"));
-			Assert.Equal(new[] { Raw("tree_1"), Raw("tree_1") }, pv.plantArray.SymbolID);
+			Assert.Equal(new[] { Raw("tree_1"), Raw("shrub") }, pv.plantArray.SymbolID);
 			AndroidHost.Tap("Exit");
 			AndroidHost.Tap("Exit");
 			Gallery("Red Maple");
@@ -176,6 +176,8 @@ namespace ProLandscapeCompanion.Tests
 			Assert.Equal("600,396 Apple Serviceberry 804,600 Apple Serviceberry", Plants());
 			Assert.Equal((sx + 200, sy + 100), (hv.ScrollX, hv.ScrollY));
 
+			AndroidHost.Pinch(960, 600, 0.25f);
+			Assert.Equal(1f, hv.GetScaleFactor());   // no zoom below 1:1, where the plan would be cut off
 			AndroidHost.ChooseMenu("action_resetzoom_mi");
 			Assert.Equal((1f, 1f, 2880), (hv.GetScaleFactor(), Canvas().ScaleX, Canvas().LayoutParameters.Width));
 			Assert.Equal(((2880 - hv.Width) / 2, (1620 - hv.Height) / 2), (hv.ScrollX, hv.ScrollY));

@@ -137,12 +137,13 @@ namespace Android.Host
 			return f == null ? 0 : (int)f.GetRawConstantValue();
 		}
 
-		/// <summary>Path of AppDir/Resources/{folder}/{name}.* (first match), or null.</summary>
+		/// <summary>Path of AppDir/Resources/{folder}/{name}.* (first match; Android resource file names are lower case,
+		/// so Resource.Raw.Tree finds tree.svg), or null.</summary>
 		public static string ResourceFile(string folder, string name)
 		{
 			var dir = System.IO.Path.Combine(AppDir ?? ".", "Resources", folder);
 			if (!System.IO.Directory.Exists(dir)) return null;
-			foreach (var f in System.IO.Directory.GetFiles(dir, name + ".*")) return f;
+			foreach (var f in System.IO.Directory.GetFiles(dir, name + ".*", new System.IO.EnumerationOptions { MatchCasing = System.IO.MatchCasing.CaseInsensitive })) return f;
 			return null;
 		}
 	}
