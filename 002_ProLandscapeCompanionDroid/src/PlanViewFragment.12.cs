@@ -63,9 +63,8 @@ namespace ProLandscapeCompanion.Droid
                         sBody += ", Salesperson: " + id.Salesperson;
                     sBody += Environment.NewLine + Environment.NewLine;
                     sBody += "Quote For " + sQuoteTitle + Environment.NewLine + Environment.NewLine;
-                    // The total is rebuilt from the item lists on every export. It covers item
-                    // lines only; the on-screen totals in the edit handlers also add the edging
-                    // total.
+                    // The total is rebuilt from the item lists on every export, and the edging
+                    // line adds its price as the on-screen totals do.
                     fQuoteTotal = 0;
                     // aiObjectCount drives the loop, so asObjectSize and asObjectName must have at
                     // least as many entries as it does. Items with no matching price are left out
@@ -114,6 +113,16 @@ namespace ProLandscapeCompanion.Droid
                                 fQuoteTotal += x;
                             }
                         }
+                    }
+
+                    // The edging line follows the item lines, laid out as they are.
+                    if (edgingPolygon != null && edgingPoints != null && edgingPoints.Count > 0)
+                    {
+                        double edgingtotal = 0;
+                        string sEdgingLine = GetEdgingTotal(out edgingtotal);
+                        string sEdgingResult = string.Format("{0:C}", edgingtotal);
+                        sBody += sEdgingLine.PadRight(80 - sEdgingResult.Length) + sEdgingResult + Environment.NewLine;
+                        fQuoteTotal += edgingtotal;
                     }
 
                     // Notes follow the item lines, set off by a blank line; empty notes add

@@ -254,7 +254,12 @@ namespace ProLandscapeCompanion.Tests
 			Quote();
 			Assert.True(AndroidHost.Tap("PDF"));
 			var pdf = Path.Combine(App.documentDir, "untitled.pdf");
-			Assert.Equal(1, new iTextSharp.text.pdf.PdfReader(pdf).NumberOfPages);
+			var reader = new iTextSharp.text.pdf.PdfReader(pdf);
+			Assert.Equal(1, reader.NumberOfPages);
+			string text = System.Text.Encoding.Latin1.GetString(reader.GetPageContent(1));
+			string edging = "20' @ " + string.Format("{0:C}", 0.5) + " linear foot", edgingTotal = string.Format("{0:C}", 10.0);
+			Assert.Contains("(" + edging.PadRight(80 - edgingTotal.Length) + edgingTotal + ")", text);   // padded as the plant lines are
+			Assert.Contains("(Quote Total " + string.Format("{0:C}", 277.0) + ")", text);
 			Assert.Equal(pdf, AndroidHost.IntentFiles(LastIntent()).Single());
 		}
 
