@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Android.App;
 using Android.Graphics;
 using Android.OS;
@@ -49,20 +48,20 @@ namespace ProLandscapeCompanion.Droid
 		{
 			base.OnResume();
 
-			// With the permissions granted the first run starts here; otherwise they are asked once from here
-			// and OnRequestPermissionsResult starts it (after a refusal MainActivity's alert asks again).
-			string[] permissions = { Android.Manifest.Permission.ReadExternalStorage, Android.Manifest.Permission.WriteExternalStorage, Android.Manifest.Permission.Camera };
+			// TryToGetPermissions asks nothing when the permissions are already granted, so the
+			// first run is started here in that case; otherwise OnRequestPermissionsResult starts it.
 			if (!App.bPermissionsRun)
 			{
-				if (permissions.All(p => App._lastcontext.CheckSelfPermission(p) == Android.Content.PM.Permission.Granted))
+				if (Granted(Android.Manifest.Permission.ReadExternalStorage) && Granted(Android.Manifest.Permission.WriteExternalStorage)
+					&& Granted(Android.Manifest.Permission.Camera))
 				{
 					App.bPermissionsRun = true;
 					FirstRun();
 				}
 				else if (App.bFirstRun)
 				{
-					App.bFirstRun = false;
-					Activity.RequestPermissions(permissions, 0);
+					// asked once from here (TryToGetPermissions clears bFirstRun); after a refusal MainActivity's alert asks again
+					_ = MainActivity.GetPermissionFirst();
 				}
 			}
 
@@ -75,6 +74,11 @@ namespace ProLandscapeCompanion.Droid
 				MainActivity.homeView = null;
 			accountText = null;
 			base.OnDestroyView();
+		}
+
+		bool Granted(string permission)
+		{
+			return App._lastcontext.CheckSelfPermission(permission) == Android.Content.PM.Permission.Granted;
 		}
 
 		public override void Render()
