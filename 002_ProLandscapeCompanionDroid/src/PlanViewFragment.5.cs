@@ -63,6 +63,30 @@ namespace ProLandscapeCompanion.Droid
 
             section.Add(fileName);
 
+            // Saves the plan under sName and closes this dialog; both save buttons end here.
+            void Save(string sName)
+            {
+                // Set before Dismiss so the DismissEvent handler sees it and clears the
+                // dirty state.
+                bSave = true;
+
+                dialog.Dismiss();
+
+                View.Invalidate();
+                // Posted so the title updates after the dialog has been dismissed.
+                View.Post(() =>
+                {
+                    MainActivity._legacybar.Title = sName;
+
+                    Title = sName;
+                });
+
+                // The file name is the entered name plus ".plcx". "Patio" becomes
+                // documentDir/Patio.plcx.
+                string sPlanName = System.IO.Path.Combine(ProPresenter.App.documentDir, sName + ".plcx");
+                SavePlanXml(sPlanName);
+            }
+
             Android.Dialog.Section section2 = new Android.Dialog.Section();
 
             Android.Dialog.ButtonElement saveBtn = new Android.Dialog.ButtonElement("Save Plan", (o, e) =>
@@ -101,7 +125,7 @@ namespace ProLandscapeCompanion.Droid
                             if (System.IO.File.Exists(sPlanPath))
                             {
                                 var builder = new Android.App.AlertDialog.Builder(View.Context);
-                                builder.SetPositiveButton("Yes", (a, b) => { builder.Dispose(); Save(); });
+                                builder.SetPositiveButton("Yes", (a, b) => { builder.Dispose(); Save(sName); });
                                 builder.SetNegativeButton("Cancel", (a, b) => { builder.Dispose(); });
 
                                 string s1 = "Plan Name '" + sName + "' Already Exists";
@@ -114,30 +138,7 @@ namespace ProLandscapeCompanion.Droid
                                 return;
                             }
                         }
-                        Save();
-
-                        void Save()
-                        {
-                            // Set before Dismiss so the DismissEvent handler sees it and clears the
-                            // dirty state.
-                            bSave = true;
-
-                            dialog.Dismiss();
-
-                            View.Invalidate();
-                            // Posted so the title updates after the dialog has been dismissed.
-                            View.Post(() =>
-                            {
-                                MainActivity._legacybar.Title = sName;
-
-                                Title = sName;
-                            });
-
-                            // The file name is the entered name plus ".plcx". "Patio" becomes
-                            // documentDir/Patio.plcx.
-                            string sPlanName = System.IO.Path.Combine(ProPresenter.App.documentDir, sName + ".plcx");
-                            SavePlanXml(sPlanName);
-                        }
+                        Save(sName);
                     }
                 }
             });
@@ -178,7 +179,7 @@ namespace ProLandscapeCompanion.Droid
                         if (System.IO.File.Exists(sPlanPath))
                         {
                             var builder = new Android.App.AlertDialog.Builder(View.Context);
-                            builder.SetPositiveButton("Yes", (a, b) => { builder.Dispose(); Save(); });
+                            builder.SetPositiveButton("Yes", (a, b) => { builder.Dispose(); Save(sName); });
                             builder.SetNegativeButton("Cancel", (a, b) => { builder.Dispose(); });
 
                             string s1 = "Plan Name '" + sName + "' Already Exists";
@@ -190,25 +191,7 @@ namespace ProLandscapeCompanion.Droid
                             builder.Create().Show();
                             return;
                         }
-                        Save();
-
-                        void Save()
-                        {
-                            bSave = true;
-
-                            dialog.Dismiss();
-
-                            View.Invalidate();
-                            View.Post(() =>
-                            {
-                                MainActivity._legacybar.Title = sName;
-
-                                Title = sName;
-                            });
-
-                            string sPlanName = System.IO.Path.Combine(ProPresenter.App.documentDir, sName + ".plcx");
-                            SavePlanXml(sPlanName);
-                        }
+                        Save(sName);
                     }
                 }
 
