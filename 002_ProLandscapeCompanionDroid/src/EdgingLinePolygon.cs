@@ -64,7 +64,7 @@ namespace ProLandscapeCompanion.Droid
         /// <summary>
         /// Builds a curve through pnts using precision-1 samples between each pair of neighbouring
         /// points, plus the points themselves. The samples are returned in splinePoints for
-        /// measuring. One point gives an empty path. Two points give a straight segment, and
+        /// measuring. No point or one point gives an empty path. Two points give a straight segment, and
         /// splinePoints is then the same list as the copy.
         /// </summary>
         public Path createSplinePath(int precision, List<Android.Graphics.Point> pnts, out List<Android.Graphics.Point> splinePoints)
@@ -73,7 +73,7 @@ namespace ProLandscapeCompanion.Droid
             for (int i = 0; i < pnts.Count; i++)
                 points.Add(pnts[i]);
             splinePoints = new List<Android.Graphics.Point>();
-            if (points.Count > 0 && points.Count < 3)
+            if (points.Count < 3)
             {
                 Path path = new Path();
                 if (points.Count > 1)
@@ -89,8 +89,7 @@ namespace ProLandscapeCompanion.Droid
             {
                 Path path = new Path();
                 // Repeating the first and last points gives the end segments the control points
-                // they need, so the curve still passes through both ends. An empty list throws
-                // here.
+                // they need, so the curve still passes through both ends.
                 points.Insert(0, points[0]);
                 points.Add(points[points.Count - 1]);
                 path.MoveTo(points[0].X, points[0].Y);

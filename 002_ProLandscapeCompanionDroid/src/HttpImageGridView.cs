@@ -181,7 +181,7 @@ namespace ProLandscapeCompanion.Droid
                 else if(!string.IsNullOrEmpty(search))
                     sresults = " results for search '"+search+"'";                
 
-                textView.Text = String.Format("{0}" + sresults, list.Count);
+                textView.Text = String.Format("{0}{1}", list.Count, sresults);
                 // A single entry with this name stands for an empty result, so the title shows no
                 // count instead of "1 results".
                 if (list.Count == 1 && list[0].Name == "No results found")

@@ -86,16 +86,15 @@ namespace ProLandscapeCompanion.Droid
 
 
         /// <summary>
-        /// Sets the layout size one pixel smaller and then one pixel larger than the current size,
-        /// then requests a layout. The final size is width+1 by height+1; for example, 800x600
-        /// becomes 801x601.
+        /// Sets the layout size one pixel smaller and then back to the current size, then requests
+        /// a layout. The final size stays width by height; for example, 800x600 stays 800x600.
         /// </summary>
         public void ForceScale()
         {
             int width = this.Width;
             int height = this.Height;
             this.LayoutParameters = new FrameLayout.LayoutParams(width - 1, height - 1);
-            this.LayoutParameters = new FrameLayout.LayoutParams(width + 1, height + 1);
+            this.LayoutParameters = new FrameLayout.LayoutParams(width, height);
             RequestLayout();
         }
 

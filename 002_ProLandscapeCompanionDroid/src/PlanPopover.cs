@@ -236,14 +236,14 @@ namespace ProLandscapeCompanion.Droid
                     if (wmlp.X < containerPosition.Left)
                     {
                         wmlp.X = containerPosition.Left;
-                        arrowParams.LeftMargin = senderPosition.Left;
-                        arrowParams.RightMargin = wmlp.Width - senderPosition.Right;
+                        arrowParams.LeftMargin = senderPosition.Left - containerPosition.Left;
+                        arrowParams.RightMargin = wmlp.Width - senderPosition.Right + containerPosition.Left;
                     }
                     else if (wmlp.X + wmlp.Width > containerPosition.Width() + containerPosition.Left)
                     {
                         wmlp.X = containerPosition.Width() + containerPosition.Left - wmlp.Width;
                         arrowParams.LeftMargin = senderPosition.Left - wmlp.X;
-                        arrowParams.RightMargin = senderPosition.Right - wmlp.X - wmlp.Width;
+                        arrowParams.RightMargin = wmlp.X + wmlp.Width - senderPosition.Right;
                     }
                     contentParams.AddRule(LayoutRules.Above, arrow.Id);
                     break;
@@ -315,14 +315,14 @@ namespace ProLandscapeCompanion.Droid
                     if (wmlp.X < containerPosition.Left)
                     {
                         wmlp.X = containerPosition.Left;
-                        arrowParams.LeftMargin = senderPosition.Left < 0 ? 0 : senderPosition.Left;
-                        arrowParams.RightMargin = wmlp.Width - (senderPosition.Right < 0 ? 0 : senderPosition.Right);
+                        arrowParams.LeftMargin = senderPosition.Left < wmlp.X ? 0 : senderPosition.Left - wmlp.X;
+                        arrowParams.RightMargin = wmlp.X + wmlp.Width - (senderPosition.Right < wmlp.X ? wmlp.X : senderPosition.Right);
                     }
                     else if (wmlp.X + wmlp.Width > containerPosition.Width() + containerPosition.Left)
                     {
                         wmlp.X = containerPosition.Width() + containerPosition.Left - wmlp.Width;
                         arrowParams.LeftMargin = senderPosition.Left - wmlp.X;
-                        arrowParams.RightMargin = senderPosition.Right - wmlp.X - wmlp.Width;
+                        arrowParams.RightMargin = wmlp.X + wmlp.Width - senderPosition.Right;
                     }
 
                     contentParams.AddRule(LayoutRules.Below, arrow.Id);
@@ -381,8 +381,8 @@ namespace ProLandscapeCompanion.Droid
         }
 
         /// <summary>
-        /// Clears the sender so the next show call for that view opens again. It then restores the
-        /// plan screen's window look.
+        /// Clears the sender so the next show call for that view opens again. It then puts its own
+        /// window back to the gallery strip at the bottom of the display.
         /// </summary>
         public override void Dismiss()
         {

@@ -107,6 +107,7 @@ namespace ProLandscapeCompanion.Droid
                                      } catch (Exception ex) {
                                          string err = ex.Message;
                                          senddialog.Dismiss();
+                                         Toast.MakeText(this.View.Context, "Couldn't Create Image of Plan to Email", ToastLength.Long).Show();
                                      }
                                      break;
 
@@ -187,8 +188,12 @@ namespace ProLandscapeCompanion.Droid
                                                     // The pattern also matches the bare name, so the
                                                     // count is one more than the numbered copies. With
                                                     // "Garden.png" and "Garden1.png" present the count
-                                                    // is 2 and the new file is "Garden2.png".
+                                                    // is 2 and the new file is "Garden2.png". When that
+                                                    // name is taken (a copy was deleted, or another title
+                                                    // starts with this one), the next free number is used.
                                                     outFile = new Java.IO.File(file, Title + string.Format("{0}", index) + ".png");
+                                                    while (File.Exists(outFile.AbsolutePath))
+                                                        outFile = new Java.IO.File(file, Title + string.Format("{0}", ++index) + ".png");
 
                                                 }
 
@@ -232,6 +237,7 @@ namespace ProLandscapeCompanion.Droid
                                         }
                                     } catch {
                                         senddialog.Dismiss();
+                                        Toast.MakeText(this.View.Context, "Couldn't save Image of Plan to gallery", ToastLength.Long).Show();
                                     }
                                     break;
                                  case 3:
@@ -323,15 +329,17 @@ namespace ProLandscapeCompanion.Droid
 
                                          string path = System.IO.Path.Combine(App.documentDir, Title + ".pdf");
                                          Bitmap image = BuildPlanImage();
-                                         if (image == null) Toast.MakeText(this.View.Context, "Could not create PDF.", ToastLength.Long).Show();
+                                         if (image == null) { Toast.MakeText(this.View.Context, "Could not create PDF.", ToastLength.Long).Show(); break; }
 
                                          Toast.MakeText(this.View.Context, "Creating PDF, please wait...", ToastLength.Long).Show();
 
+                                         FileStream fs = null;
                                          try
                                          {
                                              // The inner try covers only building the PDF, so a
-                                             // failure there shows a toast and then falls through
-                                             // to the email step below.
+                                             // failure there closes and removes the partial file,
+                                             // shows a toast and falls through to the email step
+                                             // below, which then finds no file.
                                              if (File.Exists(path))
                                              {
                                                  // An existing PDF with the same title is removed
@@ -343,7 +351,7 @@ namespace ProLandscapeCompanion.Droid
 
                                              if (doc != null)
                                              {
-                                                 FileStream fs = new System.IO.FileStream(path, FileMode.Create);
+                                                 fs = new System.IO.FileStream(path, FileMode.Create);
 
                                                  if (fs != null)
                                                  {
@@ -446,6 +454,7 @@ namespace ProLandscapeCompanion.Droid
                                          }
                                          catch
                                          {
+                                             if (fs != null) { fs.Close(); File.Delete(path); }
                                              senddialog.Dismiss();
                                              Toast.MakeText(this.View.Context, "Couldn't save PDF File \"" + Title + ".pdf\" to documents folder", ToastLength.Long).Show();
                                          }
@@ -487,13 +496,14 @@ namespace ProLandscapeCompanion.Droid
                                 
                                      string path = System.IO.Path.Combine(App.documentDir, Title + ".pdf");
                                      Bitmap image = BuildPlanImage();
-                                     if (image == null) Toast.MakeText(this.View.Context, "Could not create PDF.", ToastLength.Long).Show();
+                                     if (image == null) { Toast.MakeText(this.View.Context, "Could not create PDF.", ToastLength.Long).Show(); break; }
 
                                      Toast.MakeText(this.View.Context, "Creating PDF, please wait...", ToastLength.Long).Show();
 
                                      // The inner try covers only building the PDF. After a failure
-                                     // here the existence check below still runs and reports
-                                     // whether a file was saved.
+                                     // here the partial file is closed and removed, so the
+                                     // existence check below reports that nothing was saved.
+                                     FileStream fs = null;
                                      try {
                                              // Built the same way as path, so the existence checks
                                              // on path below test this same file.
@@ -503,7 +513,7 @@ namespace ProLandscapeCompanion.Droid
 
                                             if (doc != null)
                                             {
-                                                FileStream fs = new System.IO.FileStream(pdfPath, FileMode.Create);
+                                                fs = new System.IO.FileStream(pdfPath, FileMode.Create);
 
                                                 if (fs != null)
                                                 {
@@ -603,6 +613,7 @@ namespace ProLandscapeCompanion.Droid
                                      }
                                      catch
                                      {
+                                        if (fs != null) { fs.Close(); File.Delete(path); }
                                         senddialog.Dismiss();
                                         Toast.MakeText(this.View.Context, "Couldn't save PDF File \"" + Title + ".pdf\" to documents folder", ToastLength.Long).Show();
                                     }

@@ -100,7 +100,7 @@ namespace ProLandscapeCompanion.Droid
                     bCancelSymbol = true;
 
                 Section section = new Section("Symbols Assigned To Plants\nSelect Plant from list to Change Symbol");
-                if (dbArray != null && dbArray.SymbolID.Count > 1)
+                if (dbArray != null && dbArray.SymbolID.Count > 0)
                 {
                     try
                     {

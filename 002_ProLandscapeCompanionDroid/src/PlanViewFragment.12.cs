@@ -493,9 +493,9 @@ namespace ProLandscapeCompanion.Droid
                                 {
                                     double dPrice = System.Convert.ToDouble(price.Value);
                                     // The price is normalized to at most two decimals before it is
-                                    // stored. For example, 12.456 becomes "12.46" and 3 becomes
-                                    // "3".
-                                    sEditPrice = string.Format("{0:#.##}", dPrice);
+                                    // stored. For example, 12.456 becomes "12.46", 3 becomes "3" and
+                                    // 0 becomes "0".
+                                    sEditPrice = string.Format("{0:0.##}", dPrice);
 
                                     nCount = e.nCount;
                                     sCount = string.Format("{0}", nCount);

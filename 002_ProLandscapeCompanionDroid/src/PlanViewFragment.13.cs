@@ -334,12 +334,12 @@ namespace ProLandscapeCompanion.Droid
                                                         // skips the whole update, so no partial price is
                                                         // saved.
                                                         double fPrice = Convert.ToDouble(sPrice);
-                                                        // "#.##" keeps at most two decimals, drops trailing
-                                                        // zeros and omits a leading zero. For example,
-                                                        // 12.345 becomes "12.35", 12.50 becomes "12.5", 12
-                                                        // becomes "12", and 0.5 becomes ".5". The rounded
-                                                        // string is what is stored and shown.
-                                                        sPrice = string.Format("{0:#.##}", fPrice);
+                                                        // "0.##" keeps at most two decimals and drops trailing
+                                                        // zeros. For example, 12.345 becomes "12.35", 12.50
+                                                        // becomes "12.5", 12 becomes "12", 0.5 becomes "0.5"
+                                                        // and 0 becomes "0". The rounded string is what is
+                                                        // stored and shown.
+                                                        sPrice = string.Format("{0:0.##}", fPrice);
                                                         quote.sPrice = sPrice;
                                                         // Persisted at once through Settings.Write, so the
                                                         // new edging price outlives the dialog and the app

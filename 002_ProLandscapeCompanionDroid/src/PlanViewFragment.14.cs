@@ -70,11 +70,11 @@ namespace ProLandscapeCompanion.Droid
 		{
 			int w=this.Width;
 			int h=this.Height;
-			// Setting a smaller size and then a larger one makes the layout params differ from the
-			// current size, so the RequestLayout below forces a new measure and draw. The final
-			// size is w+1 by h+1, so each call grows the view by one pixel in each direction.
+			// Setting a smaller size and then the current one again makes the layout params
+			// change, so the RequestLayout below forces a new measure and draw. The final size is
+			// w by h, so repeated calls keep the view's size.
 			this.LayoutParameters=new RelativeLayout.LayoutParams(w-1, h-1);
-			this.LayoutParameters=new RelativeLayout.LayoutParams(w+1, h+1);
+			this.LayoutParameters=new RelativeLayout.LayoutParams(w, h);
 			this.RequestLayout();
 		}
 

@@ -266,9 +266,8 @@ namespace ProLandscapeCompanion.Droid
 				try
 				{
 					List<ProPresenter.LandscapeFavObject> oList = ProPresenter.ObjectFinder.Instance.GetFavoriteObjects();
-					// Fewer than two favourites counts as failure. A list with a single favourite
-					// leaves dbArray empty and reports that symbols couldn't load.
-					if(oList != null && oList.Count > 1)
+					// No favourites counts as failure: dbArray stays empty and the symbols couldn't load.
+					if(oList != null && oList.Count > 0)
 					{
 						try
 						{
@@ -818,8 +817,9 @@ namespace ProLandscapeCompanion.Droid
 				string sDesc = "linear foot";
 				if (ProPresenter.App.Settings.ShowMetric)
 					sDesc = "linear meter";
-				// When no price is set in Settings, the default is 0.50 per unit.
-				string sPrice = "0.50";
+				// When no price is set in Settings, the default is 0.50 per unit, written in the
+				// device's number format as the stored prices are, since it is parsed that way.
+				string sPrice = string.Format("{0:0.00}", 0.5);
 				if (!string.IsNullOrEmpty(ProPresenter.App.Settings.EdgingPrice))
 					sPrice = ProPresenter.App.Settings.EdgingPrice;
 				string sEdgingPrice = sLen;

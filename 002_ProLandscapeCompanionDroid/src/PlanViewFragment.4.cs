@@ -363,7 +363,8 @@ namespace ProLandscapeCompanion.Droid
 								ObjectsDataItem item = new ObjectsDataItem();
 								// Price and size come from the object catalogue for each row. A
 								// non-empty price replaces the 0 placeholder in aiObjectPrice,
-								// which the share text later multiplies by the count.
+								// which the email, share and PDF texts later multiply by the count;
+								// an empty one is shown as that 0.
 								ObjectFinder.Instance.GetObjectData(item, aiObjectID[i], asObjectName[i]);
 
 								double nCount = aiObjectCount[i];
@@ -373,6 +374,8 @@ namespace ProLandscapeCompanion.Droid
 								sPrice = item.Price;
 								if (!string.IsNullOrEmpty(sPrice))
 									aiObjectPrice[i] = Convert.ToDouble(sPrice);
+								else
+									sPrice = "0";
 								if (!string.IsNullOrEmpty(sSize))
 									asObjectSize[i] = sSize;
 								
@@ -523,7 +526,7 @@ namespace ProLandscapeCompanion.Droid
 
 									TextView viewtext1 = new TextView(View.Context);
 									viewtext1.LayoutParameters = new ViewGroup.LayoutParams(nDWidth, nDHeight);
-									viewtext1.Text = String.Concat(item1.nCount).TrimEnd('.', '0');
+									viewtext1.Text = String.Concat(item1.nCount);
 									viewtext1.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent));
 									viewtext1.SetTextColor(Android.Graphics.Color.Blue);
 									viewtext1.TextSize = 36;
@@ -535,7 +538,7 @@ namespace ProLandscapeCompanion.Droid
 										{
 											TextView text = new TextView(View.Context);
 
-											Android.Text.SpannableStringBuilder cs = new Android.Text.SpannableStringBuilder(String.Concat(item1.nCount).TrimEnd('.', '0'));
+											Android.Text.SpannableStringBuilder cs = new Android.Text.SpannableStringBuilder(String.Concat(item1.nCount));
 											cs.SetSpan(new Android.Text.Style.StyleSpan(Android.Graphics.TypefaceStyle.Bold), 0, cs.Length(), Android.Text.SpanTypes.InclusiveInclusive);
 											cs.SetSpan(new Android.Text.Style.RelativeSizeSpan(2.2f), 0, cs.Length(), 0);
 											text.TextFormatted = cs;
@@ -574,6 +577,9 @@ namespace ProLandscapeCompanion.Droid
 												{
 													x = input.Text;
 													sMsg = "Change " + item1.sName + " Count" + Environment.NewLine + x;
+													// Parsed first: a count that is no whole number
+													// leaves the row, counts and totals as they were.
+													item1.nCount = Convert.ToInt32(x);
 
 													viewtext1.Text = x;
 													item1.TextBottom = sLine1;
@@ -584,7 +590,6 @@ namespace ProLandscapeCompanion.Droid
 													newCountLabel += s + " " + item1.sSize;
 
 													item1.TextBottom = newCountLabel;
-													item1.nCount = Convert.ToInt32(x);
 
 													if (ProPresenter.App.bTij)
 														Toast.MakeText(ProPresenter.App.MainContext, "To adjust plant count press plus (+) or minus (-) -OR- change the number above (Active Script)", ToastLength.Long).Show();
@@ -774,8 +779,9 @@ namespace ProLandscapeCompanion.Droid
 						sSize = "linear foot";
 						if (ProPresenter.App.Settings.ShowMetric)
 							sSize = "linear meter";
-						// Edging defaults to 0.50 per unit when no edging price is set.
-						sPrice = "0.50";
+						// Edging defaults to 0.50 per unit (in the device's number format) when no
+						// edging price is set.
+						sPrice = string.Format("{0:0.00}", 0.5);
 						if (!string.IsNullOrEmpty(ProPresenter.App.Settings.EdgingPrice))
 							sPrice = ProPresenter.App.Settings.EdgingPrice;
 						
@@ -894,7 +900,7 @@ namespace ProLandscapeCompanion.Droid
 
 							TextView viewtext1 = new TextView(View.Context);
 							viewtext1.LayoutParameters = new ViewGroup.LayoutParams(nDWidth, nDHeight);
-							viewtext1.Text = String.Concat(item1.nCount).TrimEnd('.', '0');
+							viewtext1.Text = String.Concat(item1.nCount);
 							viewtext1.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent));
 							viewtext1.SetTextColor(Android.Graphics.Color.Blue);
 							viewtext1.TextSize = 36;
@@ -906,7 +912,7 @@ namespace ProLandscapeCompanion.Droid
 								{
 									TextView text = new TextView(View.Context);
 
-									Android.Text.SpannableStringBuilder cs = new Android.Text.SpannableStringBuilder(String.Concat(item1.nCount).TrimEnd('.', '0'));
+									Android.Text.SpannableStringBuilder cs = new Android.Text.SpannableStringBuilder(String.Concat(item1.nCount));
 									cs.SetSpan(new Android.Text.Style.StyleSpan(Android.Graphics.TypefaceStyle.Bold), 0, cs.Length(), Android.Text.SpanTypes.InclusiveInclusive);
 									cs.SetSpan(new Android.Text.Style.RelativeSizeSpan(2.2f), 0, cs.Length(), 0);
 									text.TextFormatted = cs;
@@ -947,6 +953,9 @@ namespace ProLandscapeCompanion.Droid
 										{
 											x = input.Text;
 											sMsg = "Change " + item1.sName + " Count" + Environment.NewLine + x;
+											// Parsed first: a length that is no number leaves the
+											// row and the totals as they were.
+											float fCur = Convert.ToSingle(x);
 
 											viewtext1.Text = x;
 											item1.TextBottom = sLine1;
@@ -958,9 +967,9 @@ namespace ProLandscapeCompanion.Droid
 
 											item1.TextBottom = newCountLabel;
 
-											float fCur = Convert.ToSingle(x);
-
 											item1.nCount = (float)fCur;
+											// the email and share texts give the edited length
+											sCount = x;
 
 											double fCur1 = Convert.ToDouble(x);
 											// The old edging line total is taken out of the quote
@@ -1014,8 +1023,8 @@ namespace ProLandscapeCompanion.Droid
 					RootElement root = new RootElement("Objects") { section };
 
 					// Email sends a plain-text quote through the system chooser with no recipients
-					// filled in. Its rows are rebuilt from the catalogue prices and the current
-					// aiObjectCount. The edging line uses sCount from when the dialog was built.
+					// filled in. Its rows are rebuilt from aiObjectPrice and the current
+					// aiObjectCount. The edging line uses sCount, the length last set in the dialog.
 					btEmail.Click += async delegate
 					{
 						try
@@ -1044,14 +1053,14 @@ namespace ProLandscapeCompanion.Droid
 
 										double nCount = aiObjectCount[nIndex];
 										String sObjectCount = String.Concat(nCount);
-										double nTotal = nCount * Convert.ToDouble(item.Price);
+										double nTotal = nCount * aiObjectPrice[nIndex];
 
-										sQuoteFinalTotal = sQuoteFinalTotal + sObjectCount + " " + item.MobileName + " " + String.Format("{0:C}", Convert.ToDouble(item.Price)) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(nTotal)) + Environment.NewLine;
+										sQuoteFinalTotal = sQuoteFinalTotal + sObjectCount + " " + item.MobileName + " " + String.Format("{0:C}", aiObjectPrice[nIndex]) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(nTotal)) + Environment.NewLine;
 									}
 								}
 							}
 
-							if (edgingPolygon != null && edgingPoints != null)
+							if (edgingPolygon != null && edgingPoints != null && edgingPoints.Count > 0)
 							{
 								sQuoteFinalTotal = sQuoteFinalTotal + "Edging: " + sCount + " "
 									+ "@ " + sPrice + " " + sSize;
@@ -1120,14 +1129,14 @@ namespace ProLandscapeCompanion.Droid
 
 										double nCount = aiObjectCount[nIndex];
 										String sObjectCount = String.Concat(nCount);
-										double nTotal = nCount * Convert.ToDouble(item.Price);
+										double nTotal = nCount * aiObjectPrice[nIndex];
 
-										sQuoteFinalTotal = sQuoteFinalTotal + sObjectCount + " " + item.MobileName + " " + String.Format("{0:C}", Convert.ToDouble(item.Price)) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(nTotal)) + Environment.NewLine;
+										sQuoteFinalTotal = sQuoteFinalTotal + sObjectCount + " " + item.MobileName + " " + String.Format("{0:C}", aiObjectPrice[nIndex]) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(nTotal)) + Environment.NewLine;
 									}
 								}
 							}
 
-							if (edgingPolygon != null && edgingPoints != null)
+							if (edgingPolygon != null && edgingPoints != null && edgingPoints.Count > 0)
 							{
 								sQuoteFinalTotal = sQuoteFinalTotal + "Edging: " + sCount + " "
 										+ "@ " + sPrice + " " + sSize;
@@ -1153,14 +1162,14 @@ namespace ProLandscapeCompanion.Droid
 										double nCount = aiObjectCount[nIndex];
 										String sObjectCount = String.Concat(nCount);
 
-										// This line total uses aiObjectPrice. The quote text above
-										// uses the freshly fetched catalogue price instead.
-										sBody = sBody + sObjectCount + " " + item.MobileName + " " + String.Format("{0:C}", Convert.ToDouble(item.Price)) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(aiObjectPrice[nIndex] * aiObjectCount[nIndex])) + Environment.NewLine;
+										// The unit prices and line totals use aiObjectPrice, as the
+										// quote text above and the dialog's rows do.
+										sBody = sBody + sObjectCount + " " + item.MobileName + " " + String.Format("{0:C}", aiObjectPrice[nIndex]) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(aiObjectPrice[nIndex] * aiObjectCount[nIndex])) + Environment.NewLine;
 									}
 								}
 							}
 
-							if (edgingPolygon != null && edgingPoints != null)
+							if (edgingPolygon != null && edgingPoints != null && edgingPoints.Count > 0)
 							{
 								sBody = sBody + "Edging: " + sCount + " "
 									+ "@ " + sPrice + " " + sSize;
@@ -1219,6 +1228,9 @@ namespace ProLandscapeCompanion.Droid
 							// marks success and its absence shows the same error.
 							api.Finished += (object null_object, ProPresenter.DownloadFinishedEventArgs eft) =>
 							{
+								// The progress dialog stops whatever the answer.
+								ProPresenter.App.stopDialog();
+
 								if (!eft.Success)
 								{
 									if (ProPresenter.App.MainContext != null)
@@ -1259,10 +1271,8 @@ namespace ProLandscapeCompanion.Droid
 									if (ProPresenter.App.MainContext != null)
 										ProPresenter.App.ShowAlertDialog("Email", "This email was sent successfully.", false);
 								}
-								// The progress dialog is stopped and the quote dialog closed only
-								// when the response reached the Status check.
-								ProPresenter.App.stopDialog();
-
+								// The quote dialog is closed only when the response reached the
+								// Status check.
 								dlg.Hide();
 								dlg.Dispose();
 								dlg = null;     //--free memory
@@ -1326,14 +1336,14 @@ namespace ProLandscapeCompanion.Droid
 
 										double nCount = aiObjectCount[nIndex];
 										String sObjectCount = String.Concat(nCount);
-										double nTotal = nCount * Convert.ToDouble(item.Price);
+										double nTotal = nCount * aiObjectPrice[nIndex];
 
-										sQuoteFinalTotal = sQuoteFinalTotal + sObjectCount + " " + item.MobileName + " " + String.Format("{0:C}", Convert.ToDouble(item.Price)) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(nTotal)) + Environment.NewLine;
+										sQuoteFinalTotal = sQuoteFinalTotal + sObjectCount + " " + item.MobileName + " " + String.Format("{0:C}", aiObjectPrice[nIndex]) + " " + item.Size + " - " + String.Format("{0:C}", Convert.ToDouble(nTotal)) + Environment.NewLine;
 									}
 								}
 							}
 
-							if (edgingPolygon != null && edgingPoints != null)
+							if (edgingPolygon != null && edgingPoints != null && edgingPoints.Count > 0)
 							{
 								sQuoteFinalTotal = sQuoteFinalTotal + "Edging: " + sCount + " "
 									+ "@ " + sPrice + " " + sSize;

@@ -85,6 +85,8 @@ namespace ProLandscapeCompanion.Droid
                 // documentDir/Patio.plcx.
                 string sPlanName = System.IO.Path.Combine(ProPresenter.App.documentDir, sName + ".plcx");
                 SavePlanXml(sPlanName);
+                // A failed save leaves the plan dirty, and the DismissEvent handler then keeps it so.
+                if (bIsDirty) bSave = false;
             }
 
             Android.Dialog.Section section2 = new Android.Dialog.Section();
@@ -111,12 +113,12 @@ namespace ProLandscapeCompanion.Droid
                     }
                     else
                     {
-                        // The overwrite prompt is skipped when saving on exit or when the plan
-                        // already has its own file. Re-saving an existing plan is then expected to
-                        // replace it.
+                        // The overwrite prompt is skipped when the plan is saved, on exit or not,
+                        // under the name of its own file. Re-saving an existing plan is then
+                        // expected to replace it; another plan's file is only replaced on Yes.
                         bool bShowYesNo = true;
-                        if (bSaveDesignOnExit) bShowYesNo = false;
-                        if (bFoundExistingIsCurrent) bShowYesNo = false;
+                        if (bSaveDesignOnExit && sName == Title) bShowYesNo = false;
+                        if (bFoundExistingIsCurrent && sName == Title) bShowYesNo = false;
 
                         if (bShowYesNo)
                         {
@@ -569,13 +571,13 @@ namespace ProLandscapeCompanion.Droid
                     {
                         stream.Close();
                         stream.Dispose();
-                        Toast.MakeText(View.Context, filename + " saved", ToastLength.Long).Show();
                     }
                     stream = null;
                 }
 
-                // Reached only when no exception escaped, so a failed save leaves the plan marked
-                // dirty.
+                // Reached only when no exception escaped, so a failed save shows no "saved" toast
+                // and leaves the plan marked dirty.
+                Toast.MakeText(View.Context, filename + " saved", ToastLength.Long).Show();
                 bIsDirty = false;
             }
             catch (Exception)

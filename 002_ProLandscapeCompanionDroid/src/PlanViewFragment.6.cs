@@ -39,8 +39,8 @@ namespace ProLandscapeCompanion.Droid
                 int gridSize = 12;
                 ClearSelectedButtons();
 
-                // bPatternMode stays true while the layers are rebuilt. It is cleared only after
-                // all layers load, so a failure partway leaves it set.
+                // bPatternMode stays true while the layers are rebuilt. It is cleared after all
+                // layers load, or by the catch when a failure stops the load partway.
                 bPatternMode = true;
 
                 using (TextReader textReader = new StreamReader(sFilename))
@@ -167,6 +167,9 @@ namespace ProLandscapeCompanion.Droid
 
                         nDrawMode = 0;
                     }
+                    // A layer the file has no data for is emptied, as a new plan empties it, so
+                    // nothing of the plan shown before stays on the canvas.
+                    else if (propertyPoints != null) { propertyPoints.Clear(); propertyPoints = null; }
 
                     // Set the Building Footprint Data
                     if (newplanxml.buildingPoints.Length > 0)
@@ -226,6 +229,7 @@ namespace ProLandscapeCompanion.Droid
 
                         nDrawMode = 0;
                     }
+                    else if (housePoints != null) { housePoints.Clear(); housePoints = null; }
 
                     // Set the Patio Area Data
                     if (newplanxml.paverPoints.Length > 0)
@@ -284,6 +288,7 @@ namespace ProLandscapeCompanion.Droid
 
                         nDrawMode = 0;
                     }
+                    else if (paverPoints != null) { paverPoints.Clear(); paverPoints = null; }
 
                     // Set the Edging Data
                     if (newplanxml.edgingPoints.Length > 0)
@@ -343,6 +348,7 @@ namespace ProLandscapeCompanion.Droid
                         
                         nDrawMode = 0;
                     }
+                    else if (edgingPoints != null) { edgingPoints.Clear(); edgingPoints = null; }
 
                     // Set the Symbol Arrangement Data
                     if (newplanxml.symbolPoints.Length > 0)
@@ -479,6 +485,7 @@ namespace ProLandscapeCompanion.Droid
                             }
                         }
                     }
+                    else if (plantPolygon != null) plantPolygon.ClearPointArray();
 
                     bPatternMode = false;
 
@@ -562,6 +569,8 @@ namespace ProLandscapeCompanion.Droid
             }
             catch (Exception)
             {
+                bPatternMode = false;
+                nDrawMode = 0;
                 Toast.MakeText(this.View.Context, "Couldn't open plan: " + sFilename, ToastLength.Long).Show();
             }
         }

@@ -376,8 +376,7 @@ namespace ProLandscapeCompanion.Droid
 			bFlowerFilled = false;
 
 			// This value only applies until the first visible point overwrites it with its
-			// type-specific size. The selection ring for a tree later uses the size of the last
-			// point drawn.
+			// type-specific size.
 			float sizef = 48.0f;
 			if (ProPresenter.App.Settings.Scale1)
 			{
@@ -903,8 +902,9 @@ namespace ProLandscapeCompanion.Droid
 							{
 								canvas.DrawCircle((float)PointArray.Points[_pvf.nSelectIndex].X, (float)PointArray.Points[_pvf.nSelectIndex].Y, ntsize * 0.5f, imagePaint);
 								
+								// A tree's ring has the tree size of the scale, as drawn above.
 								if (PointArray.Type[_pvf.nSelectIndex]==1)
-									canvas.DrawCircle((float)PointArray.Points[_pvf.nSelectIndex].X, (float)PointArray.Points[_pvf.nSelectIndex].Y, sizef * 0.5f, imagePaint);
+									canvas.DrawCircle((float)PointArray.Points[_pvf.nSelectIndex].X, (float)PointArray.Points[_pvf.nSelectIndex].Y, (ProPresenter.App.Settings.Scale4 ? 24f : ProPresenter.App.Settings.Scale3 ? 48f : ProPresenter.App.Settings.Scale2 ? 96f : ProPresenter.App.Settings.Scale1 ? 192f : sizef) * 0.5f, imagePaint);
 							}
 						}
 					}

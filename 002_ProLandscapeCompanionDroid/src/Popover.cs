@@ -195,14 +195,14 @@ namespace ProLandscapeCompanion.Droid
                     if (lpWindow.X < rectPop.Left)
                     {
                         lpWindow.X = rectPop.Left;
-                        paramsArrow.LeftMargin = senderPosition.Left;
-                        paramsArrow.RightMargin = lpWindow.Width - senderPosition.Right;
+                        paramsArrow.LeftMargin = senderPosition.Left - rectPop.Left;
+                        paramsArrow.RightMargin = lpWindow.Width - senderPosition.Right + rectPop.Left;
                     }
                     else if (lpWindow.X + lpWindow.Width > rectPop.Width() + rectPop.Left)
                     {
                         lpWindow.X = rectPop.Width() + rectPop.Left - lpWindow.Width;
                         paramsArrow.LeftMargin = senderPosition.Left - lpWindow.X;
-                        paramsArrow.RightMargin = senderPosition.Right - lpWindow.X - lpWindow.Width;
+                        paramsArrow.RightMargin = lpWindow.X + lpWindow.Width - senderPosition.Right;
                     }
 
                     paramsO.AddRule(LayoutRules.Above, imgArrow.Id);
@@ -269,14 +269,14 @@ namespace ProLandscapeCompanion.Droid
                     if (lpWindow.X < rectPop.Left)
                     {
                         lpWindow.X = rectPop.Left;
-                        paramsArrow.LeftMargin = senderPosition.Left < 0 ? 0 : senderPosition.Left;
-                        paramsArrow.RightMargin = lpWindow.Width - (senderPosition.Right < 0 ? 0 : senderPosition.Right);
+                        paramsArrow.LeftMargin = senderPosition.Left < lpWindow.X ? 0 : senderPosition.Left - lpWindow.X;
+                        paramsArrow.RightMargin = lpWindow.X + lpWindow.Width - (senderPosition.Right < lpWindow.X ? lpWindow.X : senderPosition.Right);
                     }
                     else if (lpWindow.X + lpWindow.Width > rectPop.Width() + rectPop.Left)
                     {
                         lpWindow.X = rectPop.Width() + rectPop.Left - lpWindow.Width;
                         paramsArrow.LeftMargin = senderPosition.Left - lpWindow.X;
-                        paramsArrow.RightMargin = senderPosition.Right - lpWindow.X - lpWindow.Width;
+                        paramsArrow.RightMargin = lpWindow.X + lpWindow.Width - senderPosition.Right;
                     }
 
                     paramsO.AddRule(LayoutRules.Below, imgArrow.Id);
