@@ -426,9 +426,9 @@ namespace ProLandscapeCompanion.Droid
 					w = dm.WidthPixels;
 					h = dm.HeightPixels;
 					List<PlanProduct> oList = new List<PlanProduct>();
-					// The gallery list is filled only when there are at least two symbols,
-					// consistent with FillSymbolArray.
-					if (dbArray != null && dbArray.SymbolID.Count > 1)
+					// The gallery list is filled when there is at least one symbol, consistent
+					// with FillSymbolArray.
+					if (dbArray != null && dbArray.SymbolID.Count > 0)
 					{
 						try
 						{

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -171,6 +172,16 @@ namespace ProLandscapeCompanion.Tests
 			Assert.True(AndroidHost.Tap("Yes"));
 			Assert.Equal(("Patio", "1"), (plan.Title, XDocument.Load(file).Root.Element("symbolTypes")?.Value));
 			Assert.DoesNotContain("[Save Plan As]", AndroidHost.Describe());
+
+			// Save Plan under another plan's name asks too
+			var lawn = WriteOldPlan("Lawn");
+			var lawnText = File.ReadAllText(lawn);
+			Tool(Resource.Drawable.save);
+			Assert.True(AndroidHost.SetText("Patio", "Lawn"));
+			Assert.True(AndroidHost.Tap("Save Plan"));
+			Assert.Contains("Plan Name 'Lawn' Already Exists", AndroidHost.Describe());
+			Assert.True(AndroidHost.Tap("Cancel"));
+			Assert.Equal(lawnText, File.ReadAllText(lawn));
 		}
 
 		[Fact]
@@ -198,6 +209,12 @@ namespace ProLandscapeCompanion.Tests
 			var png = Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDcim).AbsolutePath, "Plans", "Yard.png");
 			Assert.NotNull(Android.Graphics.BitmapFactory.DecodeFile(png));
 			lock (AndroidHost.Broadcasts) Assert.Contains(AndroidHost.Broadcasts, b => b.Action == Intent.ActionMediaScannerScanFile && b.Data.Path == png);
+			// more saves number the copies; a deleted copy's number does not make the next save overwrite another
+			Row("Save Image of Plan to Gallery");
+			Row("Save Image of Plan to Gallery");
+			File.Delete(png.Replace("Yard", "Yard1"));
+			Row("Save Image of Plan to Gallery");
+			Assert.Equal(new[] { "Yard.png", "Yard2.png", "Yard3.png" }, Directory.GetFiles(Path.GetDirectoryName(png), "*.png").Select(Path.GetFileName).OrderBy(n => n));
 
 			string dxf = Row("Email Plan File as DXF");
 			Assert.Equal(Path.Combine(App.documentDir, "Yard.dxf"), dxf);
@@ -240,6 +257,14 @@ namespace ProLandscapeCompanion.Tests
 			Assert.True(AndroidHost.Tap("Email"));
 			var mail = (Intent)LastIntent().GetParcelableExtra(Intent.ExtraIntent);
 			Assert.Contains("Total: " + string.Format("{0:C}", 277.0) + "\n\n3 Serviceberry " + string.Format("{0:C}", 89.0) + " 6-8 ft", mail.GetStringExtra(Intent.ExtraText));
+
+			// with no server the send fails: the error shows and the progress dialog goes
+			Quote();
+			Assert.True(AndroidHost.Tap("Share"));
+			PumpUntil(() => AndroidHost.Describe().Contains("An error occurred while sending this email."));
+			Assert.DoesNotContain("Sending data...", AndroidHost.Describe());
+			AndroidHost.Tap("OK");
+			AndroidHost.Tap("Exit");
 
 			using (Task.Run(() => VendorServer.Server.StartAsync(vendorDir)).Result)
 			{
@@ -299,11 +324,19 @@ namespace ProLandscapeCompanion.Tests
 				Assert.Equal(("Copy", layers), (plan.Title, Layers(plan)));
 			}
 
+			// a plan without some layers leaves none of the last plan's on the canvas
+			var only = XDocument.Load(WriteOldPlan("Boundary"));
+			foreach (var a in new[] { "buildingPoints", "paverPoints", "edgingPoints", "symbolPoints", "symbolNames", "symbolTypes", "symbolIDs", "symbolColors" })
+				only.Root.Attribute(a).Value = "";
+			only.Save(Path.Combine(App.documentDir, "Boundary.plcx"));
+			plan.OpenPlanXml(Path.Combine(App.documentDir, "Boundary.plcx"));
+			Assert.Equal(Layered.Split(" / ")[0] + " / - / - / - /  /  / ", Layers(plan));
+
 			foreach (var bad in new[] { "240,120|480", "240,120|x,5" })
 			{
 				plan.OpenPlanXml(WriteOldPlan("Bad", bad));
 				Assert.StartsWith("Couldn't open plan", AndroidHost.Toasts.Last());
-				Assert.Equal("Copy", plan.Title);
+				Assert.Equal("Boundary", plan.Title);
 			}
 		}
 
@@ -345,6 +378,65 @@ namespace ProLandscapeCompanion.Tests
 			Edit("Edging", "Edit Edging Price", "0.50", "1");
 			Assert.Equal("1", App.Settings.EdgingPrice);
 			Assert.Contains("Total: " + C(100 + 80), AndroidHost.Describe());
+		}
+
+		[Fact]
+		public void AnEmptyCataloguePriceQuotesAsZero()
+		{
+			OpenPlan();
+			ObjectFinder.Instance.EditPrice(1, "", "");
+			Draw(Resource.Drawable.plant, (1300, 600), (1400, 600));
+			Tool(Resource.Drawable.plant);
+			Quote();
+			string zero = string.Format("{0:C}", 0.0);
+			Assert.Contains("2 - " + zero + " 6-8 ft", AndroidHost.Describe());
+			Assert.True(AndroidHost.Tap("Apple Serviceberry"));
+			Assert.NotNull(AndroidHost.FindText("Apple Serviceberry\n" + zero + " 6-8 ft"));
+			AndroidHost.Back();
+			Assert.True(AndroidHost.Tap("Email"));
+			var mail = (Intent)LastIntent().GetParcelableExtra(Intent.ExtraIntent);
+			Assert.Contains("2 Serviceberry " + zero + " 6-8 ft - " + zero, mail.GetStringExtra(Intent.ExtraText));
+		}
+
+		[Fact]
+		public void TheEdgingRowEditorStartsFromTheLengthAndTheEmailTakesTheEditedLength()
+		{
+			OpenPlan();
+			Draw(Resource.Drawable.plant, (1300, 600));
+			Draw(Resource.Drawable.edgingline, (1000, 1000), (1120, 1000), (1240, 1000));   // 20'
+			Tool(Resource.Drawable.plant);
+			Quote();
+			Assert.True(AndroidHost.Tap("Edging"));
+			TapTopOf(AndroidHost.FindText("20"));
+			Assert.True(AndroidHost.SetText("20", "25"));
+			Assert.True(AndroidHost.Tap("OK"));
+			Assert.Contains("Total: " + string.Format("{0:C}", 89 + 12.5), AndroidHost.Describe());
+			Assert.True(AndroidHost.Tap("Email"));
+			var mail = (Intent)LastIntent().GetParcelableExtra(Intent.ExtraIntent);
+			Assert.Contains("Edging: 25 @ 0.50 linear foot", mail.GetStringExtra(Intent.ExtraText));
+		}
+
+		[Fact]
+		public void TheDefaultEdgingPriceReadsInTheDevicesNumberFormat()
+		{
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				OpenPlan();
+				ObjectFinder.Instance.EditPrice(1, "", "89,00");   // prices are kept in the device's format, as the price editor writes them
+				Draw(Resource.Drawable.plant, (1300, 600));
+				Draw(Resource.Drawable.edgingline, (1000, 1000), (1120, 1000), (1240, 1000));   // 20'
+				Tool(Resource.Drawable.plant);
+				Quote();
+				Assert.Contains("20' @ 0,50 € linear foot", AndroidHost.Describe());
+				Assert.Contains("Total: 99,00 €", AndroidHost.Describe());
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+				CultureInfo.DefaultThreadCurrentCulture = null;
+			}
 		}
 
 		[Fact]

@@ -222,6 +222,22 @@ namespace ProLandscapeCompanion.Tests
 		}
 
 		[Fact]
+		public void AnEdgingShapeLeftEmptyByCancelPointLeavesTheOthersDrawn()
+		{
+			OpenPlan();
+			Layer(Edging);
+			Tap(200, 200); Tap(440, 200);
+			AndroidHost.ChooseMenu("action_newshape_mi");
+			Tap(600, 300);
+			AndroidHost.ChooseMenu("action_newshape_mi");
+			Tap(200, 500); Tap(440, 500);
+			Tap(600, 300);	// selects the one-point shape
+			AndroidHost.ChooseMenu("action_cancelpoint_plan_mi");
+			Assert.Equal("204,204 444,204 -1,-1 -1,-1 204,504 444,504", Pts(pv.edgingPoints));
+			Assert.Equal(new[] { "20'", "20'" }, Labels(pv.edgingPolygon));
+		}
+
+		[Fact]
 		public void EdgingLengthFollowsTheScaleAndUnits()
 		{
 			OpenPlan();

@@ -20,12 +20,23 @@ namespace ProLandscapeCompanion.Tests
 
 		PlanViewFragment pv;
 
-		// the plan screen as a user reaches it, over the mobile database the vendor ships (its favourites and symbols)
-		void OpenPlan()
+		// the plan screen as a user reaches it, over the mobile database the vendor ships (its favourites and symbols,
+		// or only the one favourite named)
+		void OpenPlan(string onlyFavourite = null)
 		{
 			MainActivity.planView = null;  // as in a new process
 			AppHost.Start();
-			VendorServer.Server.BuildDatabase(System.IO.Path.Combine(App.appdataDir, App.DBFile));
+			var db = System.IO.Path.Combine(App.appdataDir, App.DBFile);
+			VendorServer.Server.BuildDatabase(db);
+			if (onlyFavourite != null)
+				using (var c = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + db + ";Pooling=False"))
+				{
+					c.Open();
+					var cmd = c.CreateCommand();
+					cmd.CommandText = "DELETE FROM Favorites WHERE ObjectID <> (SELECT ObjectID FROM Objects WHERE CommonName = $name)";
+					cmd.Parameters.AddWithValue("$name", onlyFavourite);
+					cmd.ExecuteNonQuery();
+				}
 			var s = App.Settings;
 			s.Snap1 = s.Snap3 = s.Scale1 = s.Scale3 = s.Scale4 = s.ShowMetric = false;
 			s.Snap2 = s.Scale2 = true;
@@ -134,6 +145,18 @@ namespace ProLandscapeCompanion.Tests
 			Assert.NotNull(AndroidHost.FindText("Purchase"));
 			Assert.Null(AndroidHost.FindText("Tree: tree_1"));
 			Assert.Equal(Raw("tree"), FavouriteSymbol("Red Maple"));
+		}
+
+		[Fact]
+		public void OneFavouriteFillsTheGalleryAndThePlantSymbolDialog()
+		{
+			OpenPlan("Red Maple");
+			Press(0, 2);
+			Gallery("Red Maple");
+			Assert.Equal("Red Maple", App.Settings.CurrentName);
+			Press(1, 3);
+			Assert.NotNull(AndroidHost.FindText("Red Maple"));
+			Assert.DoesNotContain(AndroidHost.Toasts, t => t.StartsWith("No Plant Objects Found"));
 		}
 
 		[Fact]
