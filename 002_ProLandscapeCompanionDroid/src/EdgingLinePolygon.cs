@@ -64,8 +64,8 @@ namespace ProLandscapeCompanion.Droid
         /// <summary>
         /// Builds a curve through pnts using precision-1 samples between each pair of neighbouring
         /// points, plus the points themselves. The samples are returned in splinePoints for
-        /// measuring. No point or one point gives an empty path. Two points give a straight segment, and
-        /// splinePoints is then the same list as the copy.
+        /// measuring. No point or one point gives an empty path. Two points give a straight
+        /// segment, and splinePoints is then the same list as the copy.
         /// </summary>
         public Path createSplinePath(int precision, List<Android.Graphics.Point> pnts, out List<Android.Graphics.Point> splinePoints)
         {

@@ -808,8 +808,8 @@ namespace ProLandscapeCompanion.Droid
 						fQuoteTotal = fQuoteTotal + fTotal;
 
 						// The edging row's index is one past the last plant slot, so it has no
-						// entry in the parallel lists. Its edits change only fTotal and the quote
-						// total.
+						// entry in the parallel lists. Its edits change only fTotal, the quote
+						// total and the length the email and share texts give (sCount).
 						item1.nIndex = asObjectName.Count;
 						item1.nCount = nCount;
 						item1.sPrice = sPrice;
