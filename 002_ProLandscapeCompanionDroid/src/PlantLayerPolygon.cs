@@ -393,6 +393,8 @@ namespace ProLandscapeCompanion.Droid
 				sizef = 12.0f;
 			}
 
+			// The size the selected point is drawn at, for its selection ring below.
+			float fSelectedSize = sizef;
 			for (int np = 0; np < PointArray.Points.Count; np++)
 			{
 				// A coordinate of -1 marks a point that is not placed. These points are skipped
@@ -457,6 +459,8 @@ namespace ProLandscapeCompanion.Droid
 							sizef = 24.0f;
 						}
 					}
+					if (np == _pvf.nSelectIndex)
+						fSelectedSize = sizef;
 
 					if (PointArray.Type[np] == 2)
 					{
@@ -902,9 +906,9 @@ namespace ProLandscapeCompanion.Droid
 							{
 								canvas.DrawCircle((float)PointArray.Points[_pvf.nSelectIndex].X, (float)PointArray.Points[_pvf.nSelectIndex].Y, ntsize * 0.5f, imagePaint);
 								
-								// A tree's ring has the tree size of the scale, as drawn above.
+								// A tree's ring has the size its symbol was drawn at.
 								if (PointArray.Type[_pvf.nSelectIndex]==1)
-									canvas.DrawCircle((float)PointArray.Points[_pvf.nSelectIndex].X, (float)PointArray.Points[_pvf.nSelectIndex].Y, (ProPresenter.App.Settings.Scale4 ? 24f : ProPresenter.App.Settings.Scale3 ? 48f : ProPresenter.App.Settings.Scale2 ? 96f : ProPresenter.App.Settings.Scale1 ? 192f : sizef) * 0.5f, imagePaint);
+									canvas.DrawCircle((float)PointArray.Points[_pvf.nSelectIndex].X, (float)PointArray.Points[_pvf.nSelectIndex].Y, fSelectedSize * 0.5f, imagePaint);
 							}
 						}
 					}
