@@ -1,5 +1,5 @@
 // Stand-in of the vendor's servers the app talks to: the FTP server of the mobile database (built at start from
-// 001_ProPresenter/Data/mobile.sql and seed.sql) and the web server (catalogue images as blank placeholders,
+// ProPresenter/Data/mobile.sql and seed.sql) and the web server (catalogue images as blank placeholders,
 // reachability checks, the quote mail). Listens on 127.0.0.1 only; hosts entries point the code's names there.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
--- Stand-in of the vendor's mobile database content: a few rows of every table of 001_ProPresenter/Data/mobile.sql.
+-- Stand-in of the vendor's mobile database content: a few rows of every table of ProPresenter/Data/mobile.sql.
 INSERT INTO Categories VALUES (1, 'Trees'), (2, 'Tall Shrubs'), (3, 'Perennials'), (4, 'Hardscape');
 INSERT INTO SubCategories VALUES (11, 1, 'Deciduous Trees'), (12, 1, 'Evergreen Trees'), (21, 2, 'Flowering Shrubs'),
 	(31, 3, 'Sun Perennials'), (41, 4, 'Pavers'), (42, 4, 'Edging');
