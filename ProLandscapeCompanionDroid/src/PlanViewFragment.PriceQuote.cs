@@ -14,7 +14,7 @@ namespace ProLandscapeCompanion.Droid
 {
 	public partial class PlanViewFragment : MXFragmentView<InteractivePlan>
 	{
-		// Price quote state: ShowInstantProposal fills it; the editors, PDFQuote (.12) and EdgingPriceItem/er (.13) read it.
+		// Price quote state: ShowInstantProposal fills it; the editors, PDFQuote (QuoteEditors) and EdgingPriceItem/er (QuoteSizeAndPlanList) read it.
 		String sQuoteTitle, sBody, sName, sPrice, sSize, sCount, sNotes, sLine1, sLine2, sCurrency, txtContact1, txtContact2, txtContact3;
 		double fQuoteTotal, fTotal, nCount, nCurrency;
 		List<double> aiObjectCount, aiObjectPrice;
@@ -1390,7 +1390,7 @@ namespace ProLandscapeCompanion.Droid
 
 					DialogAdapter adapter = new DialogAdapter(this.View.Context, root, null);
 					proposalList.Adapter = adapter;
-					// A long press on a row opens its editors: quantity, price and size (.12) for a plant, the price (.13) for edging.
+					// A long press on a row opens its editors: quantity, price and size (QuoteEditors) for a plant, the price (QuoteSizeAndPlanList) for edging.
 					proposalList.ItemLongClick += (s, a) =>
 					{
 						e = adapter.ElementAtIndex(a.Position) as ImageStringElement;
