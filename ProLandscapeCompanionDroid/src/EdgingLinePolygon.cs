@@ -6,6 +6,7 @@ using Android.Graphics;
 using Android.Util;
 using Android.Widget;
 using Android.Views;
+using ProPresenter;
 
 namespace ProLandscapeCompanion.Droid
 {
@@ -195,9 +196,9 @@ namespace ProLandscapeCompanion.Droid
             paint.StrokeCap = Paint.Cap.Square;
             paint.Color = Android.Graphics.Color.Argb(127, 0, 0, 0);
             // Mode 8 tints the handles green and mode 7 leaves them grey.
-            if (_pvf.nDrawMode == 8)
+            if (_pvf.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT)
                 paint.Color = Android.Graphics.Color.Argb(127, 0, 100, 0);
-            if (_pvf.bPatternMode && (_pvf.nDrawMode == 7 || _pvf.nDrawMode == 8))
+            if (_pvf.bPatternMode && (_pvf.nDrawMode == (int)Constants.DrawModes.EDGING || _pvf.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT))
             {
                 for (int i = 0; i < this.Points.Count; i++)
                 {
@@ -217,7 +218,7 @@ namespace ProLandscapeCompanion.Droid
             }
             if (_pvf.nSelectIndex >= 0)
             {
-                if (_pvf.bPatternMode && (_pvf.nDrawMode == 7 || _pvf.nDrawMode == 8))
+                if (_pvf.bPatternMode && (_pvf.nDrawMode == (int)Constants.DrawModes.EDGING || _pvf.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT))
                 {
                     // The selection ring is drawn only if nSelectIndex is inside Points and does
                     // not point at a separator.
@@ -235,7 +236,7 @@ namespace ProLandscapeCompanion.Droid
 
             // midpoints here is the sample list of the last run, so runs are labelled only when
             // that run has at least two samples.
-            if ((_pvf.bPatternMode || ProPresenter.App.Settings.ShowText) && (_pvf.nDrawMode == 7 || _pvf.nDrawMode == 8 || ProPresenter.App.Settings.ShowText) && _pvf.edgingPoints != null && _pvf.edgingPoints.Count > 1 && midpoints != null && midpoints.Count > 1 && midPa != null && midPa.Count > 0)
+            if ((_pvf.bPatternMode || ProPresenter.App.Settings.ShowText) && (_pvf.nDrawMode == (int)Constants.DrawModes.EDGING || _pvf.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT || ProPresenter.App.Settings.ShowText) && _pvf.edgingPoints != null && _pvf.edgingPoints.Count > 1 && midpoints != null && midpoints.Count > 1 && midPa != null && midPa.Count > 0)
             {
                 paint.Color = Android.Graphics.Color.Argb(200, 0, 0, 0);
                 paint.TextSize = 26;

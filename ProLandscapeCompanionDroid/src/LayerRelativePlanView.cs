@@ -22,6 +22,7 @@ using Java.Text;
 using Android.Hardware;
 using Android.Util;
 using Java.Lang;
+using ProPresenter;
 
 
 
@@ -151,11 +152,11 @@ namespace ProLandscapeCompanion.Droid
                     // Property lines: mode 1 adds points and mode 2 edits them. The steps below
                     // must run in order: split into sections, snap, hit-test vertices, hit-test
                     // move handles, hit-test midpoints, then add.
-                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == 1 || _pvf.nDrawMode == 2))
+                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINE || _pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT))
                     {
 
-                        if ((_pvf.nDrawMode == 1 || _pvf.nDrawMode == 2) && _pvf.propertyPoints == null) _pvf.propertyPoints = new List<Point>();
-                        if ((_pvf.nDrawMode == 1 || _pvf.nDrawMode == 2) && _pvf.propertyPoints != null && _pvf.propertyPoints.Count > 0 && _pvf.Ppa == null) _pvf.Ppa = new List<PointArray>();
+                        if ((_pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINE || _pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT) && _pvf.propertyPoints == null) _pvf.propertyPoints = new List<Point>();
+                        if ((_pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINE || _pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT) && _pvf.propertyPoints != null && _pvf.propertyPoints.Count > 0 && _pvf.Ppa == null) _pvf.Ppa = new List<PointArray>();
 
 
 
@@ -163,7 +164,7 @@ namespace ProLandscapeCompanion.Droid
                         // Rebuilds Ppa from the flat point list. A point at (-1,-1) marks the end
                         // of a shape. For example, [A,B,(-1,-1),C] becomes [[A,B],[C]]. A trailing
                         // (-1,-1) does not open an empty section.
-                        if ((_pvf.nDrawMode == 1 || _pvf.nDrawMode == 2) && _pvf.propertyPoints != null && _pvf.propertyPoints.Count > 1 && _pvf.Ppa != null)        // read in all points for shapes
+                        if ((_pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINE || _pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT) && _pvf.propertyPoints != null && _pvf.propertyPoints.Count > 1 && _pvf.Ppa != null)        // read in all points for shapes
                         {
                             _pvf.Ppa.Clear();
                             PointArray intPointArray = new PointArray();
@@ -263,7 +264,7 @@ namespace ProLandscapeCompanion.Droid
                         // In edit mode, the handle used to move a whole shape sits 70 px up and to
                         // the left of each section's first point. The hit box for this handle is
                         // larger than the vertex box.
-                        if (_pvf.propertyPoints.Count > 1 && _pvf.nDrawMode == 2)
+                        if (_pvf.propertyPoints.Count > 1 && _pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT)
                         {
                             float fFingerSize = 40;
                             if (ProPresenter.App.Settings.Scale1) fFingerSize = 30;
@@ -310,7 +311,7 @@ namespace ProLandscapeCompanion.Droid
 
                         // Midpoint hit test. Runs only in edit mode and only when no vertex was
                         // hit.
-                        if (!_pvf.bSelect && _pvf.propertyPoints != null && _pvf.propertyPoints.Count > 1 && _pvf.propertyMidPoints != null && _pvf.propertyMidPoints.Count > 1 && _pvf.nDrawMode == 2)
+                        if (!_pvf.bSelect && _pvf.propertyPoints != null && _pvf.propertyPoints.Count > 1 && _pvf.propertyMidPoints != null && _pvf.propertyMidPoints.Count > 1 && _pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT)
                         {
                             Point ptT = new Point();
                             for (int nCount = 0; nCount < _pvf.propertyMidPoints.Count; nCount++)
@@ -423,7 +424,7 @@ namespace ProLandscapeCompanion.Droid
 
                         // Draw mode adds the tap as a new vertex only when nothing was selected
                         // and the point lies strictly inside child 0.
-                        if (!_pvf.bSelect && _pvf.nDrawMode == 1)
+                        if (!_pvf.bSelect && _pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINE)
                         {
                             if (pt.X > 0 && pt.Y > 0 && pt.X < this.GetChildAt(0).Width && pt.Y < this.GetChildAt(0).Height)
                             {
@@ -487,17 +488,17 @@ namespace ProLandscapeCompanion.Droid
                     // House outline. Same sequence as the property branch: mode 3 adds points,
                     // mode 4 edits them, and the data lives in housePoints, Hpa and
                     // houseMidPoints.
-                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == 3 || _pvf.nDrawMode == 4))
+                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINE || _pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT))
                     {
 
-                        if ((_pvf.nDrawMode == 3 || _pvf.nDrawMode == 4) && _pvf.housePoints == null) _pvf.housePoints = new List<Point>();
-                        if ((_pvf.nDrawMode == 3 || _pvf.nDrawMode == 4) && _pvf.housePoints != null && _pvf.housePoints.Count > 0 && _pvf.Hpa == null) _pvf.Hpa = new List<PointArray>();
+                        if ((_pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINE || _pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT) && _pvf.housePoints == null) _pvf.housePoints = new List<Point>();
+                        if ((_pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINE || _pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT) && _pvf.housePoints != null && _pvf.housePoints.Count > 0 && _pvf.Hpa == null) _pvf.Hpa = new List<PointArray>();
 
 
 
                         // Splits housePoints into Hpa sections at each (-1,-1) terminator, as for
                         // property points.
-                        if ((_pvf.nDrawMode == 3 || _pvf.nDrawMode == 4) && _pvf.housePoints != null && _pvf.housePoints.Count > 1 && _pvf.Hpa != null)        // read in all points for shapes
+                        if ((_pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINE || _pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT) && _pvf.housePoints != null && _pvf.housePoints.Count > 1 && _pvf.Hpa != null)        // read in all points for shapes
                         {
                             _pvf.Hpa.Clear();
                             PointArray intPointArray = new PointArray();
@@ -584,7 +585,7 @@ namespace ProLandscapeCompanion.Droid
 
                         // Whole-shape handle, 70 px up and left of each house section's first
                         // point.
-                        if (_pvf.housePoints.Count > 1 && _pvf.nDrawMode == 4)
+                        if (_pvf.housePoints.Count > 1 && _pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT)
                         {
                             float fFingerSize = 40;
                             if (ProPresenter.App.Settings.Scale1) fFingerSize = 30;
@@ -626,7 +627,7 @@ namespace ProLandscapeCompanion.Droid
 
                         // House midpoint hit test. A match splits the segment by inserting the
                         // midpoint.
-                        if (!_pvf.bSelect && _pvf.housePoints != null && _pvf.housePoints.Count > 1 && _pvf.houseMidPoints != null && _pvf.houseMidPoints.Count > 1 && _pvf.nDrawMode == 4)
+                        if (!_pvf.bSelect && _pvf.housePoints != null && _pvf.housePoints.Count > 1 && _pvf.houseMidPoints != null && _pvf.houseMidPoints.Count > 1 && _pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT)
                         {
                             Point ptT = new Point();
                             for (int nCount = 0; nCount < _pvf.houseMidPoints.Count; nCount++)
@@ -729,7 +730,7 @@ namespace ProLandscapeCompanion.Droid
 
                         // Mode 3 appends the tap only when nothing was hit and the point lies
                         // inside child 0.
-                        if (!_pvf.bSelect && _pvf.nDrawMode == 3)
+                        if (!_pvf.bSelect && _pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINE)
                         {
                             if (pt.X > 0 && pt.Y > 0 && pt.X < this.GetChildAt(0).Width && pt.Y < this.GetChildAt(0).Height)
                             {
@@ -779,14 +780,14 @@ namespace ProLandscapeCompanion.Droid
                     }
 
                     // Paver areas. Mode 9 adds points, and mode 10 edits them.
-                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == 9 || _pvf.nDrawMode == 10))
+                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == (int)Constants.DrawModes.PAVER || _pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT))
                     {
 
-                        if ((_pvf.nDrawMode == 9 || _pvf.nDrawMode == 10) && _pvf.paverPoints == null) _pvf.paverPoints = new List<Point>();
-                        if ((_pvf.nDrawMode == 9 || _pvf.nDrawMode == 10) && _pvf.paverPoints != null && _pvf.paverPoints.Count > 0 && _pvf.Vpa == null) _pvf.Vpa = new List<PointArray>();
+                        if ((_pvf.nDrawMode == (int)Constants.DrawModes.PAVER || _pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT) && _pvf.paverPoints == null) _pvf.paverPoints = new List<Point>();
+                        if ((_pvf.nDrawMode == (int)Constants.DrawModes.PAVER || _pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT) && _pvf.paverPoints != null && _pvf.paverPoints.Count > 0 && _pvf.Vpa == null) _pvf.Vpa = new List<PointArray>();
 
                         // Splits paverPoints into Vpa sections at each (-1,-1) terminator.
-                        if ((_pvf.nDrawMode == 9 || _pvf.nDrawMode == 10) && _pvf.paverPoints != null && _pvf.paverPoints.Count > 1 && _pvf.Vpa != null)        // read in all points for shapes
+                        if ((_pvf.nDrawMode == (int)Constants.DrawModes.PAVER || _pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT) && _pvf.paverPoints != null && _pvf.paverPoints.Count > 1 && _pvf.Vpa != null)        // read in all points for shapes
                         {
                             _pvf.Vpa.Clear();
                             PointArray intPointArray = new PointArray();
@@ -873,7 +874,7 @@ namespace ProLandscapeCompanion.Droid
 
                         // Whole-shape handle for paver sections, 70 px up and left of each
                         // section's first point.
-                        if (_pvf.paverPoints.Count > 1 && _pvf.nDrawMode == 10)
+                        if (_pvf.paverPoints.Count > 1 && _pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT)
                         {
                             float fFingerSize = 40;
                             if (ProPresenter.App.Settings.Scale1) fFingerSize = 30;
@@ -911,7 +912,7 @@ namespace ProLandscapeCompanion.Droid
 
 
                         // Paver midpoint hit test. A match splits the segment.
-                        if (!_pvf.bSelect && _pvf.paverPoints != null && _pvf.paverPoints.Count > 1 && _pvf.paverMidPoints != null && _pvf.paverMidPoints.Count > 1 && _pvf.nDrawMode == 10)
+                        if (!_pvf.bSelect && _pvf.paverPoints != null && _pvf.paverPoints.Count > 1 && _pvf.paverMidPoints != null && _pvf.paverMidPoints.Count > 1 && _pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT)
                         {
                             Point ptT = new Point();
                             for (int nCount = 0; nCount < _pvf.paverMidPoints.Count; nCount++)
@@ -1010,7 +1011,7 @@ namespace ProLandscapeCompanion.Droid
 
                         // Mode 9 appends the tap only when nothing was hit and the point lies
                         // inside child 0.
-                        if (!_pvf.bSelect && _pvf.nDrawMode == 9)
+                        if (!_pvf.bSelect && _pvf.nDrawMode == (int)Constants.DrawModes.PAVER)
                         {
                             if (pt.X > 0 && pt.Y > 0 && pt.X < this.GetChildAt(0).Width && pt.Y < this.GetChildAt(0).Height)
                             {
@@ -1065,14 +1066,14 @@ namespace ProLandscapeCompanion.Droid
 
                     // Edging. Mode 7 adds points, and mode 8 edits them. Edging has no midpoint
                     // splitting here.
-                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == 7 || _pvf.nDrawMode == 8))
+                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == (int)Constants.DrawModes.EDGING || _pvf.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT))
                     {
 
-                        if ((_pvf.nDrawMode == 7 || _pvf.nDrawMode == 8) && _pvf.edgingPoints == null) _pvf.edgingPoints = new List<Point>();
-                        if ((_pvf.nDrawMode == 7 || _pvf.nDrawMode == 8) && _pvf.edgingPoints != null && _pvf.edgingPoints.Count > 0 && _pvf.Epa == null) _pvf.Epa = new List<PointArray>();
+                        if ((_pvf.nDrawMode == (int)Constants.DrawModes.EDGING || _pvf.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT) && _pvf.edgingPoints == null) _pvf.edgingPoints = new List<Point>();
+                        if ((_pvf.nDrawMode == (int)Constants.DrawModes.EDGING || _pvf.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT) && _pvf.edgingPoints != null && _pvf.edgingPoints.Count > 0 && _pvf.Epa == null) _pvf.Epa = new List<PointArray>();
 
                         // Splits edgingPoints into Epa sections at each (-1,-1) terminator.
-                        if ((_pvf.nDrawMode == 7 || _pvf.nDrawMode == 8) && _pvf.edgingPoints != null && _pvf.edgingPoints.Count > 1 && _pvf.Epa != null)        // read in all points for shapes
+                        if ((_pvf.nDrawMode == (int)Constants.DrawModes.EDGING || _pvf.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT) && _pvf.edgingPoints != null && _pvf.edgingPoints.Count > 1 && _pvf.Epa != null)        // read in all points for shapes
                         {
                             _pvf.Epa.Clear();
                             PointArray intPointArray = new PointArray();
@@ -1156,7 +1157,7 @@ namespace ProLandscapeCompanion.Droid
 
                         // Whole-shape handle for edging sections. Epa is rebuilt with
                         // BuildEdgeArray, which takes no CloseShape argument.
-                        if (_pvf.edgingPoints.Count > 1 && _pvf.nDrawMode == 8)
+                        if (_pvf.edgingPoints.Count > 1 && _pvf.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT)
                         {
                             float fFingerSize = 40;
                             if (ProPresenter.App.Settings.Scale1) fFingerSize = 30;
@@ -1197,7 +1198,7 @@ namespace ProLandscapeCompanion.Droid
 
                         // Mode 7 appends the tap only when nothing was hit and the point lies
                         // inside child 0.
-                        if (!_pvf.bSelect && _pvf.nDrawMode == 7)
+                        if (!_pvf.bSelect && _pvf.nDrawMode == (int)Constants.DrawModes.EDGING)
                         {
                             if (pt.X > 0 && pt.Y > 0 && pt.X < this.GetChildAt(0).Width && pt.Y < this.GetChildAt(0).Height)
                             {
@@ -1254,10 +1255,10 @@ namespace ProLandscapeCompanion.Droid
                     // keeps six parallel lists: Points, Type, Name, ObjectID, ColorID and
                     // SymbolID. Every add, remove or insert must touch all six at the same index,
                     // or the attributes drift onto the wrong symbols.
-                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == 5 || _pvf.nDrawMode == 6))
+                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == (int)Constants.DrawModes.PLANT || _pvf.nDrawMode == (int)Constants.DrawModes.PLANTEDIT))
                     {
 
-                        if ((_pvf.nDrawMode == 5 || _pvf.nDrawMode == 6) && _pvf.plantArray == null)
+                        if ((_pvf.nDrawMode == (int)Constants.DrawModes.PLANT || _pvf.nDrawMode == (int)Constants.DrawModes.PLANTEDIT) && _pvf.plantArray == null)
                         {
                             _pvf.plantArray = new PlantPointArray();
                         }
@@ -1318,7 +1319,7 @@ namespace ProLandscapeCompanion.Droid
 
                         // A new symbol takes its attributes from the current app settings, and
                         // those settings also become the current selection.
-                        if (!_pvf.bSelect && _pvf.nDrawMode == 5)
+                        if (!_pvf.bSelect && _pvf.nDrawMode == (int)Constants.DrawModes.PLANT)
                         {
                             if (pt.X > 0 && pt.Y > 0 && pt.X < this.GetChildAt(0).Width && pt.Y < this.GetChildAt(0).Height)
                             {
@@ -1391,9 +1392,9 @@ namespace ProLandscapeCompanion.Droid
 
                 case MotionEventActions.Move:
 
-                    if (_pvf.bPatternMode && ptrcount < 2 && _pvf.nDrawMode == 2 && _pvf.Ppa != null)
+                    if (_pvf.bPatternMode && ptrcount < 2 && _pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT && _pvf.Ppa != null)
                     {
-                        if (_pvf.bMove && _pvf.nDrawMode == 2 && _pvf.propertyPoints != null && _pvf.propertyPoints.Count > 0 && _pvf.movePoint.X != -1
+                        if (_pvf.bMove && _pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT && _pvf.propertyPoints != null && _pvf.propertyPoints.Count > 0 && _pvf.movePoint.X != -1
                             && _pvf.movePoint.Y != -1 && _pvf.propertyPolygon != null)
                         {
                             Point ptC = new Point(pt.X, pt.Y);
@@ -1462,11 +1463,11 @@ namespace ProLandscapeCompanion.Droid
                         }
                     }
 
-                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == 1 || _pvf.nDrawMode == 2))
+                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINE || _pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT))
                     {
                         // In edit mode, a drag that did not start on a vertex or midpoint does
                         // nothing.
-                        if (!_pvf.bSelect && _pvf.nDrawMode == 2) break;
+                        if (!_pvf.bSelect && _pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT) break;
                         if (_pvf.propertyPoints != null && _pvf.propertyPoints.Count > 0)
                         {
                             Point ptc = new Point(pt.X, pt.Y);
@@ -1565,10 +1566,10 @@ namespace ProLandscapeCompanion.Droid
 
 
 
-                    if (_pvf.bPatternMode && ptrcount < 2 && _pvf.nDrawMode == 4 && _pvf.Hpa != null)
+                    if (_pvf.bPatternMode && ptrcount < 2 && _pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT && _pvf.Hpa != null)
                     {
 
-                        if (_pvf.bMove && _pvf.nDrawMode == 4 && _pvf.housePoints != null && _pvf.housePoints.Count > 0 && _pvf.movePoint.X != -1
+                        if (_pvf.bMove && _pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT && _pvf.housePoints != null && _pvf.housePoints.Count > 0 && _pvf.movePoint.X != -1
                             && _pvf.movePoint.Y != -1 && _pvf.housePolygon != null)
                         {
                             Point ptC = new Point(pt.X, pt.Y);
@@ -1637,12 +1638,12 @@ namespace ProLandscapeCompanion.Droid
                         }
                     }
 
-                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == 3 || _pvf.nDrawMode == 4))
+                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINE || _pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT))
                     {
 
                         // Drag editing of house vertices. This follows the same replace-at-index
                         // rule as property lines.
-                        if (!_pvf.bSelect && _pvf.nDrawMode == 4) break;
+                        if (!_pvf.bSelect && _pvf.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT) break;
                         if (_pvf.housePoints != null && _pvf.housePoints.Count > 0)
                         {
                             Point ptc = new Point(pt.X, pt.Y);
@@ -1730,10 +1731,10 @@ namespace ProLandscapeCompanion.Droid
 
 
 
-                    if (_pvf.bPatternMode && ptrcount < 2 && _pvf.nDrawMode == 10 && _pvf.Vpa != null)
+                    if (_pvf.bPatternMode && ptrcount < 2 && _pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT && _pvf.Vpa != null)
                     {
 
-                        if (_pvf.bMove && _pvf.nDrawMode == 10 && _pvf.paverPoints != null && _pvf.paverPoints.Count > 0 && _pvf.movePoint.X != -1
+                        if (_pvf.bMove && _pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT && _pvf.paverPoints != null && _pvf.paverPoints.Count > 0 && _pvf.movePoint.X != -1
                             && _pvf.movePoint.Y != -1 && _pvf.paverPolygon != null)
                         {
                             Point ptC = new Point(pt.X, pt.Y);
@@ -1800,11 +1801,11 @@ namespace ProLandscapeCompanion.Droid
                         }
                     }
 
-                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == 9 || _pvf.nDrawMode == 10))
+                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == (int)Constants.DrawModes.PAVER || _pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT))
                     {
 
                         // Drag editing of paver vertices, with the same rules.
-                        if (!_pvf.bSelect && _pvf.nDrawMode == 10) break;
+                        if (!_pvf.bSelect && _pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT) break;
                         if (_pvf.paverPoints != null && _pvf.paverPoints.Count > 0)
                         {
                             Point ptc = new Point(pt.X, pt.Y);
@@ -1885,9 +1886,9 @@ namespace ProLandscapeCompanion.Droid
 
 
 
-                    if (_pvf.bPatternMode && ptrcount < 2 && _pvf.nDrawMode == 8 && _pvf.Epa != null)
+                    if (_pvf.bPatternMode && ptrcount < 2 && _pvf.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT && _pvf.Epa != null)
                     {
-                        if (_pvf.bMove && _pvf.nDrawMode == 8 && _pvf.edgingPoints != null && _pvf.edgingPoints.Count > 0 && _pvf.movePoint.X != -1
+                        if (_pvf.bMove && _pvf.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT && _pvf.edgingPoints != null && _pvf.edgingPoints.Count > 0 && _pvf.movePoint.X != -1
                             && _pvf.movePoint.Y != -1 && _pvf.edgingPolygon != null)
                         {
                             Point ptC = new Point(pt.X, pt.Y);
@@ -1954,12 +1955,12 @@ namespace ProLandscapeCompanion.Droid
                         }
                     }
 
-                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == 7 || _pvf.nDrawMode == 8))
+                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == (int)Constants.DrawModes.EDGING || _pvf.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT))
                     {
 
                         // Drag editing of edging vertices. No midpoints are rebuilt here, only
                         // Epa.
-                        if (!_pvf.bSelect && _pvf.nDrawMode == 8) break;
+                        if (!_pvf.bSelect && _pvf.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT) break;
                         if (_pvf.edgingPoints != null && _pvf.edgingPoints.Count > 0)
                         {
                             Point ptc = new Point(pt.X, pt.Y);
@@ -2013,12 +2014,12 @@ namespace ProLandscapeCompanion.Droid
 
 
 
-                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == 5 || _pvf.nDrawMode == 6))
+                    if (_pvf.bPatternMode && ptrcount < 2 && (_pvf.nDrawMode == (int)Constants.DrawModes.PLANT || _pvf.nDrawMode == (int)Constants.DrawModes.PLANTEDIT))
                     {
                         // Symbol dragging. The selected symbol's entries are removed from all six
                         // lists and reinserted at the same index with the stored current
                         // attributes. This keeps the lists aligned.
-                        if (!_pvf.bSelect && _pvf.nDrawMode == 6) break;
+                        if (!_pvf.bSelect && _pvf.nDrawMode == (int)Constants.DrawModes.PLANTEDIT) break;
                         if (_pvf.plantArray.Points != null && _pvf.plantArray.Points.Count > 0)
                         {
                             Point ptc = new Point(pt.X, pt.Y);

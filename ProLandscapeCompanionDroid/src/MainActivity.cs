@@ -1257,135 +1257,135 @@ Xamarin.Essentials.Email.ComposeAsync(message);
                     if (planView == null)
                         return false;
 
-                    if (planView.nDrawMode == 0 || planView.nDrawMode == -1)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.NONE || planView.nDrawMode == -1)
                         return false;
 
-                    if (planView.nDrawMode == 1)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINE)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
-                        planView.nDrawMode = 2;
+                        planView.nDrawMode = (int)Constants.DrawModes.PROPERTYLINEEDIT;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
                         if (App._lastcontext != null && planView.propertyPolygon != null && planView.propertyPoints.Count > 1) Toast.MakeText(App._lastcontext, "Edit Mode Selected", ToastLength.Short).Show();
                     }
-                    else if (planView.nDrawMode == 2)
+                    else if (planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
-                        planView.nDrawMode = 1;
+                        planView.nDrawMode = (int)Constants.DrawModes.PROPERTYLINE;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
                         if (App._lastcontext != null) Toast.MakeText(App._lastcontext, "Draw Mode Selected", ToastLength.Short).Show();
                     }
 
-                    if (planView.nDrawMode == 1 || planView.nDrawMode == 2)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINE || planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT)
                     {
                         if (planView.propertyPolygon != null) planView.propertyPolygon.Invalidate();
                         if (planView.propertyPolygon == null || planView.propertyPoints.Count < 2)
                         {
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                            planView.nDrawMode = 1;
+                            planView.nDrawMode = (int)Constants.DrawModes.PROPERTYLINE;
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         }
                     }
 
-                    if (planView.nDrawMode == 3)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.HOUSELINE)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
-                        planView.nDrawMode = 4;
+                        planView.nDrawMode = (int)Constants.DrawModes.HOUSELINEEDIT;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
                         if (App._lastcontext != null && planView.housePolygon != null && planView.housePoints.Count > 1) Toast.MakeText(App._lastcontext, "Edit Mode Selected", ToastLength.Short).Show();
                     }
-                    else if (planView.nDrawMode == 4)
+                    else if (planView.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
-                        planView.nDrawMode = 3;
+                        planView.nDrawMode = (int)Constants.DrawModes.HOUSELINE;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
                         if (App._lastcontext != null) Toast.MakeText(App._lastcontext, "Draw Mode Selected", ToastLength.Short).Show();
                     }
 
-                    if (planView.nDrawMode == 3 || planView.nDrawMode == 4)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.HOUSELINE || planView.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT)
                     {
                         if (planView.housePolygon != null) planView.housePolygon.Invalidate();
                         if (planView.housePolygon == null || planView.housePoints.Count < 2)
                         {
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                            planView.nDrawMode = 3;
+                            planView.nDrawMode = (int)Constants.DrawModes.HOUSELINE;
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         }
                     }
 
-                    if (planView.nDrawMode == 9)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PAVER)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
-                        planView.nDrawMode = 10;
+                        planView.nDrawMode = (int)Constants.DrawModes.PAVEREDIT;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
                         if (App._lastcontext != null && planView.paverPolygon != null && planView.paverPoints.Count > 1) Toast.MakeText(App._lastcontext, "Edit Mode Selected", ToastLength.Short).Show();
                     }
-                    else if (planView.nDrawMode == 10)
+                    else if (planView.nDrawMode == (int)Constants.DrawModes.PAVEREDIT)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
-                        planView.nDrawMode = 9;
+                        planView.nDrawMode = (int)Constants.DrawModes.PAVER;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
                         if (App._lastcontext != null) Toast.MakeText(App._lastcontext, "Draw Mode Selected", ToastLength.Short).Show();
                     }
 
-                    if (planView.nDrawMode == 9 || planView.nDrawMode == 10)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PAVER || planView.nDrawMode == (int)Constants.DrawModes.PAVEREDIT)
                     {
                         if (planView.paverPolygon != null) planView.paverPolygon.Invalidate();
                         if (planView.paverPolygon == null || planView.paverPoints.Count < 2)
                         {
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                            planView.nDrawMode = 9;
+                            planView.nDrawMode = (int)Constants.DrawModes.PAVER;
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         }
                     }
 
-                    if (planView.nDrawMode == 7)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.EDGING)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
-                        planView.nDrawMode = 8;
+                        planView.nDrawMode = (int)Constants.DrawModes.EDGINGEDIT;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
                         if (App._lastcontext != null && planView.edgingPolygon != null && planView.edgingPoints.Count > 1) Toast.MakeText(App._lastcontext, "Edit Mode Selected", ToastLength.Short).Show();
                     }
-                    else if (planView.nDrawMode == 8)
+                    else if (planView.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
-                        planView.nDrawMode = 7;
+                        planView.nDrawMode = (int)Constants.DrawModes.EDGING;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
                         if (App._lastcontext != null) Toast.MakeText(App._lastcontext, "Draw Mode Selected", ToastLength.Short).Show();
                     }
 
-                    if (planView.nDrawMode == 7 || planView.nDrawMode == 8)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.EDGING || planView.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT)
                     {
                         if (planView.edgingPolygon != null) planView.edgingPolygon.Invalidate();
                         if (planView.edgingPolygon == null || planView.edgingPoints.Count < 2)
                         {
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                            planView.nDrawMode = 7;
+                            planView.nDrawMode = (int)Constants.DrawModes.EDGING;
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         }
                     }
 
-                    if (planView.nDrawMode == 5)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PLANT)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
-                        planView.nDrawMode = 6;
+                        planView.nDrawMode = (int)Constants.DrawModes.PLANTEDIT;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
                         if (App._lastcontext != null && planView.plantPolygon != null) Toast.MakeText(App._lastcontext, "Edit Mode Selected", ToastLength.Short).Show();
                     }
-                    else if (planView.nDrawMode == 6)
+                    else if (planView.nDrawMode == (int)Constants.DrawModes.PLANTEDIT)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
-                        planView.nDrawMode = 5;
+                        planView.nDrawMode = (int)Constants.DrawModes.PLANT;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
                         if (App._lastcontext != null) Toast.MakeText(App._lastcontext, "Draw Mode Selected", ToastLength.Short).Show();
                     }
 
-                    if (planView.nDrawMode == 5 || planView.nDrawMode == 6)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PLANT || planView.nDrawMode == (int)Constants.DrawModes.PLANTEDIT)
                     {
                         if (planView.plantPolygon != null) planView.plantPolygon.Invalidate();
                         if (planView.plantPolygon == null)
                         {
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                            planView.nDrawMode = 5;
+                            planView.nDrawMode = (int)Constants.DrawModes.PLANT;
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         }
                     }
@@ -1397,139 +1397,139 @@ Xamarin.Essentials.Email.ComposeAsync(message);
                     if (planView == null)
                         return false;
 
-                    if (planView.nDrawMode == 0 || planView.nDrawMode == -1)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.NONE || planView.nDrawMode == -1)
                         return false;
 
-                    if (planView.nDrawMode == 2)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                        planView.nDrawMode = 1;
+                        planView.nDrawMode = (int)Constants.DrawModes.PROPERTYLINE;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         if (App._lastcontext != null) Toast.MakeText(App._lastcontext, "Draw Mode Selected", ToastLength.Short).Show();
                     }
-                    else if (planView.nDrawMode == 1)
+                    else if (planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINE)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
-                        planView.nDrawMode = 2;
+                        planView.nDrawMode = (int)Constants.DrawModes.PROPERTYLINEEDIT;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
                         if (App._lastcontext != null && planView.propertyPolygon != null && planView.propertyPoints.Count > 1) Toast.MakeText(App._lastcontext, "Edit Mode Selected", ToastLength.Short).Show();
                     }
 
-                    if (planView.nDrawMode == 1 || planView.nDrawMode == 2)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINE || planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT)
                     {
                         if (planView.propertyPolygon != null) planView.propertyPolygon.Invalidate();
                         if (planView.propertyPolygon == null || planView.propertyPoints.Count < 2)
                         {
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                            planView.nDrawMode = 1;
+                            planView.nDrawMode = (int)Constants.DrawModes.PROPERTYLINE;
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                             Toast.MakeText(App._lastcontext, "Edit Mode not available if no property lines are drawn", ToastLength.Long).Show();
                         }
                     }
 
-                    if (planView.nDrawMode == 4)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                        planView.nDrawMode = 3;
+                        planView.nDrawMode = (int)Constants.DrawModes.HOUSELINE;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         if (App._lastcontext != null) Toast.MakeText(App._lastcontext, "Draw Mode Selected", ToastLength.Short).Show();
                     }
-                    else if (planView.nDrawMode == 3)
+                    else if (planView.nDrawMode == (int)Constants.DrawModes.HOUSELINE)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
-                        planView.nDrawMode = 4;
+                        planView.nDrawMode = (int)Constants.DrawModes.HOUSELINEEDIT;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
                         if (App._lastcontext != null && planView.housePolygon != null && planView.housePoints.Count > 1) Toast.MakeText(App._lastcontext, "Edit Mode Selected", ToastLength.Short).Show();
                     }
 
-                    if (planView.nDrawMode == 3 || planView.nDrawMode == 4)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.HOUSELINE || planView.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT)
                     {
                         if (planView.housePolygon != null) planView.housePolygon.Invalidate();
                         if (planView.housePolygon == null || planView.housePoints.Count < 2)
                         {
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                            planView.nDrawMode = 3;
+                            planView.nDrawMode = (int)Constants.DrawModes.HOUSELINE;
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                             Toast.MakeText(App._lastcontext, "Edit Mode not available if no house lines are drawn", ToastLength.Long).Show();
                         }
                     }
 
-                    if (planView.nDrawMode == 10)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PAVEREDIT)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                        planView.nDrawMode = 9;
+                        planView.nDrawMode = (int)Constants.DrawModes.PAVER;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         if (App._lastcontext != null) Toast.MakeText(App._lastcontext, "Draw Mode Selected", ToastLength.Short).Show();
                     }
-                    else if (planView.nDrawMode == 9)
+                    else if (planView.nDrawMode == (int)Constants.DrawModes.PAVER)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
-                        planView.nDrawMode = 10;
+                        planView.nDrawMode = (int)Constants.DrawModes.PAVEREDIT;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
                         if (App._lastcontext != null && planView.paverPolygon != null && planView.paverPoints.Count > 1) Toast.MakeText(App._lastcontext, "Edit Mode Selected", ToastLength.Short).Show();
                     }
 
-                    if (planView.nDrawMode == 9 || planView.nDrawMode == 10)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PAVER || planView.nDrawMode == (int)Constants.DrawModes.PAVEREDIT)
                     {
                         if (planView.paverPolygon != null) planView.paverPolygon.Invalidate();
                         if (planView.paverPolygon == null || planView.paverPoints.Count < 2)
                         {
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                            planView.nDrawMode = 9;
+                            planView.nDrawMode = (int)Constants.DrawModes.PAVER;
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                             Toast.MakeText(App._lastcontext, "Edit Mode not available if no paver lines are drawn", ToastLength.Long).Show();
                         }
                     }
 
-                    if (planView.nDrawMode == 8)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                        planView.nDrawMode = 7;
+                        planView.nDrawMode = (int)Constants.DrawModes.EDGING;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         if (App._lastcontext != null) Toast.MakeText(App._lastcontext, "Draw Mode Selected", ToastLength.Short).Show();
                     }
-                    else if (planView.nDrawMode == 7)
+                    else if (planView.nDrawMode == (int)Constants.DrawModes.EDGING)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
-                        planView.nDrawMode = 8;
+                        planView.nDrawMode = (int)Constants.DrawModes.EDGINGEDIT;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
                         if (App._lastcontext != null && planView.edgingPolygon != null && planView.edgingPoints.Count > 1) Toast.MakeText(App._lastcontext, "Edit Mode Selected", ToastLength.Short).Show();
                     }
 
-                    if (planView.nDrawMode == 7 || planView.nDrawMode == 8)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.EDGING || planView.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT)
                     {
                         if (planView.edgingPolygon != null) planView.edgingPolygon.Invalidate();
                         if (planView.edgingPolygon == null || planView.edgingPoints.Count < 2)
                         {
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                            planView.nDrawMode = 7;
+                            planView.nDrawMode = (int)Constants.DrawModes.EDGING;
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                             Toast.MakeText(App._lastcontext, "Edit Mode not available if no edging lines are drawn", ToastLength.Long).Show();
                         }
                     }
 
-                    if (planView.nDrawMode == 6)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PLANTEDIT)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                        planView.nDrawMode = 5;
+                        planView.nDrawMode = (int)Constants.DrawModes.PLANT;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         if (App._lastcontext != null) Toast.MakeText(App._lastcontext, "Draw Mode Selected", ToastLength.Short).Show();
                     }
-                    else if (planView.nDrawMode == 5)
+                    else if (planView.nDrawMode == (int)Constants.DrawModes.PLANT)
                     {
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
-                        planView.nDrawMode = 6;
+                        planView.nDrawMode = (int)Constants.DrawModes.PLANTEDIT;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
                         if (App._lastcontext != null && planView.plantPolygon != null) Toast.MakeText(App._lastcontext, "Edit Mode Selected", ToastLength.Short).Show();
                     }
 
-                    if (planView.nDrawMode == 5 || planView.nDrawMode == 6)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PLANT || planView.nDrawMode == (int)Constants.DrawModes.PLANTEDIT)
                     {
                         if (planView.plantPolygon != null) planView.plantPolygon.Invalidate();
                         if (planView.plantPolygon == null)
                         {
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                            planView.nDrawMode = 5;
+                            planView.nDrawMode = (int)Constants.DrawModes.PLANT;
                             _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                             Toast.MakeText(App._lastcontext, "Edit Mode not available if no symbols are drawn", ToastLength.Long).Show();
                         }
@@ -1542,16 +1542,16 @@ Xamarin.Essentials.Email.ComposeAsync(message);
                     if (planView == null)
                         return false;
 
-                    if (planView.nDrawMode == 0 || planView.nDrawMode == -1)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.NONE || planView.nDrawMode == -1)
                         return false;
 
-                    if (planView.nDrawMode == 1 || planView.nDrawMode == 2)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINE || planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT)
                     {
                         planView.CloseShape(planView.nDrawMode);
                         if (planView.propertyPolygon != null) planView.propertyPolygon.Invalidate();
                     }
 
-                    if (planView.nDrawMode == 3 || planView.nDrawMode == 4)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.HOUSELINE || planView.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT)
                     {
                         planView.CloseShape(planView.nDrawMode);
                         if (planView.housePolygon != null) planView.housePolygon.Invalidate();
@@ -1564,41 +1564,41 @@ Xamarin.Essentials.Email.ComposeAsync(message);
                     if (planView == null)
                         return false;
 
-                    if (planView.nDrawMode == 0 || planView.nDrawMode == -1)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.NONE || planView.nDrawMode == -1)
                         return false;
 
-                    if (planView.nDrawMode == 1 || planView.nDrawMode == 2)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINE || planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT)
                     {
                         planView.AddNewShape(planView.nDrawMode);
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                        planView.nDrawMode = 1;
+                        planView.nDrawMode = (int)Constants.DrawModes.PROPERTYLINE;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         if (planView.propertyPolygon != null) planView.propertyPolygon.Invalidate();
                     }
 
-                    if (planView.nDrawMode == 3 || planView.nDrawMode == 4)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.HOUSELINE || planView.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT)
                     {
                         planView.AddNewShape(planView.nDrawMode);
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                        planView.nDrawMode = 3;
+                        planView.nDrawMode = (int)Constants.DrawModes.HOUSELINE;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         if (planView.housePolygon != null) planView.housePolygon.Invalidate();
                     }
 
-                    if (planView.nDrawMode == 9 || planView.nDrawMode == 10)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PAVER || planView.nDrawMode == (int)Constants.DrawModes.PAVEREDIT)
                     {
                         planView.AddNewShape(planView.nDrawMode);
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                        planView.nDrawMode = 9;
+                        planView.nDrawMode = (int)Constants.DrawModes.PAVER;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         if (planView.paverPolygon != null) planView.paverPolygon.Invalidate();
                     }
 
-                    if (planView.nDrawMode == 7 || planView.nDrawMode == 8)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.EDGING || planView.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT)
                     {
                         planView.AddNewShape(planView.nDrawMode);
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
-                        planView.nDrawMode = 7;
+                        planView.nDrawMode = (int)Constants.DrawModes.EDGING;
                         _legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                         if (planView.edgingPolygon != null) planView.edgingPolygon.Invalidate();
                     }
@@ -1610,34 +1610,34 @@ Xamarin.Essentials.Email.ComposeAsync(message);
                     if (planView == null)
                         return false;
 
-                    if (planView.nDrawMode == 0 || planView.nDrawMode == -1)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.NONE || planView.nDrawMode == -1)
                         return false;
 
-                    if (planView.nDrawMode == 1 || planView.nDrawMode == 2)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINE || planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT)
                     {
                         planView.CancelLastPoint(planView.nDrawMode);
                         if (planView.propertyPolygon != null) planView.propertyPolygon.Invalidate();
                     }
 
-                    if (planView.nDrawMode == 3 || planView.nDrawMode == 4)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.HOUSELINE || planView.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT)
                     {
                         planView.CancelLastPoint(planView.nDrawMode);
                         if (planView.housePolygon != null) planView.housePolygon.Invalidate();
                     }
 
-                    if (planView.nDrawMode == 9 || planView.nDrawMode == 10)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PAVER || planView.nDrawMode == (int)Constants.DrawModes.PAVEREDIT)
                     {
                         planView.CancelLastPoint(planView.nDrawMode);
                         if (planView.paverPolygon != null) planView.paverPolygon.Invalidate();
                     }
 
-                    if (planView.nDrawMode == 7 || planView.nDrawMode == 8)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.EDGING || planView.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT)
                     {
                         planView.CancelLastPoint(planView.nDrawMode);
                         if (planView.edgingPolygon != null) planView.edgingPolygon.Invalidate();
                     }
 
-                    if (planView.nDrawMode == 5 || planView.nDrawMode == 6)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PLANT || planView.nDrawMode == (int)Constants.DrawModes.PLANTEDIT)
                     {
                         planView.CancelLastPoint(planView.nDrawMode);
                         if (planView.plantPolygon != null) planView.plantPolygon.Invalidate();
@@ -1650,10 +1650,10 @@ Xamarin.Essentials.Email.ComposeAsync(message);
                     if (planView == null)
                         return false;
 
-                    if (planView.nDrawMode == 0 || planView.nDrawMode == -1)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.NONE || planView.nDrawMode == -1)
                         return false;
 
-                    if (planView.nDrawMode == 1 || planView.nDrawMode == 2)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINE || planView.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT)
                     {
                         if (planView.propertyPolygon != null)
                             planView.CancelPropertyLine();
@@ -1661,7 +1661,7 @@ Xamarin.Essentials.Email.ComposeAsync(message);
                             Toast.MakeText(App._lastcontext, "No property lines to delete", ToastLength.Long).Show();
                     }
 
-                    if (planView.nDrawMode == 3 || planView.nDrawMode == 4)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.HOUSELINE || planView.nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT)
                     {
                         if (planView.housePolygon != null)
                             planView.CancelHouseLine();
@@ -1669,7 +1669,7 @@ Xamarin.Essentials.Email.ComposeAsync(message);
                             Toast.MakeText(App._lastcontext, "No house shapes to delete", ToastLength.Long).Show();
                     }
 
-                    if (planView.nDrawMode == 9 || planView.nDrawMode == 10)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PAVER || planView.nDrawMode == (int)Constants.DrawModes.PAVEREDIT)
                     {
                         if (planView.paverPolygon != null)
                             planView.CancelPaverLine();
@@ -1677,7 +1677,7 @@ Xamarin.Essentials.Email.ComposeAsync(message);
                             Toast.MakeText(App._lastcontext, "No paver shapes to delete", ToastLength.Long).Show();
                     }
 
-                    if (planView.nDrawMode == 7 || planView.nDrawMode == 8)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.EDGING || planView.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT)
                     {
                         if (planView.edgingPolygon != null)
                             planView.CancelEdgingLine();
@@ -1685,7 +1685,7 @@ Xamarin.Essentials.Email.ComposeAsync(message);
                             Toast.MakeText(App._lastcontext, "No edging shapes to delete", ToastLength.Long).Show();
                     }
 
-                    if (planView.nDrawMode == 5 || planView.nDrawMode == 6)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PLANT || planView.nDrawMode == (int)Constants.DrawModes.PLANTEDIT)
                     {
                         if (planView.plantPolygon != null)
                             planView.CancelPlantLine();
@@ -1700,7 +1700,7 @@ Xamarin.Essentials.Email.ComposeAsync(message);
                     if (planView == null)
                         return false;
 
-                    if (planView.nDrawMode == 5 || planView.nDrawMode == 6)
+                    if (planView.nDrawMode == (int)Constants.DrawModes.PLANT || planView.nDrawMode == (int)Constants.DrawModes.PLANTEDIT)
                     {
                         if (planView.plantPolygon != null && planView.nSelectIndex >= 0 && planView.plantArray != null && planView.nSelectIndex < planView.plantArray.Points.Count)
                             planView.CopyPlantObject();

@@ -6,6 +6,8 @@ using Android.Graphics;
 using Android.Util;
 using Android.Widget;
 
+using ProPresenter;
+
 namespace ProLandscapeCompanion.Droid
 {
     /// <summary>
@@ -116,9 +118,9 @@ namespace ProLandscapeCompanion.Droid
             paint.SetStyle(Paint.Style.Stroke);
             paint.Color = Android.Graphics.Color.Argb(127, 0, 0, 0);
             // Mode 10 tints the handles green and mode 9 leaves them grey.
-            if (_pvf.nDrawMode == 10)
+            if (_pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT)
                 paint.Color = Android.Graphics.Color.Argb(127, 0, 100, 0);
-            if (_pvf.bPatternMode && (_pvf.nDrawMode == 9 || _pvf.nDrawMode == 10))
+            if (_pvf.bPatternMode && (_pvf.nDrawMode == (int)Constants.DrawModes.PAVER || _pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT))
             {
                 for (int i = 0; i < this.Points.Count; i++)
                 {
@@ -138,9 +140,9 @@ namespace ProLandscapeCompanion.Droid
                     }
                 }
             }
-            if (_pvf.paverMidPoints != null && _pvf.paverMidPoints.Count > 0 && _pvf.nDrawMode == 10)
+            if (_pvf.paverMidPoints != null && _pvf.paverMidPoints.Count > 0 && _pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT)
             {
-                if (_pvf.bPatternMode && _pvf.nDrawMode == 10)
+                if (_pvf.bPatternMode && _pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT)
                 {
                     for (int i = 0; i < _pvf.paverMidPoints.Count; i++)
                     {
@@ -154,7 +156,7 @@ namespace ProLandscapeCompanion.Droid
             // at a separator.
             if (_pvf.nSelectIndex >= 0 )
             {
-                if (_pvf.bPatternMode && (_pvf.nDrawMode == 9 || _pvf.nDrawMode == 10))
+                if (_pvf.bPatternMode && (_pvf.nDrawMode == (int)Constants.DrawModes.PAVER || _pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT))
                 {
                     if (_pvf.nSelectIndex >= 0 && _pvf.nSelectIndex <= Points.Count - 1)
                     {
@@ -168,7 +170,7 @@ namespace ProLandscapeCompanion.Droid
                 }
             }
 
-            if (_pvf.paverPoints != null && _pvf.paverPoints.Count > 0 && (_pvf.nDrawMode == 10 || _pvf.nDrawMode == 9 || _pvf.bPatternMode || ProPresenter.App.Settings.ShowText))
+            if (_pvf.paverPoints != null && _pvf.paverPoints.Count > 0 && (_pvf.nDrawMode == (int)Constants.DrawModes.PAVEREDIT || _pvf.nDrawMode == (int)Constants.DrawModes.PAVER || _pvf.bPatternMode || ProPresenter.App.Settings.ShowText))
             {
                 paint.Color = Android.Graphics.Color.Argb(200, 0, 0, 0);
                 paint.TextSize = 26;

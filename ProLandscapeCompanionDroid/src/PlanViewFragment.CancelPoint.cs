@@ -27,7 +27,7 @@ namespace ProLandscapeCompanion.Droid
         public void CancelLastPoint(int mode)
         {
             if (propertyPoints != null && propertyPoints.Count > 0 && propertyPolygon != null &&
-                    (mode == 1 || mode == 2) && nSelectIndex >= 0 && nSelectIndex < propertyPoints.Count)
+                    (mode == (int)Constants.DrawModes.PROPERTYLINE || mode == (int)Constants.DrawModes.PROPERTYLINEEDIT) && nSelectIndex >= 0 && nSelectIndex < propertyPoints.Count)
             {
                 // The selection moves to the new last point rather than staying at the removed
                 // index. That index may now be past the end, and the next deletion then trims the
@@ -91,11 +91,11 @@ namespace ProLandscapeCompanion.Droid
 
                 Toast.MakeText(View.Context, "Property line point deleted", ToastLength.Short).Show();
             }
-            else if (mode == 1 || mode == 2)
+            else if (mode == (int)Constants.DrawModes.PROPERTYLINE || mode == (int)Constants.DrawModes.PROPERTYLINEEDIT)
                 Toast.MakeText(View.Context, "No property line point selected to delete", ToastLength.Short).Show();
 
             if (housePoints != null && housePoints.Count > 0 && housePolygon != null &&
-                (mode == 3 || mode == 4) && nSelectIndex >= 0 && nSelectIndex < housePoints.Count)
+                (mode == (int)Constants.DrawModes.HOUSELINE || mode == (int)Constants.DrawModes.HOUSELINEEDIT) && nSelectIndex >= 0 && nSelectIndex < housePoints.Count)
             {
                 housePoints.RemoveRange(nSelectIndex, 1);
                 nSelectIndex = housePoints.Count - 1;
@@ -143,11 +143,11 @@ namespace ProLandscapeCompanion.Droid
                 Toast.MakeText(View.Context, "House line point deleted", ToastLength.Short).Show();
 
             }
-            else if (mode == 3 || mode == 4)
+            else if (mode == (int)Constants.DrawModes.HOUSELINE || mode == (int)Constants.DrawModes.HOUSELINEEDIT)
                 Toast.MakeText(View.Context, "No house line point selected to delete", ToastLength.Short).Show();
 
             if (plantArray != null && plantArray.Points != null && plantArray.Points.Count > 0 && plantPolygon != null &&
-                (mode == 5 || mode == 6) && nSelectIndex >= 0 && nSelectIndex < plantArray.Points.Count)
+                (mode == (int)Constants.DrawModes.PLANT || mode == (int)Constants.DrawModes.PLANTEDIT) && nSelectIndex >= 0 && nSelectIndex < plantArray.Points.Count)
             {
                 // The plant data lives in parallel lists indexed like Points. Each extra list is
                 // trimmed only if it reaches the selected index, so a shorter list does not throw
@@ -186,11 +186,11 @@ namespace ProLandscapeCompanion.Droid
                 Toast.MakeText(View.Context, "Plant symbol deleted", ToastLength.Short).Show();
 
             }
-            else if (mode == 5 || mode == 6)
+            else if (mode == (int)Constants.DrawModes.PLANT || mode == (int)Constants.DrawModes.PLANTEDIT)
                 Toast.MakeText(View.Context, "No plant symbol selected to delete", ToastLength.Short).Show();
 
             if (paverPoints != null && paverPoints.Count > 0 && paverPolygon != null &&
-                (mode == 9 || mode == 10) && nSelectIndex >= 0 && nSelectIndex < paverPoints.Count)
+                (mode == (int)Constants.DrawModes.PAVER || mode == (int)Constants.DrawModes.PAVEREDIT) && nSelectIndex >= 0 && nSelectIndex < paverPoints.Count)
             {
                 paverPoints.RemoveRange(nSelectIndex, 1);
                 nSelectIndex = paverPoints.Count - 1;
@@ -238,13 +238,13 @@ namespace ProLandscapeCompanion.Droid
                 Toast.MakeText(View.Context, "Paver line point deleted", ToastLength.Short).Show();
 
             }
-            else if (mode == 9 || mode == 10)
+            else if (mode == (int)Constants.DrawModes.PAVER || mode == (int)Constants.DrawModes.PAVEREDIT)
                 Toast.MakeText(View.Context, "No paver line point selected to delete", ToastLength.Short).Show();
 
             // Edging keeps no midpoint handles and has no close-shape array to rebuild, so only
             // the point list is pushed and redrawn.
             if (edgingPoints != null && edgingPoints.Count > 0 && edgingPolygon != null &&
-                (mode == 7 || mode == 8) && nSelectIndex >= 0 && nSelectIndex < edgingPoints.Count)
+                (mode == (int)Constants.DrawModes.EDGING || mode == (int)Constants.DrawModes.EDGINGEDIT) && nSelectIndex >= 0 && nSelectIndex < edgingPoints.Count)
             {
                 edgingPoints.RemoveRange(nSelectIndex, 1);
                 nSelectIndex = edgingPoints.Count - 1;
@@ -266,7 +266,7 @@ namespace ProLandscapeCompanion.Droid
                 Toast.MakeText(View.Context, "Edging line point deleted", ToastLength.Short).Show();
 
             }
-            else if (mode == 7 || mode == 8)
+            else if (mode == (int)Constants.DrawModes.EDGING || mode == (int)Constants.DrawModes.EDGINGEDIT)
                 Toast.MakeText(View.Context, "No edging line point selected to delete", ToastLength.Short).Show();
 
             // The host view is redrawn as well, because toasts and layer redraws alone do not
@@ -281,7 +281,7 @@ namespace ProLandscapeCompanion.Droid
         public void CancelPropertyLine()
         {
             if (propertyPoints != null && propertyPoints.Count > 0 && propertyPolygon != null &&
-                (nDrawMode == 1 || nDrawMode == 2) && nSelectIndex >= 0 && nSelectIndex < propertyPoints.Count)
+                (nDrawMode == (int)Constants.DrawModes.PROPERTYLINE || nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT) && nSelectIndex >= 0 && nSelectIndex < propertyPoints.Count)
             {
 
                 Android.App.AlertDialog.Builder builder = new Android.App.AlertDialog.Builder(this.View.Context);
@@ -368,7 +368,7 @@ namespace ProLandscapeCompanion.Droid
                         propertyPolygon.Invalidate();
                         ((ViewGroup)propertyPolygon.Parent).RemoveView(propertyPolygon);
                         propertyPolygon = null;
-                        nDrawMode = 1;
+                        nDrawMode = (int)Constants.DrawModes.PROPERTYLINE;
                         MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
                         MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                     }
@@ -403,7 +403,7 @@ namespace ProLandscapeCompanion.Droid
         public void CancelHouseLine()
         {
             if (housePoints != null && housePoints.Count > 0 && housePolygon != null &&
-                (nDrawMode == 3 || nDrawMode == 4) && nSelectIndex >= 0 && nSelectIndex < housePoints.Count)
+                (nDrawMode == (int)Constants.DrawModes.HOUSELINE || nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT) && nSelectIndex >= 0 && nSelectIndex < housePoints.Count)
             {
 
                 Android.App.AlertDialog.Builder builder = new Android.App.AlertDialog.Builder(this.View.Context);
@@ -477,7 +477,7 @@ namespace ProLandscapeCompanion.Droid
                         housePolygon.Invalidate();
                         ((ViewGroup)housePolygon.Parent).RemoveView(housePolygon);
                         housePolygon = null;
-                        nDrawMode = 3;
+                        nDrawMode = (int)Constants.DrawModes.HOUSELINE;
                         MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
                         MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                     }
@@ -510,7 +510,7 @@ namespace ProLandscapeCompanion.Droid
         public void CancelPaverLine()
         {
             if (paverPoints != null && paverPoints.Count > 0 && paverPolygon != null &&
-                    (nDrawMode == 9 || nDrawMode == 10) && nSelectIndex >= 0 && nSelectIndex < paverPoints.Count)
+                    (nDrawMode == (int)Constants.DrawModes.PAVER || nDrawMode == (int)Constants.DrawModes.PAVEREDIT) && nSelectIndex >= 0 && nSelectIndex < paverPoints.Count)
             {
                 Android.App.AlertDialog.Builder builder = new Android.App.AlertDialog.Builder(this.View.Context);
 
@@ -582,7 +582,7 @@ namespace ProLandscapeCompanion.Droid
                         paverPolygon.Invalidate();
                         ((ViewGroup)paverPolygon.Parent).RemoveView(paverPolygon);
                         paverPolygon = null;
-                        nDrawMode = 9;
+                        nDrawMode = (int)Constants.DrawModes.PAVER;
                         MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
                         MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                     }
@@ -613,7 +613,7 @@ namespace ProLandscapeCompanion.Droid
         public void CancelEdgingLine()
         {
             if (edgingPoints != null && edgingPoints.Count > 0 && edgingPolygon != null &&
-                (nDrawMode == 7 || nDrawMode == 8) && nSelectIndex >= 0 && nSelectIndex < edgingPoints.Count)
+                (nDrawMode == (int)Constants.DrawModes.EDGING || nDrawMode == (int)Constants.DrawModes.EDGINGEDIT) && nSelectIndex >= 0 && nSelectIndex < edgingPoints.Count)
             {
                 Android.App.AlertDialog.Builder builder = new Android.App.AlertDialog.Builder(this.View.Context);
 
@@ -679,7 +679,7 @@ namespace ProLandscapeCompanion.Droid
                         edgingPolygon.Invalidate();
                         ((ViewGroup)edgingPolygon.Parent).RemoveView(edgingPolygon);
                         edgingPolygon = null;
-                        nDrawMode = 7;
+                        nDrawMode = (int)Constants.DrawModes.EDGING;
                         MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_on);
                         MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_off);
                     }
@@ -710,7 +710,7 @@ namespace ProLandscapeCompanion.Droid
         public void CancelPlantLine()
         {
             if (plantArray != null && (plantArray.Points != null && plantPolygon != null) && plantArray.Points.Count > 0 &&
-                    (nDrawMode == 5 || nDrawMode == 6))
+                    (nDrawMode == (int)Constants.DrawModes.PLANT || nDrawMode == (int)Constants.DrawModes.PLANTEDIT))
             {
                 Android.App.AlertDialog.Builder builder = new Android.App.AlertDialog.Builder(this.View.Context);
 

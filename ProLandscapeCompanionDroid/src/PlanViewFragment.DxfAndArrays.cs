@@ -512,11 +512,11 @@ namespace ProLandscapeCompanion.Droid
         {
             //Building a list of PointArrays to Use for creating the property Points and the Midpoints from -1, -1
             //to create array breaks for building a property, Helps from having single regonition lines of a property
-            if ((nDrawMode == 1 || nDrawMode == 2) && (propertyPoints != null && propertyPoints.Count > 0) && Ppa == null)
+            if ((nDrawMode == (int)Constants.DrawModes.PROPERTYLINE || nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT) && (propertyPoints != null && propertyPoints.Count > 0) && Ppa == null)
                 Ppa = new List<PointArray>();
 
             // Only runs in property draw modes 1 and 2, and needs at least two points.
-            if ((nDrawMode == 1 || nDrawMode == 2) && (propertyPoints != null && propertyPoints.Count > 1) && Ppa != null)
+            if ((nDrawMode == (int)Constants.DrawModes.PROPERTYLINE || nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT) && (propertyPoints != null && propertyPoints.Count > 1) && Ppa != null)
             {
                 //Clear the PointArray
                 Ppa.Clear();
@@ -562,7 +562,7 @@ namespace ProLandscapeCompanion.Droid
 
 
             //Building a list of line Mid Points to Use for drawing the length of the line between 2 Points
-            if ((nDrawMode == 1 || nDrawMode == 2) && (propertyPoints != null && propertyPoints.Count > 1 && Ppa != null) && bBuildMidPoints)
+            if ((nDrawMode == (int)Constants.DrawModes.PROPERTYLINE || nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT) && (propertyPoints != null && propertyPoints.Count > 1 && Ppa != null) && bBuildMidPoints)
             {
                 // The old list is dropped and a new one is made, so any holder of the previous
                 // reference keeps the old midpoints.
@@ -639,11 +639,11 @@ namespace ProLandscapeCompanion.Droid
         {
             //Building a list of PointArrays to Use for creating the house Points and the Midpoints from -1, -1
             //to create array breaks for building a house, Helps from having single regonition lines of a property
-            if ((nDrawMode == 3 || nDrawMode == 4) && (housePoints != null && housePoints.Count > 0) && Hpa == null)
+            if ((nDrawMode == (int)Constants.DrawModes.HOUSELINE || nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT) && (housePoints != null && housePoints.Count > 0) && Hpa == null)
                 Hpa = new List<PointArray>();
 
             // Only runs in house draw modes 3 and 4, and needs at least two points.
-            if ((nDrawMode == 3 || nDrawMode == 4) && (housePoints != null && housePoints.Count > 1) && Hpa != null)
+            if ((nDrawMode == (int)Constants.DrawModes.HOUSELINE || nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT) && (housePoints != null && housePoints.Count > 1) && Hpa != null)
             {
                 //Clear the PointArray
                 Hpa.Clear();
@@ -685,7 +685,7 @@ namespace ProLandscapeCompanion.Droid
 
 
             //Building a list of line Mid Points to Use for drawing the length of the line between 2 Points
-            if ((nDrawMode == 3 || nDrawMode == 4) && (housePoints != null && housePoints.Count > 1 && Hpa != null) && bBuildMidPoints)
+            if ((nDrawMode == (int)Constants.DrawModes.HOUSELINE || nDrawMode == (int)Constants.DrawModes.HOUSELINEEDIT) && (housePoints != null && housePoints.Count > 1 && Hpa != null) && bBuildMidPoints)
             {
                 // Replaces the list rather than reusing it.
                 if (houseMidPoints != null)
@@ -761,11 +761,11 @@ namespace ProLandscapeCompanion.Droid
             bBuildMidPoints = true;
             //Building a list of PointArrays to Use for creating the paver Points and the Midpoints from -1, -1
             //to create array breaks for building a paver, Helps from having single regonition lines of a property
-            if ((nDrawMode == 9 || nDrawMode == 10) && (paverPoints != null && paverPoints.Count > 0) && Vpa == null)
+            if ((nDrawMode == (int)Constants.DrawModes.PAVER || nDrawMode == (int)Constants.DrawModes.PAVEREDIT) && (paverPoints != null && paverPoints.Count > 0) && Vpa == null)
                 Vpa = new List<PointArray>();
 
             // Only runs in paver draw modes 9 and 10, and needs at least two points.
-            if ((nDrawMode == 9 || nDrawMode == 10) && (paverPoints != null && paverPoints.Count > 1) && Vpa != null)
+            if ((nDrawMode == (int)Constants.DrawModes.PAVER || nDrawMode == (int)Constants.DrawModes.PAVEREDIT) && (paverPoints != null && paverPoints.Count > 1) && Vpa != null)
             {
                 //Clear the PointArray
                 Vpa.Clear();
@@ -808,7 +808,7 @@ namespace ProLandscapeCompanion.Droid
 
 
             //Building a list of line Mid Points to Use for drawing the length of the line between 2 Points
-            if ((nDrawMode == 9 || nDrawMode == 10) && (paverPoints != null && paverPoints.Count > 1 && Vpa != null) && bBuildMidPoints)
+            if ((nDrawMode == (int)Constants.DrawModes.PAVER || nDrawMode == (int)Constants.DrawModes.PAVEREDIT) && (paverPoints != null && paverPoints.Count > 1 && Vpa != null) && bBuildMidPoints)
             {
                 // Replaces the list rather than reusing it.
                 if (paverMidPoints != null)
@@ -879,12 +879,12 @@ namespace ProLandscapeCompanion.Droid
         {
             //Building a list of PointArrays to Use for creating the edging Points from -1, -1
             //to create array breaks for building
-            if ((nDrawMode == 7 || nDrawMode == 8) && (edgingPoints != null && edgingPoints.Count > 0) && Epa == null)
+            if ((nDrawMode == (int)Constants.DrawModes.EDGING || nDrawMode == (int)Constants.DrawModes.EDGINGEDIT) && (edgingPoints != null && edgingPoints.Count > 0) && Epa == null)
                 Epa = new List<PointArray>();
 
             // Only runs in edging draw modes 7 and 8, and needs at least two points. No midpoints
             // are built for edging.
-            if ((nDrawMode == 7 || nDrawMode == 8) && (edgingPoints != null && edgingPoints.Count > 1) && Epa != null)
+            if ((nDrawMode == (int)Constants.DrawModes.EDGING || nDrawMode == (int)Constants.DrawModes.EDGINGEDIT) && (edgingPoints != null && edgingPoints.Count > 1) && Epa != null)
             {
                 //Clear the PointArray
                 Epa.Clear();
@@ -937,7 +937,7 @@ namespace ProLandscapeCompanion.Droid
         {
             // The bounds check covers only Points. Type, Name, ObjectID, ColorID and SymbolID are
             // parallel lists and must have the same length.
-            if (plantPolygon != null && nSelectIndex >= 0 && plantArray != null && nSelectIndex < plantArray.Points.Count && (nDrawMode == 5 || nDrawMode == 6))
+            if (plantPolygon != null && nSelectIndex >= 0 && plantArray != null && nSelectIndex < plantArray.Points.Count && (nDrawMode == (int)Constants.DrawModes.PLANT || nDrawMode == (int)Constants.DrawModes.PLANTEDIT))
             {
                 // A new Point is made so the offset below does not move the original plant.
                 var loc = new Point(plantArray.Points[nSelectIndex].X,plantArray.Points[nSelectIndex].Y);
@@ -1036,7 +1036,7 @@ namespace ProLandscapeCompanion.Droid
             //If our plant polygon is not null and the selected point is valid, and we are in a valid plant position
             if (plantPolygon != null && nSelectIndex >= 0
                                      && plantArray != null && nSelectIndex < plantArray.Points.Count
-                                     && (nDrawMode == 5 || nDrawMode == 6))
+                                     && (nDrawMode == (int)Constants.DrawModes.PLANT || nDrawMode == (int)Constants.DrawModes.PLANTEDIT))
             {
                 //change name of selected point from the current
                 plantArray.Name[nSelectIndex] = ProPresenter.App.Settings.CurrentName;

@@ -25,6 +25,7 @@ using Android.Widget;
 
 using MonoCross.Droid;
 using MonoCross.Navigation;
+using ProPresenter;
 
 namespace ProLandscapeCompanion.Droid
 {
@@ -541,7 +542,7 @@ namespace ProLandscapeCompanion.Droid
 									if ((int)oProduct.nCategoryID == 3)
 										SetFlowerMode(oProduct);
 
-									nDrawMode = 5;
+									nDrawMode = (int)Constants.DrawModes.PLANT;
 									bPatternMode = true;
 									Activity.RunOnUiThread(() =>
 									{
@@ -602,7 +603,7 @@ namespace ProLandscapeCompanion.Droid
 									if ((int)oProduct.nCategoryID == 3)
 										SetFlowerMode(oProduct);
 
-									nDrawMode = 5;
+									nDrawMode = (int)Constants.DrawModes.PLANT;
 									bPatternMode = true;
 									Activity.RunOnUiThread(() =>
 									{

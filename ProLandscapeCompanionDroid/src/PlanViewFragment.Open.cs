@@ -161,11 +161,11 @@ namespace ProLandscapeCompanion.Droid
                         // nDrawMode is set only around the build call and is then reset to 0. The
                         // build step reads the current mode, so it must stay between these two
                         // assignments.
-                        nDrawMode = 1;
+                        nDrawMode = (int)Constants.DrawModes.PROPERTYLINE;
 
                         BuildPropertyArray(true);
 
-                        nDrawMode = 0;
+                        nDrawMode = (int)Constants.DrawModes.NONE;
                     }
                     // A layer the file has no data for is emptied, as a new plan empties it, so
                     // nothing of the plan shown before stays on the canvas.
@@ -223,11 +223,11 @@ namespace ProLandscapeCompanion.Droid
 
                         // This uses the same pattern as the property layer, with mode 3 for the
                         // building layer.
-                        nDrawMode = 3;
+                        nDrawMode = (int)Constants.DrawModes.HOUSELINE;
 
                         BuildHouseArray(true);
 
-                        nDrawMode = 0;
+                        nDrawMode = (int)Constants.DrawModes.NONE;
                     }
                     else if (housePoints != null) { housePoints.Clear(); housePoints = null; }
 
@@ -282,11 +282,11 @@ namespace ProLandscapeCompanion.Droid
                         }
 
                         // Mode 9 is used for the patio layer.
-                        nDrawMode = 9;
+                        nDrawMode = (int)Constants.DrawModes.PAVER;
 
                         BuildPaverArray(true);
 
-                        nDrawMode = 0;
+                        nDrawMode = (int)Constants.DrawModes.NONE;
                     }
                     else if (paverPoints != null) { paverPoints.Clear(); paverPoints = null; }
 
@@ -342,11 +342,11 @@ namespace ProLandscapeCompanion.Droid
                         
                         // Mode 7 is used for edging. BuildEdgeArray takes no flag, unlike the
                         // other build calls.
-                        nDrawMode = 7;
+                        nDrawMode = (int)Constants.DrawModes.EDGING;
                         
                         BuildEdgeArray();
                         
-                        nDrawMode = 0;
+                        nDrawMode = (int)Constants.DrawModes.NONE;
                     }
                     else if (edgingPoints != null) { edgingPoints.Clear(); edgingPoints = null; }
 
@@ -570,7 +570,7 @@ namespace ProLandscapeCompanion.Droid
             catch (Exception)
             {
                 bPatternMode = false;
-                nDrawMode = 0;
+                nDrawMode = (int)Constants.DrawModes.NONE;
                 Toast.MakeText(this.View.Context, "Couldn't open plan: " + sFilename, ToastLength.Long).Show();
             }
         }

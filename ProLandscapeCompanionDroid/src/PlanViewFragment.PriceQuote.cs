@@ -1514,7 +1514,7 @@ namespace ProLandscapeCompanion.Droid
 
 				nSelectIndex = -1;
 				bSelect = false;
-				nDrawMode = 0;
+				nDrawMode = (int)Constants.DrawModes.NONE;
 				bPatternMode = false;
 
 				pop.Update();

@@ -663,7 +663,7 @@ namespace ProLandscapeCompanion.Droid
                     // Leaves pattern mode, returns to draw mode 0 and clears the tool selection
                     // and zoom, so the new plan opens in the default state.
                     fragment.bPatternMode = false;
-                    fragment.nDrawMode = 0;
+                    fragment.nDrawMode = (int)Constants.DrawModes.NONE;
                     fragment.ClearSelectedButtons();
                     fragment.ResetZoom();
                     // Both the fragment title and the legacy action bar show "untitled" until the

@@ -654,7 +654,7 @@ namespace ProLandscapeCompanion.Droid
                                     // Closing the dialog drops any drawing mode, pattern mode and
                                     // selection. A selection index of -1 means nothing is
                                     // selected.
-                                    nDrawMode = 0;
+                                    nDrawMode = (int)Constants.DrawModes.NONE;
                                     bPatternMode = false;
                                     nSelectIndex = -1;
                                     bSelect = false;

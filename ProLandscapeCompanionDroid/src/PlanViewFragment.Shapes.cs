@@ -26,7 +26,7 @@ namespace ProLandscapeCompanion.Droid
 
             // Modes 1 and 2 both mean property lines. At least two points are needed to form an
             // edge worth closing.
-            if ((propertyPoints != null) && (propertyPoints.Count > 1) && (propertyPolygon != null) && ((mode == 1) || (mode == 2)))
+            if ((propertyPoints != null) && (propertyPoints.Count > 1) && (propertyPolygon != null) && ((mode == (int)Constants.DrawModes.PROPERTYLINE) || (mode == (int)Constants.DrawModes.PROPERTYLINEEDIT)))
             {
                 //close it only at the end of last shape
                 if (propertyPoints[0] != propertyPoints[propertyPoints.Count - 1])
@@ -148,11 +148,11 @@ namespace ProLandscapeCompanion.Droid
                 propertyPolygon.Invalidate();
                 Toast.MakeText(View.Context, "Property line points closed", ToastLength.Short).Show();
             }
-            else if ((mode == 1) || (mode == 2))
+            else if ((mode == (int)Constants.DrawModes.PROPERTYLINE) || (mode == (int)Constants.DrawModes.PROPERTYLINEEDIT))
                 Toast.MakeText(View.Context, "No property lines to close", ToastLength.Short).Show();
 
             //BUILDING SHELL
-            if ((housePoints != null) && (housePoints.Count > 1) && (housePolygon != null) && ((mode == 3) || (mode == 4)))
+            if ((housePoints != null) && (housePoints.Count > 1) && (housePolygon != null) && ((mode == (int)Constants.DrawModes.HOUSELINE) || (mode == (int)Constants.DrawModes.HOUSELINEEDIT)))
             {
                 //close it only at the end of last shape
                 if (housePoints[0] != housePoints[housePoints.Count - 1])
@@ -249,7 +249,7 @@ namespace ProLandscapeCompanion.Droid
                 housePolygon.Invalidate();
                 Toast.MakeText(View.Context, "House line points closed", ToastLength.Short).Show();
             }
-            else if ((mode == 3) || (mode == 4))
+            else if ((mode == (int)Constants.DrawModes.HOUSELINE) || (mode == (int)Constants.DrawModes.HOUSELINEEDIT))
                 Toast.MakeText(View.Context, "No house lines to close", ToastLength.Short).Show();
         }
 
@@ -259,9 +259,9 @@ namespace ProLandscapeCompanion.Droid
         /// </summary>
         public void AddNewShape(int mode)
         {
-            if ((propertyPoints != null) && (propertyPoints.Count > 1) && (propertyPolygon != null) && ((mode == 1) || (mode == 2)))
+            if ((propertyPoints != null) && (propertyPoints.Count > 1) && (propertyPolygon != null) && ((mode == (int)Constants.DrawModes.PROPERTYLINE) || (mode == (int)Constants.DrawModes.PROPERTYLINEEDIT)))
             {
-                nDrawMode = 1;
+                nDrawMode = (int)Constants.DrawModes.PROPERTYLINE;
                 // The touch handling reads nDrawMode, so the view is redrawn after it changes.
                 View.Invalidate(); //redraw to get nDrawMode set for touch events
                 
@@ -274,18 +274,18 @@ namespace ProLandscapeCompanion.Droid
                 propertyPolygon.Invalidate();
                 Toast.MakeText(View.Context, "Touch to start a new property line", ToastLength.Short).Show();
             }
-            else if ((mode == 1) || (mode == 2))
+            else if ((mode == (int)Constants.DrawModes.PROPERTYLINE) || (mode == (int)Constants.DrawModes.PROPERTYLINEEDIT))
             {
-                nDrawMode = 1;
+                nDrawMode = (int)Constants.DrawModes.PROPERTYLINE;
                 View.Invalidate();
                 Toast.MakeText(View.Context, "Start a new property line", ToastLength.Short).Show();
             }
 
 
             //BUILDING SHELL
-            if ((housePoints != null) && (housePoints.Count > 1) && (housePolygon != null) && ((mode == 3) || (mode == 4)))
+            if ((housePoints != null) && (housePoints.Count > 1) && (housePolygon != null) && ((mode == (int)Constants.DrawModes.HOUSELINE) || (mode == (int)Constants.DrawModes.HOUSELINEEDIT)))
             {
-                nDrawMode = 3;
+                nDrawMode = (int)Constants.DrawModes.HOUSELINE;
                 View.Invalidate(); //redraw to get nDrawMode set for touch events
 
                 //add an empty point to start a new shape
@@ -297,17 +297,17 @@ namespace ProLandscapeCompanion.Droid
                 housePolygon.Invalidate();
                 Toast.MakeText(View.Context, "Touch to start a new house shell", ToastLength.Short).Show();
             }
-            else if ((mode == 3) || (mode == 4))
+            else if ((mode == (int)Constants.DrawModes.HOUSELINE) || (mode == (int)Constants.DrawModes.HOUSELINEEDIT))
             {
-                nDrawMode = 3;
+                nDrawMode = (int)Constants.DrawModes.HOUSELINE;
                 View.Invalidate();
                 Toast.MakeText(View.Context, "Start a new house shell", ToastLength.Short).Show();
             }
 
             //PAVING
-            if ((paverPoints != null) && (paverPoints.Count > 1) && (paverPolygon != null) && ((mode == 9) || (mode == 10)))
+            if ((paverPoints != null) && (paverPoints.Count > 1) && (paverPolygon != null) && ((mode == (int)Constants.DrawModes.PAVER) || (mode == (int)Constants.DrawModes.PAVEREDIT)))
             {
-                nDrawMode = 9;
+                nDrawMode = (int)Constants.DrawModes.PAVER;
                 View.Invalidate(); //redraw to get nDrawMode set for touch events
 
                 //add an empty point to start a new shape
@@ -319,17 +319,17 @@ namespace ProLandscapeCompanion.Droid
                 paverPolygon.Invalidate();
                 Toast.MakeText(View.Context, "Touch to start a new paver line", ToastLength.Short).Show();
             }
-            else if ((mode == 9) || (mode == 10))
+            else if ((mode == (int)Constants.DrawModes.PAVER) || (mode == (int)Constants.DrawModes.PAVEREDIT))
             {
-                nDrawMode = 9;
+                nDrawMode = (int)Constants.DrawModes.PAVER;
                 View.Invalidate();
                 Toast.MakeText(View.Context, "Start a new paver line", ToastLength.Short).Show();
             }
 
             //EDGING
-            if ((edgingPoints != null) && (edgingPoints.Count > 1) && (edgingPolygon != null) && ((mode == 7) || (mode == 8)))
+            if ((edgingPoints != null) && (edgingPoints.Count > 1) && (edgingPolygon != null) && ((mode == (int)Constants.DrawModes.EDGING) || (mode == (int)Constants.DrawModes.EDGINGEDIT)))
             {
-                nDrawMode = 7;
+                nDrawMode = (int)Constants.DrawModes.EDGING;
                 View.Invalidate(); //redraw to get nDrawMode set for touch events
 
                 //add an empty point to start a new shape
@@ -341,9 +341,9 @@ namespace ProLandscapeCompanion.Droid
                 edgingPolygon.Invalidate();
                 Toast.MakeText(View.Context, "Touch to start a new edging line", ToastLength.Short).Show();
             }
-            else if ((mode == 7) || (mode == 8))
+            else if ((mode == (int)Constants.DrawModes.EDGING) || (mode == (int)Constants.DrawModes.EDGINGEDIT))
             {
-                nDrawMode = 7;
+                nDrawMode = (int)Constants.DrawModes.EDGING;
                 View.Invalidate();
                 Toast.MakeText(View.Context, "Start a new edging line", ToastLength.Short).Show();
             }

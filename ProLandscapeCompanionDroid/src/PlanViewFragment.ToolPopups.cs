@@ -115,10 +115,10 @@ namespace ProLandscapeCompanion.Droid
 
                             eEdgingLine.UnSelectButton();
                         }
-                        nDrawMode = 1;
+                        nDrawMode = (int)Constants.DrawModes.PROPERTYLINE;
                         if (propertyPoints != null && propertyPoints.Count > 0)//property exists so select edit
                         {
-                            nDrawMode = 2;
+                            nDrawMode = (int)Constants.DrawModes.PROPERTYLINEEDIT;
                             // The action-bar icons mirror the mode: the "_off" art marks whichever
                             // of draw and edit mode is inactive.
                             MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
@@ -147,7 +147,7 @@ namespace ProLandscapeCompanion.Droid
 
                         ePropertyLine.UnSelectButton();
 
-                        nDrawMode = 0;
+                        nDrawMode = (int)Constants.DrawModes.NONE;
 
                         bPatternMode = false;
                         pop.Update();
@@ -232,10 +232,10 @@ namespace ProLandscapeCompanion.Droid
 
                             eEdgingLine.UnSelectButton();
                         }
-                        nDrawMode = 3;
+                        nDrawMode = (int)Constants.DrawModes.HOUSELINE;
                         if (housePoints != null && housePoints.Count > 0)//house exists so select edit
                         {
-                            nDrawMode = 4;
+                            nDrawMode = (int)Constants.DrawModes.HOUSELINEEDIT;
                             MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
                             MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
                         }
@@ -260,7 +260,7 @@ namespace ProLandscapeCompanion.Droid
 
                         eHouseLine.UnSelectButton();
 
-                        nDrawMode = 0;
+                        nDrawMode = (int)Constants.DrawModes.NONE;
 
                         bPatternMode = false;
                         pop.Update();
@@ -343,12 +343,12 @@ namespace ProLandscapeCompanion.Droid
                             eEdgingLine.UnSelectButton();
                         }
 
-                        nDrawMode = 5;
+                        nDrawMode = (int)Constants.DrawModes.PLANT;
                         // Plants count as existing only when plantArray has points, unlike the
                         // other layers, which check their own point lists.
                         if (plantPolygon != null && plantArray != null && plantArray.Points.Count > 0)//plants exist so select edit
                         {
-                            nDrawMode = 6;
+                            nDrawMode = (int)Constants.DrawModes.PLANTEDIT;
                             MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
                             MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
                         }
@@ -382,7 +382,7 @@ namespace ProLandscapeCompanion.Droid
 
                         ePlant.UnSelectButton();
 
-                        nDrawMode = 0;
+                        nDrawMode = (int)Constants.DrawModes.NONE;
 
                         bPatternMode = false;
                         pop.Update();
@@ -464,10 +464,10 @@ namespace ProLandscapeCompanion.Droid
 
                             eEdgingLine.UnSelectButton();
                         }
-                        nDrawMode = 9;
+                        nDrawMode = (int)Constants.DrawModes.PAVER;
                         if (paverPoints != null && paverPoints.Count > 0)//hardscape shape exists so select edit
                         {
-                            nDrawMode = 10;
+                            nDrawMode = (int)Constants.DrawModes.PAVEREDIT;
                             MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
                             MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
                         }
@@ -492,7 +492,7 @@ namespace ProLandscapeCompanion.Droid
 
                         ePaverLine.UnSelectButton();
 
-                        nDrawMode = 0;
+                        nDrawMode = (int)Constants.DrawModes.NONE;
 
                         bPatternMode = false;
                         pop.Update();
@@ -575,10 +575,10 @@ namespace ProLandscapeCompanion.Droid
                             ePaverLine.UnSelectButton();
                         }
 
-                        nDrawMode = 7;
+                        nDrawMode = (int)Constants.DrawModes.EDGING;
                         if (edgingPoints != null && edgingPoints.Count > 0)//edging shapes exist so select edit
                         {
-                            nDrawMode = 8;
+                            nDrawMode = (int)Constants.DrawModes.EDGINGEDIT;
                             MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_drawmode_mi, Resource.Drawable.drawmode_off);
                             MainActivity._legacybar.SetActionAtMenuIdIcon(Resource.Id.action_editmode_mi, Resource.Drawable.editmode_on);
                         }
@@ -603,7 +603,7 @@ namespace ProLandscapeCompanion.Droid
 
                         eEdgingLine.UnSelectButton();
 
-                        nDrawMode = 0;
+                        nDrawMode = (int)Constants.DrawModes.NONE;
 
                         bPatternMode = false;
                         pop.Update();
@@ -777,7 +777,7 @@ namespace ProLandscapeCompanion.Droid
                         else
                             HidePlantTools();
 
-                        nDrawMode = 0;
+                        nDrawMode = (int)Constants.DrawModes.NONE;
 
                         bPatternMode = false;
                         pop.Update();
@@ -1003,7 +1003,7 @@ namespace ProLandscapeCompanion.Droid
                         {
                             if (bPatternMode == true)
                             {
-                                if (nDrawMode == 5 || nDrawMode == 6)//plant symbols
+                                if (nDrawMode == (int)Constants.DrawModes.PLANT || nDrawMode == (int)Constants.DrawModes.PLANTEDIT)//plant symbols
                                 {
                                     if (nSelectIndex >= 0 && nSelectIndex <= plantArray.Points.Count - 1)
                                     {
@@ -1147,7 +1147,7 @@ namespace ProLandscapeCompanion.Droid
             //start all settings
             nSelectIndex = -1;
             bSelect = false;
-            nDrawMode = 0;
+            nDrawMode = (int)Constants.DrawModes.NONE;
             bPatternMode = false;
 
             if (App.Settings.TipPlanView)

@@ -100,7 +100,7 @@ namespace ProLandscapeCompanion.Droid
         public int nCurObjectID = -1;
         public int nColorID = 1;
         public int nCurSymbolID = -1;
-        public int nDrawMode = 0;
+        public int nDrawMode = (int)Constants.DrawModes.NONE;
         public bool bPatternMode = false;
         public bool bDidScale = false;
 

@@ -156,7 +156,7 @@ namespace ProLandscapeCompanion.Droid
             //Color Indicators
             paint.Color = Color.Argb(127, 0, 0, 0);
 		    // Mode 2 switches the indicators from translucent black to translucent green.
-		    if (_pvf.nDrawMode == 2)
+		    if (_pvf.nDrawMode == (int)Constants.DrawModes.PROPERTYLINEEDIT)
 		        paint.Color = Color.Argb(127, 0, 100, 0);
 
 		    if (_pvf.bPatternMode && (_pvf.nDrawMode == (int) Constants.DrawModes.PROPERTYLINE ||
