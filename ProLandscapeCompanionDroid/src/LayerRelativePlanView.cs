@@ -1294,7 +1294,7 @@ namespace ProLandscapeCompanion.Droid
                             {
                                 Point ptT = _pvf.plantArray.Points[nCount];
                                 int nDrawT = _pvf.plantArray.Type[nCount];
-                                string nNameT = _pvf.plantArray.Name[nCount];
+                                string sNameT = _pvf.plantArray.Name[nCount];
                                 int nObjIDT = _pvf.plantArray.ObjectID[nCount];
                                 int nCIDT = _pvf.plantArray.ColorID[nCount];
                                 int nSIDT = _pvf.plantArray.SymbolID[nCount];
@@ -1307,7 +1307,7 @@ namespace ProLandscapeCompanion.Droid
                                     _pvf.bSelect = true;
                                     _pvf.nSelectIndex = nCount;
                                     _pvf.nDrawType = nDrawT;
-                                    _pvf.sCurName = nNameT;
+                                    _pvf.sCurName = sNameT;
                                     _pvf.nCurObjectID = nObjIDT;
                                     _pvf.nColorID = nCIDT;
                                     _pvf.nCurSymbolID = nSIDT;
