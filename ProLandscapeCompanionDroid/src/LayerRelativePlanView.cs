@@ -282,7 +282,7 @@ namespace ProLandscapeCompanion.Droid
                                         if (nPCount == 0 && _pvf.Ppa[nCount].Points[nPCount].X != -1 && _pvf.Ppa[nCount].Points[nPCount].Y != -1)
                                         {
                                             PointF fptPP = new PointF(_pvf.Ppa[nCount].Points[nPCount]);
-                                            fptPP.X -= (int)70f; fptPP.Y -= (int)70f;
+                                            fptPP.X -= 70; fptPP.Y -= 70;
 
                                             if (fptPP.X >= pt.X - fFingerSize && fptPP.X <= pt.X + fFingerSize
                                                 && fptPP.Y >= pt.Y - fFingerSize && fptPP.Y <= pt.Y + fFingerSize)
@@ -451,10 +451,10 @@ namespace ProLandscapeCompanion.Droid
                                     // with nDisplayWidth 1000 and scale 2: nPolyW = 1000 + 500*2 =
                                     // 2000, and nPolyWO = 2000 - 1500 = 500. The overlay is
                                     // shifted by that amount only when zoomed in.
-                                    int nPolyW = (int)(_pvf.nDisplayWidth + (float)(_pvf.nDisplayWidth * 0.5f) * fScaleF);
-                                    int nPolyH = (int)(_pvf.nDisplayHeight + (float)(_pvf.nDisplayHeight * 0.5f) * fScaleF);
-                                    int nPolyWO = nPolyW - (int)(_pvf.nDisplayWidth + (float)(_pvf.nDisplayWidth * 0.5f));
-                                    int nPolyHO = nPolyH - (int)(_pvf.nDisplayHeight + (float)(_pvf.nDisplayHeight * 0.5f));
+                                    int nPolyW = (int)(_pvf.nDisplayWidth + (_pvf.nDisplayWidth * 0.5f) * fScaleF);
+                                    int nPolyH = (int)(_pvf.nDisplayHeight + (_pvf.nDisplayHeight * 0.5f) * fScaleF);
+                                    int nPolyWO = nPolyW - (int)(_pvf.nDisplayWidth + (_pvf.nDisplayWidth * 0.5f));
+                                    int nPolyHO = nPolyH - (int)(_pvf.nDisplayHeight + (_pvf.nDisplayHeight * 0.5f));
 
                                     if (fScaleF > 1)
                                     {
@@ -604,7 +604,7 @@ namespace ProLandscapeCompanion.Droid
                                         if (nPCount == 0 && _pvf.Hpa[nCount].Points[nPCount].X != -1 && _pvf.Hpa[nCount].Points[nPCount].Y != -1)
                                         {
                                             PointF fptPP = new PointF(_pvf.Hpa[nCount].Points[nPCount]);
-                                            fptPP.X -= (int)70f; fptPP.Y -= (int)70f;
+                                            fptPP.X -= 70; fptPP.Y -= 70;
 
                                             if (fptPP.X >= pt.X - fFingerSize && fptPP.X <= pt.X + fFingerSize
                                                 && fptPP.Y >= pt.Y - fFingerSize && fptPP.Y <= pt.Y + fFingerSize)
@@ -750,10 +750,10 @@ namespace ProLandscapeCompanion.Droid
                                 if (_pvf.housePolygon != null)
                                 {
                                     float fScaleF = ((HVScrollView)_pvf.View).GetScaleFactor();
-                                    int nPolyW = (int)(_pvf.nDisplayWidth + (float)(_pvf.nDisplayWidth * 0.5f) * fScaleF);
-                                    int nPolyH = (int)(_pvf.nDisplayHeight + (float)(_pvf.nDisplayHeight * 0.5f) * fScaleF);
-                                    int nPolyWO = nPolyW - (int)(_pvf.nDisplayWidth + (float)(_pvf.nDisplayWidth * 0.5f));
-                                    int nPolyHO = nPolyH - (int)(_pvf.nDisplayHeight + (float)(_pvf.nDisplayHeight * 0.5f));
+                                    int nPolyW = (int)(_pvf.nDisplayWidth + (_pvf.nDisplayWidth * 0.5f) * fScaleF);
+                                    int nPolyH = (int)(_pvf.nDisplayHeight + (_pvf.nDisplayHeight * 0.5f) * fScaleF);
+                                    int nPolyWO = nPolyW - (int)(_pvf.nDisplayWidth + (_pvf.nDisplayWidth * 0.5f));
+                                    int nPolyHO = nPolyH - (int)(_pvf.nDisplayHeight + (_pvf.nDisplayHeight * 0.5f));
 
                                     if (fScaleF > 1)
                                     {
@@ -892,7 +892,7 @@ namespace ProLandscapeCompanion.Droid
                                         if (nPCount == 0 && _pvf.Vpa[nCount].Points[nPCount].X != -1 && _pvf.Vpa[nCount].Points[nPCount].Y != -1)
                                         {
                                             PointF fptPP = new PointF(_pvf.Vpa[nCount].Points[nPCount]);
-                                            fptPP.X -= (int)70f; fptPP.Y -= (int)70f;
+                                            fptPP.X -= 70; fptPP.Y -= 70;
 
                                             if (fptPP.X >= pt.X - fFingerSize && fptPP.X <= pt.X + fFingerSize
                                                 && fptPP.Y >= pt.Y - fFingerSize && fptPP.Y <= pt.Y + fFingerSize)
@@ -1032,10 +1032,10 @@ namespace ProLandscapeCompanion.Droid
                                 if (_pvf.paverPolygon != null)
                                 {
                                     float fScaleF = ((HVScrollView)_pvf.View).GetScaleFactor();
-                                    int nPolyW = (int)(_pvf.nDisplayWidth + (float)(_pvf.nDisplayWidth * 0.5f) * fScaleF);
-                                    int nPolyH = (int)(_pvf.nDisplayHeight + (float)(_pvf.nDisplayHeight * 0.5f) * fScaleF);
-                                    int nPolyWO = nPolyW - (int)(_pvf.nDisplayWidth + (float)(_pvf.nDisplayWidth * 0.5f));
-                                    int nPolyHO = nPolyH - (int)(_pvf.nDisplayHeight + (float)(_pvf.nDisplayHeight * 0.5f));
+                                    int nPolyW = (int)(_pvf.nDisplayWidth + (_pvf.nDisplayWidth * 0.5f) * fScaleF);
+                                    int nPolyH = (int)(_pvf.nDisplayHeight + (_pvf.nDisplayHeight * 0.5f) * fScaleF);
+                                    int nPolyWO = nPolyW - (int)(_pvf.nDisplayWidth + (_pvf.nDisplayWidth * 0.5f));
+                                    int nPolyHO = nPolyH - (int)(_pvf.nDisplayHeight + (_pvf.nDisplayHeight * 0.5f));
 
                                     if (fScaleF > 1)
                                     {
@@ -1175,7 +1175,7 @@ namespace ProLandscapeCompanion.Droid
                                         if (nPCount == 0 && _pvf.Epa[nCount].Points[nPCount].X != -1 && _pvf.Epa[nCount].Points[nPCount].Y != -1)
                                         {
                                             PointF fptPP = new PointF(_pvf.Epa[nCount].Points[nPCount]);
-                                            fptPP.X -= (int)70f; fptPP.Y -= (int)70f;
+                                            fptPP.X -= 70; fptPP.Y -= 70;
 
                                             if (fptPP.X >= pt.X - fFingerSize && fptPP.X <= pt.X + fFingerSize
                                                 && fptPP.Y >= pt.Y - fFingerSize && fptPP.Y <= pt.Y + fFingerSize)
@@ -1218,10 +1218,10 @@ namespace ProLandscapeCompanion.Droid
                                 if (_pvf.edgingPolygon != null)
                                 {
                                     float fScaleF = ((HVScrollView)_pvf.View).GetScaleFactor();
-                                    int nPolyW = (int)(_pvf.nDisplayWidth + (float)(_pvf.nDisplayWidth * 0.5f) * fScaleF);
-                                    int nPolyH = (int)(_pvf.nDisplayHeight + (float)(_pvf.nDisplayHeight * 0.5f) * fScaleF);
-                                    int nPolyWO = nPolyW - (int)(_pvf.nDisplayWidth + (float)(_pvf.nDisplayWidth * 0.5f));
-                                    int nPolyHO = nPolyH - (int)(_pvf.nDisplayHeight + (float)(_pvf.nDisplayHeight * 0.5f));
+                                    int nPolyW = (int)(_pvf.nDisplayWidth + (_pvf.nDisplayWidth * 0.5f) * fScaleF);
+                                    int nPolyH = (int)(_pvf.nDisplayHeight + (_pvf.nDisplayHeight * 0.5f) * fScaleF);
+                                    int nPolyWO = nPolyW - (int)(_pvf.nDisplayWidth + (_pvf.nDisplayWidth * 0.5f));
+                                    int nPolyHO = nPolyH - (int)(_pvf.nDisplayHeight + (_pvf.nDisplayHeight * 0.5f));
 
                                     if (fScaleF > 1)
                                     {
@@ -1357,10 +1357,10 @@ namespace ProLandscapeCompanion.Droid
                                 if (_pvf.plantPolygon != null)
                                 {
                                     float fScaleF = ((HVScrollView)_pvf.View).GetScaleFactor();
-                                    int nPolyW = (int)(_pvf.nDisplayWidth + (float)(_pvf.nDisplayWidth * 0.5f) * fScaleF);
-                                    int nPolyH = (int)(_pvf.nDisplayHeight + (float)(_pvf.nDisplayHeight * 0.5f) * fScaleF);
-                                    int nPolyWO = nPolyW - (int)(_pvf.nDisplayWidth + (float)(_pvf.nDisplayWidth * 0.5f));
-                                    int nPolyHO = nPolyH - (int)(_pvf.nDisplayHeight + (float)(_pvf.nDisplayHeight * 0.5f));
+                                    int nPolyW = (int)(_pvf.nDisplayWidth + (_pvf.nDisplayWidth * 0.5f) * fScaleF);
+                                    int nPolyH = (int)(_pvf.nDisplayHeight + (_pvf.nDisplayHeight * 0.5f) * fScaleF);
+                                    int nPolyWO = nPolyW - (int)(_pvf.nDisplayWidth + (_pvf.nDisplayWidth * 0.5f));
+                                    int nPolyHO = nPolyH - (int)(_pvf.nDisplayHeight + (_pvf.nDisplayHeight * 0.5f));
 
                                     if (fScaleF > 1)
                                     {
