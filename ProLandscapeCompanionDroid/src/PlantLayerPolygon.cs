@@ -108,7 +108,7 @@ namespace ProLandscapeCompanion.Droid
 				SymbolArray.Bitmaps.Add(treesymbol);
 				SymbolArray.SymbolID.Add(Resource.Raw.tree);
 				SymbolArray.SizeXY.Add(nsize);
-				SymbolArray.Type.Add(1);
+				SymbolArray.Type.Add((int)CategoryID.trees);
 				// An ObjectID of -1 means these preloaded entries only match points whose ObjectID
 				// is also -1.
 				SymbolArray.ObjectID.Add(-1);
@@ -124,7 +124,7 @@ namespace ProLandscapeCompanion.Droid
 				SymbolArray.Bitmaps.Add(shrubsymbol);
 				SymbolArray.SymbolID.Add(Resource.Raw.shrub);
 				SymbolArray.SizeXY.Add(nsizeshrub);
-				SymbolArray.Type.Add(2);
+				SymbolArray.Type.Add((int)CategoryID.tall_shrubs);
 				SymbolArray.ObjectID.Add(-1);
 				SymbolArray.Name.Add("Symbol_2000");
 				SymbolArray.ColorID.Add(1);
@@ -136,7 +136,7 @@ namespace ProLandscapeCompanion.Droid
 				SymbolArray.Bitmaps.Add(flowersymbol);
 				SymbolArray.SymbolID.Add(Resource.Raw.flower);
 				SymbolArray.SizeXY.Add(nsizeflower);
-				SymbolArray.Type.Add(3);
+				SymbolArray.Type.Add((int)CategoryID.perennials);
 				SymbolArray.ObjectID.Add(-1);
 				SymbolArray.Name.Add("Symbol_3000");
 				SymbolArray.ColorID.Add(1);
@@ -259,7 +259,7 @@ namespace ProLandscapeCompanion.Droid
 				SymbolArray.Bitmaps.Add(treesymbol);
 				SymbolArray.SymbolID.Add(Resource.Raw.tree);
 				SymbolArray.SizeXY.Add(nsize);
-				SymbolArray.Type.Add(1);
+				SymbolArray.Type.Add((int)CategoryID.trees);
 				SymbolArray.ObjectID.Add(-1);
 				SymbolArray.Name.Add("Symbol_1000");
 				SymbolArray.ColorID.Add(1);
@@ -271,7 +271,7 @@ namespace ProLandscapeCompanion.Droid
 				SymbolArray.Bitmaps.Add(shrubsymbol);
 				SymbolArray.SymbolID.Add(Resource.Raw.shrub);
 				SymbolArray.SizeXY.Add(nsizeshrub);
-				SymbolArray.Type.Add(2);
+				SymbolArray.Type.Add((int)CategoryID.tall_shrubs);
 				SymbolArray.ObjectID.Add(-1);
 				SymbolArray.Name.Add("Symbol_2000");
 				SymbolArray.ColorID.Add(1);
@@ -283,7 +283,7 @@ namespace ProLandscapeCompanion.Droid
 				SymbolArray.Bitmaps.Add(flowersymbol);
 				SymbolArray.SymbolID.Add(Resource.Raw.flower);
 				SymbolArray.SizeXY.Add(nsizeflower);
-				SymbolArray.Type.Add(3);
+				SymbolArray.Type.Add((int)CategoryID.perennials);
 				SymbolArray.ObjectID.Add(-1);
 				SymbolArray.Name.Add("Symbol_3000");
 				SymbolArray.ColorID.Add(1);
@@ -403,7 +403,7 @@ namespace ProLandscapeCompanion.Droid
 				{
 					// Flower, shrub and tree sizes follow the same halving ladder as the
 					// constructor. As before, a later scale flag wins.
-					if (PointArray.Type[np]==3)
+					if (PointArray.Type[np]==(int)CategoryID.perennials)
 					{
 						if (ProPresenter.App.Settings.Scale1)
 						{
@@ -422,7 +422,7 @@ namespace ProLandscapeCompanion.Droid
 							sizef = 6.0f;
 						}
 					}
-					else if (PointArray.Type[np] == 2) {
+					else if (PointArray.Type[np] == (int)CategoryID.tall_shrubs) {
 						if (ProPresenter.App.Settings.Scale1)
 						{
 							sizef = 96.0f;
@@ -462,7 +462,7 @@ namespace ProLandscapeCompanion.Droid
 					if (np == _pvf.nSelectIndex)
 						fSelectedSize = sizef;
 
-					if (PointArray.Type[np] == 2)
+					if (PointArray.Type[np] == (int)CategoryID.tall_shrubs)
 					{
 						bool bID = false;
 						bool bSize = false;
@@ -474,7 +474,7 @@ namespace ProLandscapeCompanion.Droid
 						// The size is compared with the cached int SizeXY as an exact float-to-int
 						// match. This works because every size is a whole number.
 						int nsizes = (int)(sizef);
-						int ntype = 2;
+						int ntype = (int)CategoryID.tall_shrubs;
 
 						nobjid = PointArray.ObjectID[np];
 						// If SymbolID is shorter than the point list, the default resource is
@@ -591,7 +591,7 @@ namespace ProLandscapeCompanion.Droid
 						}
 					}
 
-					if (PointArray.Type[np] == 1)
+					if (PointArray.Type[np] == (int)CategoryID.trees)
 					{
 						bool bID1 = false;
 						bool bSize1 = false;
@@ -601,7 +601,7 @@ namespace ProLandscapeCompanion.Droid
 						int nobjid = -1;
 						int symbolid = -1;
 						int nsizes = (int)(sizef);
-						int ntype = 1;
+						int ntype = (int)CategoryID.trees;
 
 						nobjid = PointArray.ObjectID[np];
 						if (PointArray.SymbolID.Count > np)
@@ -713,12 +713,12 @@ namespace ProLandscapeCompanion.Droid
 					if (((shrubsymbol == null) || (treesymbol == null)) || ((ProPresenter.App.Settings.Scale4 && ProPresenter.App.Settings.UseNoSVG)))
 					{
 						float ftemps = 0.5f;
-						if (PointArray.Type[np] == 1)
+						if (PointArray.Type[np] == (int)CategoryID.trees)
 							ftemps = 0.5f;
-						if (PointArray.Type[np] == 2)
+						if (PointArray.Type[np] == (int)CategoryID.tall_shrubs)
 							ftemps = 0.5f;
 
-						if ((PointArray.Type[np] == 1) || (PointArray.Type[np] == 2))
+						if ((PointArray.Type[np] == (int)CategoryID.trees) || (PointArray.Type[np] == (int)CategoryID.tall_shrubs))
 						{
 							canvas.DrawCircle(PointArray.Points[np].X, PointArray.Points[np].Y, sizef * ftemps, imagePaint);
 						}
@@ -729,7 +729,7 @@ namespace ProLandscapeCompanion.Droid
 					if (((shrubsymbol == null) || (treesymbol == null)) || ((ProPresenter.App.Settings.Scale4 && ProPresenter.App.Settings.UseNoSVG)))
 						imagePaint.SetPathEffect(null);
 
-					if (PointArray.Type[np] == 3)
+					if (PointArray.Type[np] == (int)CategoryID.perennials)
 					{
 						bool bID1 = false;
 						bool bSize1 = false;
@@ -739,7 +739,7 @@ namespace ProLandscapeCompanion.Droid
 						int nobjid = -1;
 						int symbolid = -1;
 						int nsizes = (int)(sizef);
-						int ntype = 3;
+						int ntype = (int)CategoryID.perennials;
 
 						nobjid = PointArray.ObjectID[np];
 						if (PointArray.SymbolID.Count > np)
@@ -907,7 +907,7 @@ namespace ProLandscapeCompanion.Droid
 								canvas.DrawCircle((float)PointArray.Points[_pvf.nSelectIndex].X, (float)PointArray.Points[_pvf.nSelectIndex].Y, ntsize * 0.5f, imagePaint);
 								
 								// A tree's ring has the size its symbol was drawn at.
-								if (PointArray.Type[_pvf.nSelectIndex]==1)
+								if (PointArray.Type[_pvf.nSelectIndex]==(int)CategoryID.trees)
 									canvas.DrawCircle((float)PointArray.Points[_pvf.nSelectIndex].X, (float)PointArray.Points[_pvf.nSelectIndex].Y, fSelectedSize * 0.5f, imagePaint);
 							}
 						}
