@@ -20,11 +20,11 @@ namespace ProLandscapeCompanion.Droid
         PlanViewFragment _pvf;
         Context _context;
         /// <summary>
-        /// midpoints holds the spline samples of the last run built, and midPa holds those samples
-        /// for every run.
+        /// lastSplinePoints holds the spline samples of the last run built, and runSplinePoints
+        /// holds those samples for every run.
         /// </summary>
-        List<Android.Graphics.Point> midpoints;
-        List<List<Android.Graphics.Point>> midPa;
+        List<Android.Graphics.Point> lastSplinePoints;
+        List<List<Android.Graphics.Point>> runSplinePoints;
         public float Radius
         {
             get;
@@ -43,8 +43,8 @@ namespace ProLandscapeCompanion.Droid
             parentView.AddView(this);
             SetX(pvf.nViewXOffset);
             SetY(pvf.nViewYOffset);
-            midpoints = new List<Android.Graphics.Point>();
-            midPa = new List<List<Android.Graphics.Point>>();
+            lastSplinePoints = new List<Android.Graphics.Point>();
+            runSplinePoints = new List<List<Android.Graphics.Point>>();
         }
 
         public EdgingLinePolygon(Context context, IAttributeSet attrs) : base(context, attrs)
@@ -170,13 +170,14 @@ namespace ProLandscapeCompanion.Droid
                         pa.Add(pointArray);
                     }
                 }
-                // midPa is rebuilt on every draw, so it always matches the current Points.
-                midPa.Clear();
+                // runSplinePoints is rebuilt on every draw, so it always matches the current
+                // Points.
+                runSplinePoints.Clear();
                 for (int j = 0; j < pa.Count; j++)
                 {
-                    Path p = createSplinePath(20, pa[j].Points, out midpoints);
+                    Path p = createSplinePath(20, pa[j].Points, out lastSplinePoints);
                     path.AddPath(p);
-                    midPa.Add(midpoints);
+                    runSplinePoints.Add(lastSplinePoints);
                     
                 }
             }
@@ -234,24 +235,24 @@ namespace ProLandscapeCompanion.Droid
                 }
             }
 
-            // midpoints here is the sample list of the last run, so runs are labelled only when
-            // that run has at least two samples.
-            if ((_pvf.bPatternMode || ProPresenter.App.Settings.ShowText) && (_pvf.nDrawMode == (int)Constants.DrawModes.EDGING || _pvf.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT || ProPresenter.App.Settings.ShowText) && _pvf.edgingPoints != null && _pvf.edgingPoints.Count > 1 && midpoints != null && midpoints.Count > 1 && midPa != null && midPa.Count > 0)
+            // lastSplinePoints here is the sample list of the last run, so runs are labelled only
+            // when that run has at least two samples.
+            if ((_pvf.bPatternMode || ProPresenter.App.Settings.ShowText) && (_pvf.nDrawMode == (int)Constants.DrawModes.EDGING || _pvf.nDrawMode == (int)Constants.DrawModes.EDGINGEDIT || ProPresenter.App.Settings.ShowText) && _pvf.edgingPoints != null && _pvf.edgingPoints.Count > 1 && lastSplinePoints != null && lastSplinePoints.Count > 1 && runSplinePoints != null && runSplinePoints.Count > 0)
             {
                 paint.Color = Android.Graphics.Color.Argb(200, 0, 0, 0);
                 paint.TextSize = 26;
 
-                for (int j = 0; j < midPa.Count; j++)
+                for (int j = 0; j < runSplinePoints.Count; j++)
                 {
                     float totalDist = 0;
                     // The run length is the sum of the straight steps between spline samples, so
                     // it follows the curve and not the straight corner-to-corner distance.
-                    for (int i = 0; i < midPa[j].Count - 1; i++)
+                    for (int i = 0; i < runSplinePoints[j].Count - 1; i++)
                     {
-                        var pp1 = midPa[j][i];
+                        var pp1 = runSplinePoints[j][i];
                         if (pp1.X == -1 && pp1.Y == -1)
                             continue;
-                        var pp2 = midPa[j][i + 1];
+                        var pp2 = runSplinePoints[j][i + 1];
                         if (pp2.X == -1 && pp2.Y == -1)
                             continue;
                         float dx = pp1.X - pp2.X;
@@ -283,7 +284,7 @@ namespace ProLandscapeCompanion.Droid
                         }
                         // The label is anchored at the middle sample by index, which is near but
                         // not exactly half the curve's length.
-                        var midPoint = midPa[j][midPa[j].Count/2];
+                        var midPoint = runSplinePoints[j][runSplinePoints[j].Count/2];
                         canvas.DrawText(distStr, midPoint.X - 20, midPoint.Y - 20 - 10, paint);
                     }
                     
