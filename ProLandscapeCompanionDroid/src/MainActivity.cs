@@ -3221,17 +3221,17 @@ var url = "https://play.google.com/store/account/subscriptions";
         {
             intent.PutExtra("android.content.extra.SHOW_ADVANCED", true);
             intent.PutExtra("android.content.extra.FANCY", true);
-            string a = "com.android.externalstorage.documents";
+            string sAuthority = "com.android.externalstorage.documents";
             string initialuri = "primary:PRO Landscape Contractor";
-            string b = Android.OS.Environment.ExternalStorageDirectory.ToString();
-            string imagesDir = Path.Combine (b, App.sdcardFolder);
+            string sStorageDir = Android.OS.Environment.ExternalStorageDirectory.ToString();
+            string imagesDir = Path.Combine (sStorageDir, App.sdcardFolder);
 
             try
             {
             	if (!Directory.Exists(imagesDir))
 	       	    {
-				b = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDocuments).Path;
-				imagesDir = Path.Combine (b, App.sdcardFolder);
+				sStorageDir = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDocuments).Path;
+				imagesDir = Path.Combine (sStorageDir, App.sdcardFolder);
 				if (Directory.Exists(imagesDir)) initialuri = "primary:/Documents/PRO Landscape Contractor";
 	       	    }
             }
@@ -3239,8 +3239,8 @@ var url = "https://play.google.com/store/account/subscriptions";
             {
     	    }
 
-            Android.Net.Uri c = Android.Provider.DocumentsContract.BuildDocumentUri(a, initialuri);
-            intent.PutExtra("android.provider.extra.INITIAL_URI", c);
+            Android.Net.Uri initialDocumentUri = Android.Provider.DocumentsContract.BuildDocumentUri(sAuthority, initialuri);
+            intent.PutExtra("android.provider.extra.INITIAL_URI", initialDocumentUri);
             ((Activity)App._lastcontext).StartActivityForResult(intent, openfolderRequest);
         }
 
@@ -3256,13 +3256,13 @@ var url = "https://play.google.com/store/account/subscriptions";
 			{
 			Toast.MakeText(App._lastcontext, "Migrating design files, please wait...", ToastLength.Long).Show();
 
-            string b = Android.OS.Environment.ExternalStorageDirectory.ToString();
-            string oldcontractorDir = Path.Combine (b, App.sdcardFolder);
+            string sStorageDir = Android.OS.Environment.ExternalStorageDirectory.ToString();
+            string oldcontractorDir = Path.Combine (sStorageDir, App.sdcardFolder);
 
             if (!Directory.Exists(oldcontractorDir))
             {
-                b = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDocuments).Path;
-                oldcontractorDir = Path.Combine (b, App.sdcardFolder);
+                sStorageDir = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDocuments).Path;
+                oldcontractorDir = Path.Combine (sStorageDir, App.sdcardFolder);
             }
 
             var tempStorage = GetTempStorage(StorageUri);
