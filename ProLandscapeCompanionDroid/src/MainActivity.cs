@@ -2104,7 +2104,7 @@ _legacybar.ShowActionAtMenuId(Resource.Id.action_resetzoom_mi);
             try
             {
                 String sFile = System.IO.Path.Combine (App.appdataDir, App.DBFile);
-                Boolean test = false;
+                Boolean bDownload = false;
 
                 if (!bForce && System.IO.File.Exists(sFile) && App.IsReachable("google.com",(Activity)App._lastcontext))
                 {
@@ -2118,7 +2118,7 @@ _legacybar.ShowActionAtMenuId(Resource.Id.action_resetzoom_mi);
 
                             if (dt > mtime)
                             {
-                                test = true;
+                                bDownload = true;
                             }
                         }
                 }
@@ -2126,15 +2126,15 @@ _legacybar.ShowActionAtMenuId(Resource.Id.action_resetzoom_mi);
 				if (!System.IO.File.Exists(sFile))
 				{
 					if (!System.IO.Directory.Exists(App.appdataDir)) System.IO.Directory.CreateDirectory (App.appdataDir);
-					test = true;
+					bDownload = true;
 				}
 
                 if (bForce)
                 {
-                    test = true;
+                    bDownload = true;
                 }
 
-                if( test == true ) 
+                if( bDownload == true ) 
 				{
                     Android.App.AlertDialog.Builder builder = new Android.App.AlertDialog.Builder(v.Context);
 
