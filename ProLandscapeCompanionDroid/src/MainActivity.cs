@@ -3812,7 +3812,7 @@ var url = "https://play.google.com/store/account/subscriptions";
     /// </summary>
     async static Task TryToGetPermissions()
     {
-   		int RequestLocationId = 0;
+   		int RequestPermissionsId = 0;
 		string[] PermissionsGroup =
 		{
     			Android.Manifest.Permission.ReadExternalStorage,
@@ -3823,14 +3823,14 @@ var url = "https://play.google.com/store/account/subscriptions";
     			Android.Manifest.Permission.AccessNetworkState
 		};
 
-		if ((int)Android.OS.Build.VERSION.SdkInt >= 19)
+		if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
 		{
             await GetPermissions();
         }
 
         async Task GetPermissions()
         {
-            if ((int)Android.OS.Build.VERSION.SdkInt < 23) return;
+            if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.M) return;
 
             if (App._lastcontext.CheckSelfPermission(Android.Manifest.Permission.ReadExternalStorage) == Android.Content.PM.Permission.Granted
                 && App._lastcontext.CheckSelfPermission(Android.Manifest.Permission.WriteExternalStorage) == Android.Content.PM.Permission.Granted
@@ -3839,7 +3839,7 @@ var url = "https://play.google.com/store/account/subscriptions";
 
             ProPresenter.App.bFirstRun = false;
 
-            await Task.Run(() => AndroidX.Core.App.ActivityCompat.RequestPermissions((Activity)App._lastcontext, PermissionsGroup, RequestLocationId));
+            await Task.Run(() => AndroidX.Core.App.ActivityCompat.RequestPermissions((Activity)App._lastcontext, PermissionsGroup, RequestPermissionsId));
         }
     }
 
