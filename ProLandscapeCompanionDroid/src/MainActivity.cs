@@ -101,7 +101,7 @@ public static LegacyBar.Library.Bar.LegacyBar _legacybar;
             {
                 foreach (var param in grantResults.Zip(permissions, Tuple.Create))
                 {
-                    if ((int)param.Item1 != (int)global::Android.Content.PM.Permission.Granted)
+                    if (param.Item1 != global::Android.Content.PM.Permission.Granted)
                     {
                         bNoPermissions = true;
                     }
@@ -405,8 +405,7 @@ Android.OS.StrictMode.SetVmPolicy (builder.Build ());
         {
             try
             {
-                AdapterView.ItemSelectedEventArgs val = new AdapterView.ItemSelectedEventArgs(null, null, nItem, (long) nItem);
-                ((MainActivity) (object) App._lastcontext).DropDownSelected(null, val);
+                ((MainActivity) App._lastcontext).DropDownSelected(null, new AdapterView.ItemSelectedEventArgs(null, null, nItem, nItem));
             }
             catch
             {
@@ -3394,7 +3393,7 @@ var url = "https://play.google.com/store/account/subscriptions";
         {
             base.OnActivityResult(requestCode, resultCode, data);
 
-            if (requestCode == openfolderRequest && (int)resultCode == (int)Android.App.Result.Ok)
+            if (requestCode == openfolderRequest && resultCode == Android.App.Result.Ok)
             {
                 var uri = data.Data;
 
@@ -3793,8 +3792,7 @@ var url = "https://play.google.com/store/account/subscriptions";
 
         public static string GetFreeSpaceString(string path)
         {
-            long value1 = FreeSDMemory(path);
-            return bytesToHuman(value1);
+            return bytesToHuman(FreeSDMemory(path));
         }
 
         public static long GetFreeSpace(string path)
@@ -3893,8 +3891,7 @@ var url = "https://play.google.com/store/account/subscriptions";
                             }
                         }
 
-                        var obj = Activator.CreateInstance (viewType);
-                        fm.Replace (targetfragment, (Android.App.Fragment)obj);
+                        fm.Replace (targetfragment, (Android.App.Fragment)Activator.CreateInstance (viewType));
                         try
                         {
                             fm.Commit ();
