@@ -3797,9 +3797,9 @@ var url = "https://play.google.com/store/account/subscriptions";
 
         public static long GetFreeSpace(string path)
         {
-            long value1 = FreeSDMemory(path);
-            value1 = value1 / 1024;
-            return value1;
+            long nFreeSpace = FreeSDMemory(path);
+            nFreeSpace = nFreeSpace / 1024;
+            return nFreeSpace;
         }
 
         #endregion
