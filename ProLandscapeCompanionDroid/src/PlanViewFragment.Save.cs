@@ -39,7 +39,7 @@ namespace ProLandscapeCompanion.Droid
 
             bool bFoundExistingIsCurrent = false;
 
-            var dialog = new Android.App.Dialog(View.Context, 2131689758);
+            var dialog = new Android.App.Dialog(View.Context, Resource.Style.Dialog);
 
             string fName = "";
             if (Title != "untitled")
@@ -47,8 +47,8 @@ namespace ProLandscapeCompanion.Droid
                 fName = Title;
                 // The Save button is offered only when the current title already has a .plcx file
                 // in documentDir. Otherwise only Save Plan As is available.
-                string path2 = System.IO.Path.Combine(ProPresenter.App.documentDir, fName + ".plcx");
-                if (System.IO.File.Exists(path2)) bFoundExistingIsCurrent = true;
+                string sPlanPath = System.IO.Path.Combine(ProPresenter.App.documentDir, fName + ".plcx");
+                if (System.IO.File.Exists(sPlanPath)) bFoundExistingIsCurrent = true;
             }
 
             bool bSave = false;
@@ -394,7 +394,7 @@ namespace ProLandscapeCompanion.Droid
 
                 // PlanXML is always filled. For the old format its fields are copied into
                 // OldPlanXML just before writing.
-                var m = new PlanXML();
+                var planXML = new PlanXML();
                 OldPlanXML oldPlanXML = null;
                 if (!bUseNewPlan)
                 {
@@ -407,20 +407,20 @@ namespace ProLandscapeCompanion.Droid
                 // above.
                 filename = filename.Remove(filename.LastIndexOf('.'));
 
-                m.Title = filename;
-                m.Date = DateTime.Now.ToString();
-                m.Version = "3.1";
-                if (!bUseNewPlan) m.Version = "3.0";
+                planXML.Title = filename;
+                planXML.Date = DateTime.Now.ToString();
+                planXML.Version = "3.1";
+                if (!bUseNewPlan) planXML.Version = "3.0";
                 // The first scale flag set wins. With none set, the scale is "1/64".
-                if (ProPresenter.App.Settings.Scale1) m.Scale = "1/8";
-                else if (ProPresenter.App.Settings.Scale2) m.Scale = "1/16";
-                else if (ProPresenter.App.Settings.Scale3) m.Scale = "1/32";
-                else m.Scale = "1/64";
+                if (ProPresenter.App.Settings.Scale1) planXML.Scale = "1/8";
+                else if (ProPresenter.App.Settings.Scale2) planXML.Scale = "1/16";
+                else if (ProPresenter.App.Settings.Scale3) planXML.Scale = "1/32";
+                else planXML.Scale = "1/64";
                 // The plan size is the background image size in pixels, stored as text.
-                m.PlanWidth = nBackImageWidth.ToString();
-                m.PlanHeight = nBackImageHeight.ToString();
-                if (ProPresenter.App.Settings.CloseShape) m.CloseShape = "1";
-                else m.CloseShape = "0";
+                planXML.PlanWidth = nBackImageWidth.ToString();
+                planXML.PlanHeight = nBackImageHeight.ToString();
+                if (ProPresenter.App.Settings.CloseShape) planXML.CloseShape = "1";
+                else planXML.CloseShape = "0";
 
                 // Salesperson, company and version are copied only when non-empty. Otherwise those
                 // fields stay unset. The version is stored in Description.
@@ -428,15 +428,15 @@ namespace ProLandscapeCompanion.Droid
                 {
                     if (!String.IsNullOrEmpty(info.Salesperson))
                     {
-                        m.UserName = info.Salesperson;
+                        planXML.UserName = info.Salesperson;
                     }
                     if (!String.IsNullOrEmpty(info.Company))
                     {
-                        m.CompanyName = info.Company;
+                        planXML.CompanyName = info.Company;
                     }
                     if (!String.IsNullOrEmpty(info.Version))
                     {
-                        m.Description = info.Version;
+                        planXML.Description = info.Version;
                     }
 
                 }
@@ -447,8 +447,8 @@ namespace ProLandscapeCompanion.Droid
                 {
                     for (int i = 0; i < propertyPoints.Count; i++)
                     {
-                        m.propertyPoints += String.Format("{0},{1}", propertyPoints[i].X, propertyPoints[i].Y);
-                        if (i < propertyPoints.Count - 1) m.propertyPoints += "|";
+                        planXML.propertyPoints += String.Format("{0},{1}", propertyPoints[i].X, propertyPoints[i].Y);
+                        if (i < propertyPoints.Count - 1) planXML.propertyPoints += "|";
                     }
                 }
 
@@ -456,8 +456,8 @@ namespace ProLandscapeCompanion.Droid
                 {
                     for (int i = 0; i < housePoints.Count; i++)
                     {
-                        m.buildingPoints += String.Format("{0},{1}", housePoints[i].X, housePoints[i].Y);
-                        if (i < housePoints.Count - 1) m.buildingPoints += "|";
+                        planXML.buildingPoints += String.Format("{0},{1}", housePoints[i].X, housePoints[i].Y);
+                        if (i < housePoints.Count - 1) planXML.buildingPoints += "|";
                     }
                 }
 
@@ -465,8 +465,8 @@ namespace ProLandscapeCompanion.Droid
                 {
                     for (int i = 0; i < paverPoints.Count; i++)
                     {
-                        m.paverPoints += String.Format("{0},{1}", paverPoints[i].X, paverPoints[i].Y);
-                        if (i < paverPoints.Count - 1) m.paverPoints += "|";
+                        planXML.paverPoints += String.Format("{0},{1}", paverPoints[i].X, paverPoints[i].Y);
+                        if (i < paverPoints.Count - 1) planXML.paverPoints += "|";
                     }
                 }
 
@@ -474,8 +474,8 @@ namespace ProLandscapeCompanion.Droid
                 {
                     for (int i = 0; i < edgingPoints.Count; i++)
                     {
-                        m.edgingPoints += String.Format("{0},{1}", edgingPoints[i].X, edgingPoints[i].Y);
-                        if (i < edgingPoints.Count - 1) m.edgingPoints += "|";
+                        planXML.edgingPoints += String.Format("{0},{1}", edgingPoints[i].X, edgingPoints[i].Y);
+                        if (i < edgingPoints.Count - 1) planXML.edgingPoints += "|";
                     }
                 }
 
@@ -486,32 +486,32 @@ namespace ProLandscapeCompanion.Droid
                 {
                     for (int i = 0; i < plantArray.Points.Count; i++)
                     {
-                        m.symbolPoints += String.Format("{0},{1}", plantArray.Points[i].X, plantArray.Points[i].Y);
-                        if (i < plantArray.Points.Count - 1) m.symbolPoints += "|";
+                        planXML.symbolPoints += String.Format("{0},{1}", plantArray.Points[i].X, plantArray.Points[i].Y);
+                        if (i < plantArray.Points.Count - 1) planXML.symbolPoints += "|";
                     }
 
                     for (int i = 0; i < plantArray.Name.Count; i++)
                     {
-                        m.symbolNames += String.Format("{0}", plantArray.Name[i]);
-                        if (i < plantArray.Name.Count - 1) m.symbolNames += "|";
+                        planXML.symbolNames += String.Format("{0}", plantArray.Name[i]);
+                        if (i < plantArray.Name.Count - 1) planXML.symbolNames += "|";
                     }
 
                     for (int i = 0; i < plantArray.ObjectID.Count; i++)
                     {
-                        m.symbolIDs += String.Format("{0}", plantArray.ObjectID[i]);
-                        if (i < plantArray.ObjectID.Count - 1) m.symbolIDs += "|";
+                        planXML.symbolIDs += String.Format("{0}", plantArray.ObjectID[i]);
+                        if (i < plantArray.ObjectID.Count - 1) planXML.symbolIDs += "|";
                     }
 
                     for (int i = 0; i < plantArray.Type.Count; i++)
                     {
-                        m.symbolTypes += String.Format("{0}", plantArray.Type[i]);
-                        if (i < plantArray.Type.Count - 1) m.symbolTypes += "|";
+                        planXML.symbolTypes += String.Format("{0}", plantArray.Type[i]);
+                        if (i < plantArray.Type.Count - 1) planXML.symbolTypes += "|";
                     }
 
                     for (int i = 0; i < plantArray.ColorID.Count; i++)
                     {
-                        m.symbolColors += String.Format("{0}", plantArray.ColorID[i]);
-                        if (i < plantArray.ColorID.Count - 1) m.symbolColors += "|";
+                        planXML.symbolColors += String.Format("{0}", plantArray.ColorID[i]);
+                        if (i < plantArray.ColorID.Count - 1) planXML.symbolColors += "|";
                     }
                 }
 
@@ -523,28 +523,28 @@ namespace ProLandscapeCompanion.Droid
                     stream = new FileStream(sFilename, FileMode.Create);
                     if (stream != null)
                     {
-                        // The old format gets every field of m, including its "3.0" version.
+                        // The old format gets every field of planXML, including its "3.0" version.
                         if (!bUseNewPlan && oldPlanXML != null)
                         {
-                            oldPlanXML.Title = m.Title;
-                            oldPlanXML.Date = m.Date;
-                            oldPlanXML.Description = m.Description;
-                            oldPlanXML.Scale = m.Scale;
-                            oldPlanXML.PlanWidth = m.PlanWidth;
-                            oldPlanXML.PlanHeight = m.PlanHeight;
-                            oldPlanXML.CloseShape = m.CloseShape;
-                            oldPlanXML.Version = m.Version;
-                            oldPlanXML.UserName = m.UserName;
-                            oldPlanXML.CompanyName = m.CompanyName;
-                            oldPlanXML.propertyPoints = m.propertyPoints;
-                            oldPlanXML.buildingPoints = m.buildingPoints;
-                            oldPlanXML.paverPoints = m.paverPoints;
-                            oldPlanXML.edgingPoints = m.edgingPoints;
-                            oldPlanXML.symbolPoints = m.symbolPoints;
-                            oldPlanXML.symbolNames = m.symbolNames;
-                            oldPlanXML.symbolTypes = m.symbolTypes;
-                            oldPlanXML.symbolIDs = m.symbolIDs;
-                            oldPlanXML.symbolColors = m.symbolColors;
+                            oldPlanXML.Title = planXML.Title;
+                            oldPlanXML.Date = planXML.Date;
+                            oldPlanXML.Description = planXML.Description;
+                            oldPlanXML.Scale = planXML.Scale;
+                            oldPlanXML.PlanWidth = planXML.PlanWidth;
+                            oldPlanXML.PlanHeight = planXML.PlanHeight;
+                            oldPlanXML.CloseShape = planXML.CloseShape;
+                            oldPlanXML.Version = planXML.Version;
+                            oldPlanXML.UserName = planXML.UserName;
+                            oldPlanXML.CompanyName = planXML.CompanyName;
+                            oldPlanXML.propertyPoints = planXML.propertyPoints;
+                            oldPlanXML.buildingPoints = planXML.buildingPoints;
+                            oldPlanXML.paverPoints = planXML.paverPoints;
+                            oldPlanXML.edgingPoints = planXML.edgingPoints;
+                            oldPlanXML.symbolPoints = planXML.symbolPoints;
+                            oldPlanXML.symbolNames = planXML.symbolNames;
+                            oldPlanXML.symbolTypes = planXML.symbolTypes;
+                            oldPlanXML.symbolIDs = planXML.symbolIDs;
+                            oldPlanXML.symbolColors = planXML.symbolColors;
 
 
                             var serializer = new XmlSerializer(typeof(OldPlanXML));
@@ -558,7 +558,7 @@ namespace ProLandscapeCompanion.Droid
                             var serializer = new XmlSerializer(typeof(PlanXML));
                             if (serializer != null)
                             {
-                                serializer.Serialize(stream, m);
+                                serializer.Serialize(stream, planXML);
                             }
                         }
                     }
