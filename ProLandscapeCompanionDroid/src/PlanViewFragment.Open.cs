@@ -105,8 +105,7 @@ namespace ProLandscapeCompanion.Droid
 
                         propertyPoints = new List<Point>();
 
-                        string s = newplanxml.propertyPoints;
-                        string[] points = s.Split('|');
+                        string[] points = newplanxml.propertyPoints.Split('|');
 
                         // Each entry must hold an integer x and an integer y. A missing ',' or a
                         // non-number throws, and the catch reports that the plan could not be
@@ -136,13 +135,13 @@ namespace ProLandscapeCompanion.Droid
                             // Scaled plan size: the display plus half again, with that extra half
                             // multiplied by the current zoom. Example: width 1000 at sf 2 gives
                             // 1000 + 500*2 = 2000.
-                            int nPlanWidth = (int)(nDisplayWidth + ((float)((float)nDisplayWidth * 0.5f) * sf));
-                            int nPlanHeight = (int)(nDisplayHeight + ((float)((float)nDisplayHeight * 0.5f) * sf));
+                            int nPlanWidth = (int)(nDisplayWidth + ((float)nDisplayWidth * 0.5f * sf));
+                            int nPlanHeight = (int)(nDisplayHeight + ((float)nDisplayHeight * 0.5f * sf));
                             // dW and dH are how much the zoomed plan outgrows the unzoomed one.
                             // With width 1000 and sf 2, dW = 2000 - 1500 = 500. At sf 1 both are
                             // zero.
-                            int dW = nPlanWidth - (int)(nDisplayWidth + (float)((float)nDisplayWidth * 0.5f));
-                            int dH = nPlanHeight - (int)(nDisplayHeight + (float)((float)nDisplayHeight * 0.5f));
+                            int dW = nPlanWidth - (int)(nDisplayWidth + (float)nDisplayWidth * 0.5f);
+                            int dH = nPlanHeight - (int)(nDisplayHeight + (float)nDisplayHeight * 0.5f);
 
                             // Only a zoom above 1 shifts the layer by the growth. At a zoom of 1
                             // or less the layer sits at the plain view offset.
@@ -182,8 +181,7 @@ namespace ProLandscapeCompanion.Droid
 
                         housePoints = new List<Point>();
 
-                        string s = newplanxml.buildingPoints;
-                        string[] points = s.Split('|');
+                        string[] points = newplanxml.buildingPoints.Split('|');
 
                         for (int i = 0; i < points.Length; i++)
                         {
@@ -204,10 +202,10 @@ namespace ProLandscapeCompanion.Droid
                         {
                             float sf = ((HVScrollView)this.View).GetScaleFactor();
 
-                            int nPlanWidth = (int)(nDisplayWidth + ((float)((float)nDisplayWidth * 0.5f) * sf));
-                            int nPlanHeight = (int)(nDisplayHeight + ((float)((float)nDisplayHeight * 0.5f) * sf));
-                            int dW = nPlanWidth - (int)(nDisplayWidth + (float)((float)nDisplayWidth * 0.5f));
-                            int dH = nPlanHeight - (int)(nDisplayHeight + (float)((float)nDisplayHeight * 0.5f));
+                            int nPlanWidth = (int)(nDisplayWidth + ((float)nDisplayWidth * 0.5f * sf));
+                            int nPlanHeight = (int)(nDisplayHeight + ((float)nDisplayHeight * 0.5f * sf));
+                            int dW = nPlanWidth - (int)(nDisplayWidth + (float)nDisplayWidth * 0.5f);
+                            int dH = nPlanHeight - (int)(nDisplayHeight + (float)nDisplayHeight * 0.5f);
 
                             if (sf > 1)
                             {
@@ -242,8 +240,7 @@ namespace ProLandscapeCompanion.Droid
 
                         paverPoints = new List<Point>();
 
-                        string s = newplanxml.paverPoints;
-                        string[] points = s.Split('|');
+                        string[] points = newplanxml.paverPoints.Split('|');
 
                         for (int i = 0; i < points.Length; i++)
                         {
@@ -264,10 +261,10 @@ namespace ProLandscapeCompanion.Droid
                         {
                             float sf = ((HVScrollView)this.View).GetScaleFactor();
 
-                            int nPlanWidth = (int)(nDisplayWidth + ((float)((float)nDisplayWidth * 0.5f) * sf));
-                            int nPlanHeight = (int)(nDisplayHeight + ((float)((float)nDisplayHeight * 0.5f) * sf));
-                            int dW = nPlanWidth - (int)(nDisplayWidth + (float)((float)nDisplayWidth * 0.5f));
-                            int dH = nPlanHeight - (int)(nDisplayHeight + (float)((float)nDisplayHeight * 0.5f));
+                            int nPlanWidth = (int)(nDisplayWidth + ((float)nDisplayWidth * 0.5f * sf));
+                            int nPlanHeight = (int)(nDisplayHeight + ((float)nDisplayHeight * 0.5f * sf));
+                            int dW = nPlanWidth - (int)(nDisplayWidth + (float)nDisplayWidth * 0.5f);
+                            int dH = nPlanHeight - (int)(nDisplayHeight + (float)nDisplayHeight * 0.5f);
 
                             if (sf > 1)
                             {
@@ -301,8 +298,7 @@ namespace ProLandscapeCompanion.Droid
 
                         edgingPoints = new List<Point>();
 
-                        string s = newplanxml.edgingPoints;
-                        string[] points = s.Split('|');
+                        string[] points = newplanxml.edgingPoints.Split('|');
 
                         for (int i = 0; i < points.Length; i++)
                         {
@@ -323,10 +319,10 @@ namespace ProLandscapeCompanion.Droid
                         {
                             float sf = ((HVScrollView)this.View).GetScaleFactor();
 
-                            int nPlanWidth = (int)(nDisplayWidth + ((float)((float)nDisplayWidth * 0.5f) * sf));
-                            int nPlanHeight = (int)(nDisplayHeight + ((float)((float)nDisplayHeight * 0.5f) * sf));
-                            int dW = nPlanWidth - (int)(nDisplayWidth + (float)((float)nDisplayWidth * 0.5f));
-                            int dH = nPlanHeight - (int)(nDisplayHeight + (float)((float)nDisplayHeight * 0.5f));
+                            int nPlanWidth = (int)(nDisplayWidth + ((float)nDisplayWidth * 0.5f * sf));
+                            int nPlanHeight = (int)(nDisplayHeight + ((float)nDisplayHeight * 0.5f * sf));
+                            int dW = nPlanWidth - (int)(nDisplayWidth + (float)nDisplayWidth * 0.5f);
+                            int dH = nPlanHeight - (int)(nDisplayHeight + (float)nDisplayHeight * 0.5f);
 
                             if (sf > 1)
                             {
@@ -367,8 +363,7 @@ namespace ProLandscapeCompanion.Droid
                         }
                         else plantArray = new PlantPointArray();
 
-                        string s = newplanxml.symbolPoints;
-                        string[] points = s.Split('|');
+                        string[] points = newplanxml.symbolPoints.Split('|');
 
                         for (int i = 0; i < points.Length; i++)
                         {
@@ -378,24 +373,21 @@ namespace ProLandscapeCompanion.Droid
                             }
                         }
 
-                        string n = newplanxml.symbolNames;
-                        string[] names = n.Split('|');
+                        string[] names = newplanxml.symbolNames.Split('|');
 
                         for (int i = 0; i < names.Length; i++)
                         {
                             plantArray.Name.Add(names[i]);
                         }
 
-                        string t = newplanxml.symbolTypes;
-                        string[] types = t.Split('|');
+                        string[] types = newplanxml.symbolTypes.Split('|');
 
                         for (int i = 0; i < types.Length; i++)
                         {
                             plantArray.Type.Add(Convert.ToInt32(types[i]));
                         }
 
-                        string b = newplanxml.symbolIDs;
-                        string[] ids = b.Split('|');
+                        string[] ids = newplanxml.symbolIDs.Split('|');
 
                         // Each ID gets exactly one SymbolID, with one exception noted below. The
                         // type is taken from the same index, and it defaults to 1 when the types
@@ -445,8 +437,7 @@ namespace ProLandscapeCompanion.Droid
                             }
                         }
 
-                        string c = newplanxml.symbolColors;
-                        string[] colors = c.Split('|');
+                        string[] colors = newplanxml.symbolColors.Split('|');
 
                         for (int i = 0; i < colors.Length; i++)
                         {
@@ -468,10 +459,10 @@ namespace ProLandscapeCompanion.Droid
                         {
                             float sf = ((HVScrollView)this.View).GetScaleFactor();
 
-                            int nPlanWidth = (int)(nDisplayWidth + ((float)((float)nDisplayWidth * 0.5f) * sf));
-                            int nPlanHeight = (int)(nDisplayHeight + ((float)((float)nDisplayHeight * 0.5f) * sf));
-                            int dW = nPlanWidth - (int)(nDisplayWidth + (float)((float)nDisplayWidth * 0.5f));
-                            int dH = nPlanHeight - (int)(nDisplayHeight + (float)((float)nDisplayHeight * 0.5f));
+                            int nPlanWidth = (int)(nDisplayWidth + ((float)nDisplayWidth * 0.5f * sf));
+                            int nPlanHeight = (int)(nDisplayHeight + ((float)nDisplayHeight * 0.5f * sf));
+                            int dW = nPlanWidth - (int)(nDisplayWidth + (float)nDisplayWidth * 0.5f);
+                            int dH = nPlanHeight - (int)(nDisplayHeight + (float)nDisplayHeight * 0.5f);
 
                             if (sf > 1)
                             {
@@ -539,7 +530,7 @@ namespace ProLandscapeCompanion.Droid
                     // choices persist even if the refresh fails.
                     App.Settings.Write();
 
-                    View view = (View)((HVScrollView)this.View).GetChildAt(0);
+                    View view = ((HVScrollView)this.View).GetChildAt(0);
                     // The grid is changed only when child 0 is exactly a LayerRelativePlanView and
                     // its own child 0 is exactly a BackImageView. Subclasses do not match the
                     // GetType comparison.
@@ -547,7 +538,7 @@ namespace ProLandscapeCompanion.Droid
                     {
                         if (((LayerRelativePlanView)view).ChildCount > 0)
                         {
-                            View vBack = (View)((LayerRelativePlanView)view).GetChildAt(0);
+                            View vBack = ((LayerRelativePlanView)view).GetChildAt(0);
                             if (vBack.GetType() == typeof(BackImageView))
                             {
                                 ((BackImageView)vBack).GridSize = gridSize;
