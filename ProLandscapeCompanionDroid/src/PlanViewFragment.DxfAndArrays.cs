@@ -452,10 +452,10 @@ namespace ProLandscapeCompanion.Droid
                         double size = 48;
 
                         //small plant or bush get size of 24
-                        if (plantArray.Type[k] == 2)
+                        if (plantArray.Type[k] == (int)CategoryID.tall_shrubs)
                             size = 24;
                         //small sparce plant get size of 12
-                        else if (plantArray.Type[k] == 3)
+                        else if (plantArray.Type[k] == (int)CategoryID.perennials)
                             size = 12;
 
                         // Always true within the loop bound.

@@ -396,7 +396,7 @@ namespace ProLandscapeCompanion.Droid
                         {
                             plantArray.ObjectID.Add(Convert.ToInt32(ids[i]));
 
-                            int nType = 1;
+                            int nType = (int)CategoryID.trees;
 
                             if (types.Length > i)
                             {
@@ -424,16 +424,16 @@ namespace ProLandscapeCompanion.Droid
                                 // ObjectID.
                                 if (!found)
                                 {
-                                    if (nType == 1) plantArray.SymbolID.Add(Resource.Drawable.shrub_symbol);
-                                    if (nType == 2) plantArray.SymbolID.Add(Resource.Drawable.tree_symbol);
-                                    if (nType == 3) plantArray.SymbolID.Add(Resource.Drawable.flower_symbol);
+                                    if (nType == (int)CategoryID.trees) plantArray.SymbolID.Add(Resource.Drawable.shrub_symbol);
+                                    if (nType == (int)CategoryID.tall_shrubs) plantArray.SymbolID.Add(Resource.Drawable.tree_symbol);
+                                    if (nType == (int)CategoryID.perennials) plantArray.SymbolID.Add(Resource.Drawable.flower_symbol);
                                 }
                             }
                             else
                             {
-                                if (nType == 1) plantArray.SymbolID.Add(Resource.Drawable.shrub_symbol);
-                                if (nType == 2) plantArray.SymbolID.Add(Resource.Drawable.tree_symbol);
-                                if (nType == 3) plantArray.SymbolID.Add(Resource.Drawable.flower_symbol);
+                                if (nType == (int)CategoryID.trees) plantArray.SymbolID.Add(Resource.Drawable.shrub_symbol);
+                                if (nType == (int)CategoryID.tall_shrubs) plantArray.SymbolID.Add(Resource.Drawable.tree_symbol);
+                                if (nType == (int)CategoryID.perennials) plantArray.SymbolID.Add(Resource.Drawable.flower_symbol);
                             }
                         }
 

@@ -118,11 +118,11 @@ namespace ProLandscapeCompanion.Droid
 
                             if (bmp == null)
                             {
-                                if (dbArray.Type[i] == 1)
+                                if (dbArray.Type[i] == (int)CategoryID.trees)
                                     bmp = SvgFactory.GetBitmap(this.View.Context.Resources, Resource.Raw.default_tree, 60, 60, out isTextTiny, null);
-                                else if (dbArray.Type[i] == 2)
+                                else if (dbArray.Type[i] == (int)CategoryID.tall_shrubs)
                                     bmp = SvgFactory.GetBitmap(this.View.Context.Resources, Resource.Raw.default_shrub, 60, 60, out isTextTiny, null);
-                                else if (dbArray.Type[i] == 3)
+                                else if (dbArray.Type[i] == (int)CategoryID.perennials)
                                     bmp = SvgFactory.GetBitmap(this.View.Context.Resources, Resource.Raw.default_flower, 60, 60, out isTextTiny, null);
                             }
                             if (bmp == null)
@@ -241,7 +241,7 @@ namespace ProLandscapeCompanion.Droid
             }
         }
         
-        public void SelectSymbolDialog(string sSymbol, int nObjectID, int nType = 1)
+        public void SelectSymbolDialog(string sSymbol, int nObjectID, int nType = (int)CategoryID.trees)
         {
             try
             {
