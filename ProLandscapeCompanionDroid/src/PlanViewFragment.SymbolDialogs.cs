@@ -128,11 +128,11 @@ namespace ProLandscapeCompanion.Droid
                             if (bmp == null)
                                 bmp = SvgFactory.GetBitmap(this.View.Context.Resources, Resource.Raw.default_tree, 60, 60, out isTextTiny, null);
 
-                            Bitmap bmp2 = BitmapFactory.DecodeResource(this.View.Context.Resources, Resource.Drawable.arrow);
+                            Bitmap bmpArrow = BitmapFactory.DecodeResource(this.View.Context.Resources, Resource.Drawable.arrow);
 
                             ImageStringAccessoryElement el = new ImageStringAccessoryElement(
                                 bmp
-                                , bmp2
+                                , bmpArrow
                                 );
                             el.FontSizeLarge = 16;
                             el.FontSizeSmall = 12;
@@ -220,8 +220,7 @@ namespace ProLandscapeCompanion.Droid
                 plantDBDialog = new Dialog(this.View.Context, Resource.Style.plcdialog);
                 plantDBDialog.SetTitle("Plant Symbols");
                 {
-                    var x = new Android.Graphics.Drawables.ColorDrawable(Color.LightGray);
-                    plantDBDialog.Window.SetBackgroundDrawable(x);
+                    plantDBDialog.Window.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Color.LightGray));
 
                     int nScreenWidth = (int)(Resources.DisplayMetrics.WidthPixels * 0.5f);
                     int nScreenHeight = Resources.DisplayMetrics.HeightPixels;
@@ -311,13 +310,13 @@ namespace ProLandscapeCompanion.Droid
                                 element.FontSizeLarge = 16;
                                 element.FontSizeSmall = 14;
 
-                                string sT1 = "Tree: ";
+                                string sTypeLabel = "Tree: ";
                                 if (nType == (int)CategoryID.tall_shrubs)
-                                    sT1 = "Shrub: ";
+                                    sTypeLabel = "Shrub: ";
                                 if (nType == (int)CategoryID.perennials)
-                                    sT1 = "Flower: ";
+                                    sTypeLabel = "Flower: ";
 
-                                element.TextTop = sT1 + sName;
+                                element.TextTop = sTypeLabel + sName;
                                 element.sName = sName;
 
                                 section.Add(element);
@@ -328,12 +327,12 @@ namespace ProLandscapeCompanion.Droid
                 }
 
                 Section exitSection = new Section("");
-                StringElement element2 = new StringElement("Exit", Resource.Layout.dialogcenter);
-                element2.FontSize = 28;
-                element2.FontColor = Color.Blue;
-                element2.bCenter = true;
-                element2.Click += OnSelectSymbolExitClick;
-                exitSection.Add(element2);
+                StringElement exitElement = new StringElement("Exit", Resource.Layout.dialogcenter);
+                exitElement.FontSize = 28;
+                exitElement.FontColor = Color.Blue;
+                exitElement.bCenter = true;
+                exitElement.Click += OnSelectSymbolExitClick;
+                exitSection.Add(exitElement);
 
                 RootElement root = new RootElement("Objects");
                 {
