@@ -576,7 +576,7 @@ namespace ProLandscapeCompanion.Droid
                 options.Add(c3);
                 options.Add(c4);
 				
-                Section ex = new Section("");
+                Section exitSection = new Section("");
 
                 // A dismiss here raises DismissEvent, so exiting runs the same reset as tapping
                 // outside or pressing back.
@@ -597,7 +597,7 @@ namespace ProLandscapeCompanion.Droid
                     }
                 });
 
-                ex.Add(b);
+                exitSection.Add(b);
 
 
 
@@ -605,7 +605,7 @@ namespace ProLandscapeCompanion.Droid
                 root.Add(Scale);
                 root.Add(GridSnap);
                 root.Add(options);
-                root.Add(ex);
+                root.Add(exitSection);
 
                 // The adapter is built before the list view so handlers can call
                 // da.NotifyDataSetChanged. "da" is non-null once the dialog can be shown.
@@ -620,7 +620,7 @@ namespace ProLandscapeCompanion.Droid
                 {
 
 
-                    dialog = new Android.App.Dialog(this.View.Context, 16973829);
+                    dialog = new Android.App.Dialog(this.View.Context, Android.Resource.Style.Theme);
                     dialog.SetTitle("Drawing Settings");
                     dialog.Window.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent));
                     int nHeight = Resources.DisplayMetrics.HeightPixels;
