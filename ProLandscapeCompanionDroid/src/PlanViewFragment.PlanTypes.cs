@@ -19,7 +19,7 @@ namespace ProLandscapeCompanion.Droid
 			{
 				// Tag must hold a boxed int, or the cast throws and the catch below shows the
 				// toast. The symbol list is reloaded only after the change succeeds.
-				await ChangePlanSymbol((int)((Element)element).Tag, element.nIndex, element.sName);
+				await ChangePlanSymbol((int)element.Tag, element.nIndex, element.sName);
 				await GetSymbolsFromDatabase(false);
 			}
 			catch
@@ -138,22 +138,22 @@ namespace ProLandscapeCompanion.Droid
 				paint.SetStyle(Android.Graphics.Paint.Style.Stroke);
 				paint.AntiAlias=true;
 				paint.FilterBitmap=false;
-				canvas.DrawLine((float)startPt.X, (float)startPt.Y, (float)endPt.X, (float)endPt.Y, paint);
+				canvas.DrawLine(startPt.X, startPt.Y, endPt.X, endPt.Y, paint);
 				startPt.X=w;
 				startPt.Y=0;
 				endPt.X=w;
 				endPt.Y=h;
-				canvas.DrawLine((float)startPt.X, (float)startPt.Y, (float)endPt.X, (float)endPt.Y, paint);
+				canvas.DrawLine(startPt.X, startPt.Y, endPt.X, endPt.Y, paint);
 				startPt.X=w;
 				startPt.Y=h;
 				endPt.X=0;
 				endPt.Y=h;
-				canvas.DrawLine((float)startPt.X, (float)startPt.Y, (float)endPt.X, (float)endPt.Y, paint);
+				canvas.DrawLine(startPt.X, startPt.Y, endPt.X, endPt.Y, paint);
 				startPt.X=0;
 				startPt.Y=h;
 				endPt.X=0;
 				endPt.Y=0;
-				canvas.DrawLine((float)startPt.X, (float)startPt.Y, (float)endPt.X, (float)endPt.Y, paint);
+				canvas.DrawLine(startPt.X, startPt.Y, endPt.X, endPt.Y, paint);
 				
 			}
 			
@@ -190,7 +190,7 @@ namespace ProLandscapeCompanion.Droid
 				startPt.Y=(float)((i*x)-.5)*Scale;
 				endPt.X=w;
 				endPt.Y=(float)((i*x)-.5)*Scale;
-				canvas.DrawLine((float)startPt.X, (float)startPt.Y, (float)endPt.X, (float)endPt.Y, paint);
+				canvas.DrawLine(startPt.X, startPt.Y, endPt.X, endPt.Y, paint);
 			}
 			for(int i=1; i < (int)(w/scale); i++)
 			{
@@ -216,7 +216,7 @@ namespace ProLandscapeCompanion.Droid
 				startPt.Y=0;
 				endPt.X=(float)((i*x)-.5)*Scale;
 				endPt.Y=h;
-				canvas.DrawLine((float)startPt.X, (float)startPt.Y, (float)endPt.X, (float)endPt.Y, paint);
+				canvas.DrawLine(startPt.X, startPt.Y, endPt.X, endPt.Y, paint);
 
 			}
 			
