@@ -31,7 +31,7 @@ namespace ProLandscapeCompanion.Droid
                 //close it only at the end of last shape
                 if (propertyPoints[0] != propertyPoints[propertyPoints.Count - 1])
                 {
-                    bool bRemove = false;
+                    bool bHasSeparator = false;
 
                     //added final point back in on revert if any inner shapes are present
                     for (int x = 0; x < propertyPoints.Count; x++)
@@ -39,10 +39,10 @@ namespace ProLandscapeCompanion.Droid
                         // A point of (-1,-1) is the separator that AddNewShape inserts between
                         // shapes in one list.
                         if ((propertyPoints[x].X == -1) && (propertyPoints[x].Y == -1))
-                            bRemove = true;
+                            bHasSeparator = true;
                     }
 
-                    if (!bRemove)
+                    if (!bHasSeparator)
                     { 
                         // Only a single shape is present, so closing it just repeats the first
                         // point at the end.
@@ -120,16 +120,16 @@ namespace ProLandscapeCompanion.Droid
                     // touch a sentinel are skipped so no midpoint spans two shapes.
                     for (int i = 0; i < propertyPoints.Count - 1; i++)
                     {
-                        Point pointdone = propertyPoints[i];
-                        if ((pointdone.X == -1) && (pointdone.Y == -1))
+                        Point p1 = propertyPoints[i];
+                        if ((p1.X == -1) && (p1.Y == -1))
                             continue;
 
-                        Point pointdtwo = propertyPoints[i + 1];
-                        if ((pointdtwo.X == -1) && (pointdtwo.Y == -1))
+                        Point p2 = propertyPoints[i + 1];
+                        if ((p2.X == -1) && (p2.Y == -1))
                             continue;
 
-                        float x1 = (float)(pointdone.X - pointdtwo.X);
-                        float y1 = (float)(pointdone.Y - pointdtwo.Y);
+                        float x1 = (float)(p1.X - p2.X);
+                        float y1 = (float)(p1.Y - p2.Y);
                         // Example: from (0,0) to (80,80) the distance is about 113 pixels, so a
                         // midpoint (40,40) is added. Edges of 100 pixels or less get none.
                         float distpixels = (float)(Math.Sqrt(Math.Abs(x1 * x1 + y1 * y1)));
@@ -137,7 +137,7 @@ namespace ProLandscapeCompanion.Droid
                         if (distpixels > 100.0f)
                         {
                             // Integer division truncates, so (0,0) and (3,3) give (1,1).
-                            propertyMidPoints.Add(new Point((pointdone.X + pointdtwo.X) / 2, (pointdone.Y + pointdtwo.Y) / 2));
+                            propertyMidPoints.Add(new Point((p1.X + p2.X) / 2, (p1.Y + p2.Y) / 2));
                         }
                     }     
 
@@ -157,16 +157,16 @@ namespace ProLandscapeCompanion.Droid
                 //close it only at the end of last shape
                 if (housePoints[0] != housePoints[housePoints.Count - 1])
                 {
-                    bool bRemove = false;
+                    bool bHasSeparator = false;
 
                     //added final point back in on revert if any inner shapes are present
                     for (int x = 0; x < housePoints.Count; x++)
                     {
                         if ((housePoints[x].X == -1) && (housePoints[x].Y == -1))
-                            bRemove = true;
+                            bHasSeparator = true;
                     }
 
-                    if (!bRemove)
+                    if (!bHasSeparator)
                     { 
                         housePoints.Add(housePoints[0]);
                         housePolygon.AddPoints(housePoints);
@@ -225,21 +225,21 @@ namespace ProLandscapeCompanion.Droid
 
                     for (int i = 0; i < housePoints.Count - 1; i++)
                     {
-                        Point pointdone = housePoints[i];
-                        if ((pointdone.X == -1) && (pointdone.Y == -1))
+                        Point p1 = housePoints[i];
+                        if ((p1.X == -1) && (p1.Y == -1))
                             continue;
 
-                        Point pointdtwo = housePoints[i + 1];
-                        if ((pointdtwo.X == -1) && (pointdtwo.Y == -1))
+                        Point p2 = housePoints[i + 1];
+                        if ((p2.X == -1) && (p2.Y == -1))
                             continue;
 
-                        float x1 = (float)(pointdone.X - pointdtwo.X);
-                        float y1 = (float)(pointdone.Y - pointdtwo.Y);
+                        float x1 = (float)(p1.X - p2.X);
+                        float y1 = (float)(p1.Y - p2.Y);
                         float distpixels = (float)(Math.Sqrt(Math.Abs(x1 * x1 + y1 * y1)));
 
                         if (distpixels > 100.0f)
                         {
-                            houseMidPoints.Add(new Point((pointdone.X + pointdtwo.X) / 2, (pointdone.Y + pointdtwo.Y) / 2));
+                            houseMidPoints.Add(new Point((p1.X + p2.X) / 2, (p1.Y + p2.Y) / 2));
                         }
                     }
 
