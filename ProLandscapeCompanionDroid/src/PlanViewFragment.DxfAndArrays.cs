@@ -207,49 +207,49 @@ namespace ProLandscapeCompanion.Droid
                     Drawing.Layers.Add(new IxMilia.Dxf.DxfLayer("house", IxMilia.Dxf.DxfColor.FromIndex(0)));
 
                     //for each house point array
-                    for (var y = 0; y < Hpa.Count; y++)
+                    for (var a = 0; a < Hpa.Count; a++)
                     {
                         //create a lwpoly line
-                        var q = new DxfLwPolyline();
+                        var e = new DxfLwPolyline();
 
                         //fill parameters
-                        q.IsVisible = true;
+                        e.IsVisible = true;
                         // Overwritten with index 0 below, so index 1 here does not reach the file.
-                        q.Color = IxMilia.Dxf.DxfColor.FromIndex(1);
-                        q.Elevation = 1;
+                        e.Color = IxMilia.Dxf.DxfColor.FromIndex(1);
+                        e.Elevation = 1;
 
                         //for each point fill vertex of polyline
-                        for (var r = 0; r < Hpa[y].Points.Count; r++)
+                        for (var b = 0; b < Hpa[a].Points.Count; b++)
                         {
-                            if (r < Hpa[y].Points.Count)
+                            if (b < Hpa[a].Points.Count)
                             {
-                                var i = new DxfLwPolylineVertex();
-                                i.X = Hpa[y].Points[r].X;
+                                var v = new DxfLwPolylineVertex();
+                                v.X = Hpa[a].Points[b].X;
                                 // Negated for the same downward canvas Y as the property lines.
-                                i.Y = -Hpa[y].Points[r].Y; //Y Negative for XY Plane in DirectX/Open GL
-                                q.Vertices.Add(i);
+                                v.Y = -Hpa[a].Points[b].Y; //Y Negative for XY Plane in DirectX/Open GL
+                                e.Vertices.Add(v);
                             }
                         }
 
                         //add last point in to make a closed shape
-                        var t = new DxfLwPolylineVertex();
+                        var d = new DxfLwPolylineVertex();
                         // Closes the outline back to its first point. An empty piece throws here.
-                        t.X = Hpa[y].Points[0].X;
-                        t.Y = -Hpa[y].Points[0].Y; //Y Negative for XY Plane in DirectX/Open GL
-                        q.Vertices.Add(t);
+                        d.X = Hpa[a].Points[0].X;
+                        d.Y = -Hpa[a].Points[0].Y; //Y Negative for XY Plane in DirectX/Open GL
+                        e.Vertices.Add(d);
 
                         //finalize the parameters
-                        q.Layer = "house";
-                        q.IsVisible = true;
+                        e.Layer = "house";
+                        e.IsVisible = true;
                         // The house outline is drawn four times wider than the other layers so it
                         // stands out.
-                        q.ConstantWidth = 4;
-                        q.Thickness = 4;
-                        q.Color = IxMilia.Dxf.DxfColor.FromIndex(0);
+                        e.ConstantWidth = 4;
+                        e.Thickness = 4;
+                        e.Color = IxMilia.Dxf.DxfColor.FromIndex(0);
 
                         //add to the DXF file
-                        Drawing.Entities.Add(q);
-                        q = null;
+                        Drawing.Entities.Add(e);
+                        e = null;
                     }
                 }
 
