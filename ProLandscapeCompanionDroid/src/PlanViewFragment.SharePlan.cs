@@ -223,8 +223,8 @@ namespace ProLandscapeCompanion.Droid
                                                 new Android.Content.Intent("android.intent.action.MEDIA_SCANNER_SCAN_FILE", contentUri));
 
                                                 if (File.Exists(outFile.AbsolutePath)) {
-                                                    string _fName = System.IO.Path.GetFileName(outFile.AbsolutePath);
-                                                    Android.Widget.Toast.MakeText(this.View.Context, "Plan image \"" + _fName + "\" saved to gallery in folder DCIM\\Plans",
+                                                    string sFileName = System.IO.Path.GetFileName(outFile.AbsolutePath);
+                                                    Android.Widget.Toast.MakeText(this.View.Context, "Plan image \"" + sFileName + "\" saved to gallery in folder DCIM\\Plans",
                                                                                  ToastLength.Short).Show();
                                                 }
 
@@ -366,8 +366,6 @@ namespace ProLandscapeCompanion.Droid
                                                          doc.Open();
 
                                                          // add Title
-                                                         string title = Title;
-
                                                          // Courier is one of the standard PDF fonts, and
                                                          // passing false leaves it unembedded, so no font
                                                          // file needs to be bundled. CP1252 limits the title
@@ -376,7 +374,7 @@ namespace ProLandscapeCompanion.Droid
 
                                                          iTextSharp.text.Font titlefont = new iTextSharp.text.Font(baseFont, 10, iTextSharp.text.Font.NORMAL);
 
-                                                         iTextSharp.text.Paragraph Titlepara = new iTextSharp.text.Paragraph(title, titlefont);
+                                                         iTextSharp.text.Paragraph Titlepara = new iTextSharp.text.Paragraph(Title, titlefont);
 
                                                          // add image
 
@@ -525,13 +523,11 @@ namespace ProLandscapeCompanion.Droid
                                                         doc.Open();
 
                                                         // add Title
-                                                        string _title = Title;
-
                                                         BaseFont baseFont = BaseFont.CreateFont("Courier", BaseFont.CP1252, false);
 
                                                          iTextSharp.text.Font titlefont = new iTextSharp.text.Font(baseFont, 10, iTextSharp.text.Font.NORMAL);
 
-                                                       iTextSharp.text.Paragraph Titlepara = new iTextSharp.text.Paragraph(_title, titlefont);
+                                                       iTextSharp.text.Paragraph Titlepara = new iTextSharp.text.Paragraph(Title, titlefont);
 
                                                      // add image
 
