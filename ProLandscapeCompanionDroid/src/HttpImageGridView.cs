@@ -84,16 +84,14 @@ namespace ProLandscapeCompanion.Droid
                                 if (e.ScrollState == ScrollState.Fling)
                                 {
                                     int first = e.View.FirstVisiblePosition;
-                                    // Despite the name, this is the last visible index, not a
-                                    // count.
-                                    int count = e.View.LastVisiblePosition;
+                                    int last = e.View.LastVisiblePosition;
 
-                                    int delta = count - first;
+                                    int delta = last - first;
                                     // The window is centred on the visible rows and is about one
                                     // screen on each side. With first 10 and last 20: delta 10,
                                     // range 6, mid 15, giving 9..21.
                                     int range = delta / 2 + 1;
-                                    int mid = (count + first) / 2;
+                                    int mid = (last + first) / 2;
 
                                     int bottom = mid - range;
                                     int ceil = mid + range;
