@@ -49,7 +49,7 @@ namespace ProLandscapeCompanion.Droid
         /// </summary>
         public Rect PopoverSize { get; set; }
 
-        private PlanViewFragment _ida;
+        private PlanViewFragment _pvf;
 
         private int TranslationX;
         private int TranslationY;
@@ -59,10 +59,10 @@ namespace ProLandscapeCompanion.Droid
 
         private Context _context = null;
 
-        public PlanPopover(Context context, PlanViewFragment ida) : base(context, com.companyname.prolandscapecontractor.Resource.Style.PopoverDialog)
+        public PlanPopover(Context context, PlanViewFragment pvf) : base(context, com.companyname.prolandscapecontractor.Resource.Style.PopoverDialog)
         {
             PopoverSize = new Rect(0, 0, 100, 100);
-            _ida = ida; _context = context;
+            _pvf = pvf; _context = context;
         }
 
         private Rect GetLocationOnScreen(View v)
@@ -396,21 +396,21 @@ namespace ProLandscapeCompanion.Droid
             if (listener != null)
                 listener.PopoverDidDismiss(this);
 
-            if (_ida != null && _ida.View != null)
+            if (_pvf != null && _pvf.View != null)
             {
                 // 255 is assigned to Alpha here. View.Alpha is a float whose full opacity is 1,
                 // and values above 1 are stored as they are.
-                if (_ida.GetPELV() != null && _ida.GetPELV().expandableListView != null)
-                    _ida.GetPELV().expandableListView.Alpha = 255; // return to original
+                if (_pvf.GetPELV() != null && _pvf.GetPELV().expandableListView != null)
+                    _pvf.GetPELV().expandableListView.Alpha = 255; // return to original
 
                 if (Window != null)
                 {
                     Window.SetBackgroundDrawableResource(com.companyname.prolandscapecontractor.Resource.Drawable.AppBackground);
                     Window.Attributes.Alpha = 60;
-                    Window.SetLayout((int)_ida.fGalleryWidth, _ida.View.Height);
+                    Window.SetLayout((int)_pvf.fGalleryWidth, _pvf.View.Height);
                     // This anchors the window so its bottom aligns with the display bottom:
                     // display height minus view height.
-                    Window.Attributes.Y = (_ida.nDisplayHeight) - _ida.View.Height;
+                    Window.Attributes.Y = (_pvf.nDisplayHeight) - _pvf.View.Height;
                 }
             }
         }

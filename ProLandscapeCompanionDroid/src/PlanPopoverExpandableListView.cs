@@ -17,7 +17,7 @@ namespace ProLandscapeCompanion.Droid
     /// </summary>
     public class PlanPopoverExpandableListView : PlanPopover
     {
-        public PlanViewFragment _ida = null;
+        public PlanViewFragment _pvf = null;
         public ExpandableListView expandableListView = null;
         public PlanProductExpandableListAdapter iela = null;
 
@@ -25,14 +25,14 @@ namespace ProLandscapeCompanion.Droid
         /// overriden constructor that sets the list layout and finds its expandable list view.
         /// </summary>
         /// <param name="context">context of the app</param>
-        public PlanPopoverExpandableListView(Context context, PlanViewFragment ida) : base(context, ida)
+        public PlanPopoverExpandableListView(Context context, PlanViewFragment pvf) : base(context, pvf)
         {
             // The layout is set before FindViewById, so elv_Menu exists. This layout also has to
             // provide the views that the base class looks up.
             SetContentView(com.companyname.prolandscapecontractor.Resource.Layout.ExpandableListViewFilterLayout);
             expandableListView = (ExpandableListView)FindViewById(com.companyname.prolandscapecontractor.Resource.Id.elv_Menu);
 
-            _ida = ida;
+            _pvf = pvf;
         }
 
         /// <summary>
