@@ -32,7 +32,7 @@ namespace ProLandscapeCompanion.Droid
         Arrow _arrow { get; set; }
         public Rect PopoverSize { get; set; }
 
-        public Popover(Context context, InteractiveDesignActivity ida): base(context, 2131689759)
+        public Popover(Context context, InteractiveDesignActivity ida): base(context, Resource.Style.PopoverDialog)
         {
             PopoverSize = new Rect(0, 0, 100, 100);
             _ida = ida;
@@ -159,8 +159,8 @@ namespace ProLandscapeCompanion.Droid
             var imgArrow = (ImageView)FindViewById(Resource.Id.imgArrow);
             var vg = (LinearLayout)FindViewById(Resource.Id.content);
             var rl = (RelativeLayout)FindViewById(Resource.Id.parent);
-            ((ViewGroup)rl).RemoveView((View)imgArrow);
-            ((ViewGroup)rl).RemoveView((View)vg);
+            rl.RemoveView(imgArrow);
+            rl.RemoveView(vg);
             var paramsO = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 
             var paramsArrow = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
@@ -286,8 +286,8 @@ namespace ProLandscapeCompanion.Droid
             // Subclasses populate vg here. This runs before vg is re-attached, so the content is
             // laid out with the new rules.
             AddContentView(vg);
-            ((ViewGroup)rl).AddView(vg, paramsO);
-            ((ViewGroup)rl).AddView(imgArrow, paramsArrow);
+            rl.AddView(vg, paramsO);
+            rl.AddView(imgArrow, paramsArrow);
         }
         public virtual void AddContentView(LinearLayout linearLayout)
         {
