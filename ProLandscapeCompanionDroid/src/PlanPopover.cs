@@ -126,7 +126,7 @@ namespace ProLandscapeCompanion.Droid
                 // while the enum order is Down, Left, Up, Right, so an explicit arrow picks the
                 // rectangle by index, not by name.
                 bestPosition = positions[(int)arrow];
-                _arrow = (Arrow)Enum.ToObject(typeof(Arrow), (int)arrow);
+                _arrow = arrow;
             }
             else
             {
@@ -138,7 +138,7 @@ namespace ProLandscapeCompanion.Droid
                     if (position.Width() >= PopoverSize.Width() && position.Height() >= PopoverSize.Height())
                     {
                         bestPosition = position;
-                        _arrow = (Arrow)Enum.ToObject(typeof(Arrow), i);
+                        _arrow = (Arrow)i;
                     }
                 }
             }

@@ -97,7 +97,7 @@ namespace ProLandscapeCompanion.Droid
             if (arrow != Arrow.Better)
             {
                 bestPosition = positions[(int)arrow];
-                _arrow = (Arrow)Enum.ToObject(typeof(Arrow), (int)arrow);
+                _arrow = arrow;
             }
             else
                 for (int i = 0; i < 4 && bestPosition == null; i++)
@@ -106,7 +106,7 @@ namespace ProLandscapeCompanion.Droid
                     if (rect.Width() >= PopoverSize.Width() && rect.Height() >= PopoverSize.Height())
                     {
                         bestPosition = rect;
-                        _arrow = (Arrow)Enum.ToObject(typeof(Arrow), i);
+                        _arrow = (Arrow)i;
                     }
                 }
 
