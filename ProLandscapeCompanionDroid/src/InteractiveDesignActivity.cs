@@ -106,7 +106,7 @@ namespace ProLandscapeCompanion.Droid
 			{
 				bool bFill;
 				// The favourite's symbol, else the generic image of its plant type (as the plan's symbol gallery).
-				int nGeneric = fav.nCategoryID == 2 ? Resource.Drawable.hydrangea_600w : fav.nCategoryID == 3 ? Resource.Drawable.black_eyed_susan : Resource.Drawable.serviceberry_generic;
+				int nGeneric = fav.nCategoryID == (int)CategoryID.tall_shrubs ? Resource.Drawable.hydrangea_600w : fav.nCategoryID == (int)CategoryID.perennials ? Resource.Drawable.black_eyed_susan : Resource.Drawable.serviceberry_generic;
 				Bitmap image = XamSvg.SvgFactory.GetBitmap(Resources, fav.SymbolID, nSize, nSize, out bFill, null) ?? BitmapFactory.DecodeResource(Resources, nGeneric);
 				products.Add(new Product { Name = fav.Name, Category = fav.Category, nObjectID = fav.ObjectID, Image = image });
 			}
