@@ -52,7 +52,7 @@ namespace ProLandscapeCompanion.Droid
 			fGalleryWidth = float.Parse(Preferences.Get("DesignGalleryWidth", "350"), CultureInfo.InvariantCulture);
 			nObjectSize = int.Parse(Preferences.Get("DesignObjectSize", "300"), CultureInfo.InvariantCulture);
 			surface = new DesignSurface(c, this);
-			designLayout.AddView(surface, new FrameLayout.LayoutParams(-1, -1));
+			designLayout.AddView(surface, new FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
 			toolsPanel = new LinearLayout(c) { Orientation = Orientation.Horizontal, Visibility = ViewStates.Gone };
 			toolsPanel.SetBackgroundColor(Color.Argb(220, 230, 230, 230));
 			foreach (string sTool in new[] { "Bigger", "Smaller", "Rotate", "Pattern", "Delete" })
@@ -61,7 +61,7 @@ namespace ProLandscapeCompanion.Droid
 				b.Click += (o, e) => DoTool(sTool);
 				toolsPanel.AddView(b);
 			}
-			designLayout.AddView(toolsPanel, new FrameLayout.LayoutParams(-2, -2));
+			designLayout.AddView(toolsPanel, new FrameLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent));
 			if (!string.IsNullOrEmpty(Model.BackgroundImage)) background = BitmapFactory.DecodeFile(System.IO.Path.Combine(App.documentDir, Model.BackgroundImage));
 			if (background == null) background = GraphicsUtility.CreateBlankBitmap(Resources.DisplayMetrics.WidthPixels, nDisplayHeight, Color.White, true);
 			itemViews.Clear();
