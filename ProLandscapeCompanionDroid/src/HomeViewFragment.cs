@@ -123,7 +123,7 @@ namespace ProLandscapeCompanion.Droid
 			App.bCanRun = true;
 			Render();
 
-			// files of the old external folder are migrated once the user picks it (J25)
+			// files of the old external folder are migrated once the user picks it
 			string sExternal = Android.OS.Environment.ExternalStorageDirectory.ToString();
 			string sDocuments = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDocuments).Path;
 			if (MainActivity.StorageUri == null && (System.IO.Directory.Exists(System.IO.Path.Combine(sExternal, App.sdcardFolder))
