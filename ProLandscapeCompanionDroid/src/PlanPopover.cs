@@ -223,7 +223,7 @@ namespace ProLandscapeCompanion.Droid
             switch (_arrow)
             {
                 case Arrow.Down:
-                    wmlp.X = (int)(senderPosition.Left + senderPosition.Width() / 2) - PopoverSize.Width() / 2;
+                    wmlp.X = senderPosition.Left + senderPosition.Width() / 2 - PopoverSize.Width() / 2;
                     wmlp.Y = senderPosition.Top - PopoverSize.Height();
 
                     arrow.SetImageResource(com.companyname.prolandscapecontractor.Resource.Drawable.arrow_bottom);
@@ -249,7 +249,7 @@ namespace ProLandscapeCompanion.Droid
                     break;
                 case Arrow.Left:
                     wmlp.X = senderPosition.Left + senderPosition.Width();
-                    wmlp.Y = (int)(senderPosition.Top + senderPosition.Height() / 2) - PopoverSize.Height() / 2;
+                    wmlp.Y = senderPosition.Top + senderPosition.Height() / 2 - PopoverSize.Height() / 2;
 
                     arrow.SetImageResource(com.companyname.prolandscapecontractor.Resource.Drawable.arrow_left);
                     arrowParams.AddRule(LayoutRules.AlignParentLeft);
@@ -276,7 +276,7 @@ namespace ProLandscapeCompanion.Droid
                     break;
                 case Arrow.Right:
                     wmlp.X = senderPosition.Left - PopoverSize.Width();
-                    wmlp.Y = (int)(senderPosition.Top + senderPosition.Height() / 2) - PopoverSize.Height() / 2;
+                    wmlp.Y = senderPosition.Top + senderPosition.Height() / 2 - PopoverSize.Height() / 2;
 
                     arrow.SetImageResource(com.companyname.prolandscapecontractor.Resource.Drawable.arrow_right);
                     arrowParams.AddRule(LayoutRules.AlignParentTop);
@@ -304,8 +304,8 @@ namespace ProLandscapeCompanion.Droid
                     contentParams.AddRule(LayoutRules.LeftOf, arrow.Id);
                     break;
                 case Arrow.Up:
-                    wmlp.X = (int)(senderPosition.Left + senderPosition.Width() / 2) - PopoverSize.Width() / 2;
-                    wmlp.Y = senderPosition.Top + (int)(senderPosition.Height());
+                    wmlp.X = senderPosition.Left + senderPosition.Width() / 2 - PopoverSize.Width() / 2;
+                    wmlp.Y = senderPosition.Top + senderPosition.Height();
 
                     arrow.SetImageResource(com.companyname.prolandscapecontractor.Resource.Drawable.arrow_up);
                     arrowParams.AddRule(LayoutRules.AlignParentLeft);
