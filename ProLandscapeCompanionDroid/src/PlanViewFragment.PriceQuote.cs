@@ -14,7 +14,7 @@ namespace ProLandscapeCompanion.Droid
 {
 	public partial class PlanViewFragment : MXFragmentView<InteractivePlan>
 	{
-		// Price quote state: ShowInstantProposal fills it; the editors, PDFQuote (QuoteEditors) and EdgingPriceItem/er (QuoteSizeAndPlanList) read it.
+		// Price quote state: ShowInstantProposal fills it; the editors, PDFQuote (QuoteEditors) and EdgingPriceItem/QuoteSizeEditor (QuoteSizeAndPlanList) read it.
 		String sQuoteTitle, sBody, sName, sPrice, sSize, sCount, sNotes, sLine1, sLine2, sCurrency, txtContact1, txtContact2, txtContact3;
 		double fQuoteTotal, fTotal, nCount, nCurrency;
 		List<double> aiObjectCount, aiObjectPrice;
@@ -25,10 +25,7 @@ namespace ProLandscapeCompanion.Droid
 		ListView proposalList;
 		MultilineEntryElement quotefor, notes;
 		ImageStringElement e;	// the quote row being edited
-		PlanViewFragment alu => this;	// the names .13's editors reach the quote state by
-		PlanViewFragment amk => this;
-		PlanViewFragment ami => this;
-		void ame(object sender, EventArgs args) => (proposalList?.Adapter as DialogAdapter)?.NotifyDataSetChanged();
+		void RefreshProposalList(object sender, EventArgs args) => (proposalList?.Adapter as DialogAdapter)?.NotifyDataSetChanged();
 
 		/// <summary>
 		/// Builds and shows the price quote dialog: a header with company details, the quote title

@@ -886,7 +886,7 @@ namespace ProLandscapeCompanion.Droid
                         }
                     }
             };
-            buttonsection2.Add(new Android.Dialog.ButtonElement("Change", new EventHandler(new er { amm = this }.Change_Click)));
+            buttonsection2.Add(new Android.Dialog.ButtonElement("Change", new EventHandler(new QuoteSizeEditor { fragment = this }.Change_Click)));
             buttonsection2.Add(new Android.Dialog.ButtonElement("Cancel", new EventHandler(CancelItemClick2)));
 
             RootElement rootQuote = new RootElement("Edit Size");

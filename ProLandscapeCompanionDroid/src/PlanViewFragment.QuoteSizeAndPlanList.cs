@@ -34,14 +34,14 @@ namespace ProLandscapeCompanion.Droid
 {
     public partial class PlanViewFragment : MXFragmentView<InteractivePlan>
     {
-        private sealed partial class er
+        private sealed class QuoteSizeEditor
         {
-            internal PlanViewFragment amm;   // the fragment whose quote state this editor changes
+            internal PlanViewFragment fragment;   // the fragment whose quote state this editor changes
             ListView lv2;
-            Dialog dialog2 => amm.dialog2;
-            EntryElement size => amm.size;
-            string sSaveSize => amm.sSaveSize;
-            string sEditSize { get => amm.sEditSize; set => amm.sEditSize = value; }
+            Dialog dialog2 => fragment.dialog2;
+            EntryElement size => fragment.size;
+            string sSaveSize => fragment.sSaveSize;
+            string sEditSize { get => fragment.sEditSize; set => fragment.sEditSize = value; }
 
             /// <summary>
             /// Runs on every edit of the size entry. An empty or whitespace-only value is not
@@ -64,7 +64,7 @@ namespace ProLandscapeCompanion.Droid
                         // Writing size.Value here can fire this handler again. On that pass the
                         // value is the stored size, which is not blank, so the reset does not
                         // repeat.
-                        size.Value = amm.amk.e.sSize;
+                        size.Value = fragment.e.sSize;
                         bChanged = false;
                     }
                     if (!string.IsNullOrWhiteSpace(sEditSize))
@@ -74,35 +74,35 @@ namespace ProLandscapeCompanion.Droid
                             // Reads the entry again rather than using sEditSize. The value written
                             // is whatever the entry holds at this moment.
                             string sSize = size.Value;
-                            amm.amk.ami.sCount = string.Format("{0}", amm.amk.e.nCount);
+                            fragment.sCount = string.Format("{0}", fragment.e.nCount);
                             // The new size goes onto both the element and the shared quote state
                             // in one assignment, so the two cannot disagree after this line.
-                            amm.amk.ami.sSize = amm.amk.e.sSize = sSize;
-                            amm.amk.ami.sPrice = amm.amk.e.sPrice;
-                            amm.amk.sName = amm.amk.e.sName;
+                            fragment.sSize = fragment.e.sSize = sSize;
+                            fragment.sPrice = fragment.e.sPrice;
+                            fragment.sName = fragment.e.sName;
                             // Builds the row caption as "<count> - <unit price> <size>". For
                             // example, a count of 3 and a price of "12.5" give "3 - $12.50 <size>"
                             // in a US-dollar culture.
-                            amm.amk.sLine1 = amm.amk.ami.sCount + " - ";
-                            amm.amk.nCurrency = Convert.ToDouble(amm.amk.ami.sPrice);
-                            amm.amk.sCurrency = string.Format("{0:C}", amm.amk.nCurrency);
-                            amm.amk.sLine1 = amm.amk.sLine1 + amm.amk.sCurrency + " " + amm.amk.ami.sSize;
+                            fragment.sLine1 = fragment.sCount + " - ";
+                            fragment.nCurrency = Convert.ToDouble(fragment.sPrice);
+                            fragment.sCurrency = string.Format("{0:C}", fragment.nCurrency);
+                            fragment.sLine1 = fragment.sLine1 + fragment.sCurrency + " " + fragment.sSize;
                             // Line total is count times unit price. For example, 3 × 12.5 = 37.5,
                             // shown as "$37.50".
-                            amm.amk.fTotal = (double)amm.amk.nCount * Convert.ToDouble(amm.amk.ami.sPrice);
-                            amm.amk.sLine2 = string.Format("{0:C}", amm.amk.fTotal);
+                            fragment.fTotal = (double)fragment.nCount * Convert.ToDouble(fragment.sPrice);
+                            fragment.sLine2 = string.Format("{0:C}", fragment.fTotal);
                             // TextBottom carries the caption and TextRight carries the line total.
                             // Both are set from the values just computed, so they always match
                             // each other.
-                            amm.amk.e.TextBottom = amm.amk.sLine1;
-                            amm.amk.e.TextRight = amm.amk.sLine2;
-                            amm.amk.sLine2 = string.Format("{0:C}", amm.amk.fTotal);
+                            fragment.e.TextBottom = fragment.sLine1;
+                            fragment.e.TextRight = fragment.sLine2;
+                            fragment.sLine2 = string.Format("{0:C}", fragment.fTotal);
                             // The per-object size list is only updated when a size exists.
                             // asObjectSize is indexed by the element's nIndex, so that index must
                             // be in range for the list.
-                            if (!string.IsNullOrEmpty(amm.amk.ami.sSize))
+                            if (!string.IsNullOrEmpty(fragment.sSize))
                             {
-                                amm.amk.ami.asObjectSize[amm.amk.e.nIndex] = amm.amk.ami.sSize;
+                                fragment.asObjectSize[fragment.e.nIndex] = fragment.sSize;
                             }
                         }
                     }
@@ -122,11 +122,11 @@ namespace ProLandscapeCompanion.Droid
             {
                 try
                 {
-                    if (!string.IsNullOrEmpty(amm.amk.e.sSize))
+                    if (!string.IsNullOrEmpty(fragment.e.sSize))
                     {
                         // aiObjectID and asObjectSize share the element's nIndex. Both lists must
                         // stay in the same order for the right object to be resized.
-                        ProPresenter.ObjectFinder.Instance.EditSize(amm.amk.ami.aiObjectID[amm.amk.e.nIndex], "", amm.amk.e.sSize);
+                        ProPresenter.ObjectFinder.Instance.EditSize(fragment.aiObjectID[fragment.e.nIndex], "", fragment.e.sSize);
                     }
                     if (dialog2 != null)
                     {
@@ -150,18 +150,18 @@ namespace ProLandscapeCompanion.Droid
                     // dismissed by the check after the try.
                     if (!string.IsNullOrEmpty(sSaveSize))
                     {
-                        amm.amk.e.sSize = sSaveSize;
-                        size.Value = amm.amk.e.sSize;
-                        amm.amk.ami.sCount = string.Format("{0}", amm.amk.e.nCount);
-                        amm.amk.sLine1 = amm.amk.ami.sCount + " - ";
-                        amm.amk.nCurrency = Convert.ToDouble(amm.amk.e.sPrice);
-                        amm.amk.sCurrency = string.Format("{0:C}", amm.amk.nCurrency);
-                        amm.amk.sLine1 = amm.amk.sLine1 + amm.amk.sCurrency + " " + amm.amk.e.sSize;
-                        if (!string.IsNullOrEmpty(amm.amk.ami.sSize))
+                        fragment.e.sSize = sSaveSize;
+                        size.Value = fragment.e.sSize;
+                        fragment.sCount = string.Format("{0}", fragment.e.nCount);
+                        fragment.sLine1 = fragment.sCount + " - ";
+                        fragment.nCurrency = Convert.ToDouble(fragment.e.sPrice);
+                        fragment.sCurrency = string.Format("{0:C}", fragment.nCurrency);
+                        fragment.sLine1 = fragment.sLine1 + fragment.sCurrency + " " + fragment.e.sSize;
+                        if (!string.IsNullOrEmpty(fragment.sSize))
                         {
-                            amm.amk.ami.asObjectSize[amm.amk.e.nIndex] = amm.amk.e.sSize;
+                            fragment.asObjectSize[fragment.e.nIndex] = fragment.e.sSize;
                         }
-                        amm.amk.e.TextBottom = amm.amk.sLine1;
+                        fragment.e.TextBottom = fragment.sLine1;
                         // The dismiss after the try/catch runs as well. Dismissing a dialog that
                         // is already closed has no effect, so calling it twice is harmless.
                         dialog2.Dismiss();
@@ -188,28 +188,28 @@ namespace ProLandscapeCompanion.Droid
             {
                 try
                 {
-                    dialog2.SetTitle("Change Size - " + amm.amk.e.TextTop);
+                    dialog2.SetTitle("Change Size - " + fragment.e.TextTop);
                     dialog2.Window.SetBackgroundDrawable(new ColorDrawable(Android.Graphics.Color.Transparent));
                     // Dialog height rule. Screens under 750 px tall get half of nDHeight. Screens
                     // 750 px and over get a third, except that screens over 750 px with density
                     // above 2 get half. For example, 1920 px at density 3 gives half, 1280 px at
                     // density 2 gives a third, and exactly 750 px at any density gives a third.
-                    int nHeight = amm.amk.ami.alu.Resources.DisplayMetrics.HeightPixels;
+                    int nHeight = fragment.Resources.DisplayMetrics.HeightPixels;
                     if (nHeight < 750)
                     {
-                        nHeight = amm.amk.ami.nDHeight / 2;
+                        nHeight = fragment.nDHeight / 2;
                     }
                     else
                     {
-                        nHeight = amm.amk.ami.nDHeight / 3;
+                        nHeight = fragment.nDHeight / 3;
                     }
-                    if (amm.amk.ami.alu.Resources.DisplayMetrics.HeightPixels > 750 && amm.amk.ami.alu.Resources.DisplayMetrics.Density > 2f)
+                    if (fragment.Resources.DisplayMetrics.HeightPixels > 750 && fragment.Resources.DisplayMetrics.Density > 2f)
                     {
-                        nHeight = amm.amk.ami.nDHeight / 2;
+                        nHeight = fragment.nDHeight / 2;
                     }
                     // Width is always the full nDWidth. Only the height varies with the rule
                     // above.
-                    dialog2.Window.SetLayout(amm.amk.ami.nDWidth, nHeight);
+                    dialog2.Window.SetLayout(fragment.nDWidth, nHeight);
                     lv2.SetBackgroundColor(Android.Graphics.Color.Argb(235, 200, 200, 200));
                     // Semi-opaque grey (alpha 235 of 255) behind the list. The window background
                     // itself is transparent.
@@ -227,10 +227,10 @@ namespace ProLandscapeCompanion.Droid
                             // The exact-type comparison means a subclass of DialogAdapter is not
                             // refreshed. The refresh lets the proposal list pick up the caption
                             // and total changed while the dialog was open.
-                            if (amm.amk.ami.proposalList != null && amm.amk.ami.proposalList.Adapter != null &&
-                                typeof(DialogAdapter) == amm.amk.ami.proposalList.Adapter.GetType())
+                            if (fragment.proposalList != null && fragment.proposalList.Adapter != null &&
+                                typeof(DialogAdapter) == fragment.proposalList.Adapter.GetType())
                             {
-                                ((DialogAdapter)amm.amk.ami.proposalList.Adapter).NotifyDataSetChanged();
+                                ((DialogAdapter)fragment.proposalList.Adapter).NotifyDataSetChanged();
                             }
                         }
                         catch
@@ -263,10 +263,10 @@ namespace ProLandscapeCompanion.Droid
             /// </summary>
             internal void Element_Click(object sender0, EventArgs e0)
             {
-                Dialog editdialog = new Dialog(quote.alu.View.Context, Android.Resource.Style.Theme);
-                ListView lv = new ListView(quote.alu.View.Context);
+                Dialog editdialog = new Dialog(quote.View.Context, Android.Resource.Style.Theme);
+                ListView lv = new ListView(quote.View.Context);
                 string[] asItems = new string[] { "Edit Edging Price", "Cancel" };
-                ArrayAdapter<string> adapter = new ArrayAdapter<string>(quote.alu.View.Context,
+                ArrayAdapter<string> adapter = new ArrayAdapter<string>(quote.View.Context,
                     Android.Resource.Layout.SimpleListItem1, Android.Resource.Id.Text1, asItems);
                 lv.Adapter = adapter;
                 // Any choice closes the menu. For position 0 the price editor is built here, but
@@ -278,7 +278,7 @@ namespace ProLandscapeCompanion.Droid
                         switch (e1.Position)
                         {
                             case 0:
-                                Dialog dialog1 = new Dialog(quote.alu.View.Context, 2131689758);
+                                Dialog dialog1 = new Dialog(quote.View.Context, 2131689758);
                                 string sEditPrice = string.Empty;
                                 Section priceSection = new Section();
                                 // The entry starts empty and shows the current price only as a
@@ -350,7 +350,7 @@ namespace ProLandscapeCompanion.Droid
                                                         // GetEdgingTotal returns the caption and the edging
                                                         // amount. This must run after quote.sPrice is
                                                         // updated so that the new price is used.
-                                                        sLine1 = quote.alu.GetEdgingTotal(out fEdgingTotal);
+                                                        sLine1 = quote.GetEdgingTotal(out fEdgingTotal);
                                                         sLine2 = string.Format("{0:C}", fEdgingTotal);
                                                         e.TextBottom = sLine1;
                                                         e.TextRight = sLine2;
@@ -422,7 +422,7 @@ namespace ProLandscapeCompanion.Droid
                                                 ProPresenter.App.Settings.EdgingPrice = quote.sPrice;
                                                 ProPresenter.App.Settings.Write();
                                                 double fEdgingTotal = 0d;
-                                                sLine1 = quote.alu.GetEdgingTotal(out fEdgingTotal);
+                                                sLine1 = quote.GetEdgingTotal(out fEdgingTotal);
                                                 sLine2 = string.Format("{0:C}", fEdgingTotal);
                                                 e.TextBottom = sLine1;
                                                 e.TextRight = sLine2;
@@ -466,12 +466,12 @@ namespace ProLandscapeCompanion.Droid
                                 root.Add(buttonSection);
                                 // Android.Dialog builds the rows (price entry, then Change and
                                 // Cancel) from the root. No parent list is given to the adapter.
-                                DialogAdapter da = new DialogAdapter(quote.alu.View.Context, root, (ListView)null);
-                                ListView lv1 = new ListView(quote.alu.View.Context);
+                                DialogAdapter da = new DialogAdapter(quote.View.Context, root, (ListView)null);
+                                ListView lv1 = new ListView(quote.View.Context);
                                 lv1.Adapter = da;
                                 // Built on a posted callback so that the menu's dismissal and the
                                 // layout pass finish before this dialog is sized and shown.
-                                quote.alu.View.Post(() =>
+                                quote.View.Post(() =>
                                 {
                                     try
                                     {
@@ -480,7 +480,7 @@ namespace ProLandscapeCompanion.Droid
                                         // Same height rule as the size dialog: half below 750 px,
                                         // a third at 750 px and above, and half again above 750 px
                                         // when density exceeds 2.
-                                        int nHeight = quote.alu.Resources.DisplayMetrics.HeightPixels;
+                                        int nHeight = quote.Resources.DisplayMetrics.HeightPixels;
                                         if (nHeight < 750)
                                         {
                                             nHeight = quote.nDHeight / 2;
@@ -489,7 +489,7 @@ namespace ProLandscapeCompanion.Droid
                                         {
                                             nHeight = quote.nDHeight / 3;
                                         }
-                                        if (quote.alu.Resources.DisplayMetrics.HeightPixels > 750 && quote.alu.Resources.DisplayMetrics.Density > 2f)
+                                        if (quote.Resources.DisplayMetrics.HeightPixels > 750 && quote.Resources.DisplayMetrics.Density > 2f)
                                         {
                                             nHeight = quote.nDHeight / 2;
                                         }
@@ -506,13 +506,13 @@ namespace ProLandscapeCompanion.Droid
                                         dialog1.SetCancelable(false);
                                         // Show is posted once more so it runs after the window
                                         // layout and content set above.
-                                        quote.alu.View.Post(() =>
+                                        quote.View.Post(() =>
                                         {
                                             dialog1.Show();
                                         });
                                         // The quote's own dismiss handler runs whenever this
                                         // editor closes, whichever button was used.
-                                        dialog1.DismissEvent += quote.ame;
+                                        dialog1.DismissEvent += quote.RefreshProposalList;
                                     }
                                     catch (Exception price_e)
                                     {
@@ -536,7 +536,7 @@ namespace ProLandscapeCompanion.Droid
                 editdialog.Window.SetBackgroundDrawable(new ColorDrawable(Android.Graphics.Color.Transparent));
                 // The menu uses the same height rule as the other dialogs, keyed on the same 750
                 // px and density thresholds.
-                int nDialogHeight = quote.alu.Resources.DisplayMetrics.HeightPixels;
+                int nDialogHeight = quote.Resources.DisplayMetrics.HeightPixels;
                 if (nDialogHeight < 750)
                 {
                     nDialogHeight = quote.nDHeight / 2;
@@ -545,7 +545,7 @@ namespace ProLandscapeCompanion.Droid
                 {
                     nDialogHeight = quote.nDHeight / 3;
                 }
-                if (quote.alu.Resources.DisplayMetrics.HeightPixels > 750 && quote.alu.Resources.DisplayMetrics.Density > 2f)
+                if (quote.Resources.DisplayMetrics.HeightPixels > 750 && quote.Resources.DisplayMetrics.Density > 2f)
                 {
                     nDialogHeight = quote.nDHeight / 2;
                 }
@@ -555,7 +555,7 @@ namespace ProLandscapeCompanion.Droid
                 editdialog.Window.SetGravity(GravityFlags.CenterVertical | GravityFlags.Right);
                 editdialog.SetCanceledOnTouchOutside(true);
                 editdialog.SetCancelable(true);
-                quote.alu.View.Post(() =>
+                quote.View.Post(() =>
                 {
                     editdialog.Show();
                 });
