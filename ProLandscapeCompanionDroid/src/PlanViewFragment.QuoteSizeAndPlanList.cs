@@ -278,7 +278,7 @@ namespace ProLandscapeCompanion.Droid
                         switch (e1.Position)
                         {
                             case 0:
-                                Dialog dialog1 = new Dialog(quote.View.Context, 2131689758);
+                                Dialog dialog1 = new Dialog(quote.View.Context, Resource.Style.Dialog);
                                 string sEditPrice = string.Empty;
                                 Section priceSection = new Section();
                                 // The entry starts empty and shows the current price only as a
