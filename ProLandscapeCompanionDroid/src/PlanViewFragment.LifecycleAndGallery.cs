@@ -222,7 +222,7 @@ namespace ProLandscapeCompanion.Droid
 				// On first use (CurrentID < 1), the first favourite becomes the current drawing
 				// object, but only if its type is 1, 2 or 3 (tree, shrub or flower, as used by the
 				// gallery).
-				if(dbArray.ObjectID.Count > 0 && (dbArray.Type[0] == 1 || dbArray.Type[0] == 2 || dbArray.Type[0] == 3))
+				if(dbArray.ObjectID.Count > 0 && (dbArray.Type[0] == (int)CategoryID.trees || dbArray.Type[0] == (int)CategoryID.tall_shrubs || dbArray.Type[0] == (int)CategoryID.perennials))
 				{
 					ProPresenter.App.Settings.DrawType = dbArray.Type[0];
 					ProPresenter.App.Settings.CurrentName = dbArray.SymbolName[0];
@@ -234,7 +234,7 @@ namespace ProLandscapeCompanion.Droid
 				{
 					// If there is no usable favourite, a built-in serviceberry tree is the
 					// fallback.
-					ProPresenter.App.Settings.DrawType = 1;
+					ProPresenter.App.Settings.DrawType = (int)CategoryID.trees;
 					ProPresenter.App.Settings.CurrentName = "Apple Serviceberry";
 					ProPresenter.App.Settings.CurrentID = 1;
 					ProPresenter.App.Settings.CurrentSymbolID = Resource.Drawable.serviceberry_generic;
@@ -459,19 +459,19 @@ namespace ProLandscapeCompanion.Droid
 							
 								if (b == null)
 								{
-									if (dbArray.Type[i] == 1)
+									if (dbArray.Type[i] == (int)CategoryID.trees)
 									{
 										b = XamSvg.SvgFactory.GetBitmap(View.Context.Resources, Resource.Drawable.serviceberry_generic,
 											(int)fGalleryBitmapSize, (int)fGalleryBitmapSize, out m, null);
 										oProduct.nSymbolID = Resource.Drawable.serviceberry_generic;
 									}
-									else if (dbArray.Type[i] == 2)
+									else if (dbArray.Type[i] == (int)CategoryID.tall_shrubs)
 									{
 										b = XamSvg.SvgFactory.GetBitmap(View.Context.Resources, Resource.Drawable.hydrangea_600w,
 											(int)fGalleryBitmapSize, (int)fGalleryBitmapSize, out m, null);
 										oProduct.nSymbolID = Resource.Drawable.hydrangea_600w;
 									}
-									else if(dbArray.Type[i] == 3)
+									else if(dbArray.Type[i] == (int)CategoryID.perennials)
 									{
 										b = XamSvg.SvgFactory.GetBitmap(View.Context.Resources, Resource.Drawable.black_eyed_susan, 
 											(int)fGalleryBitmapSize, (int)fGalleryBitmapSize, out m, null);
@@ -535,11 +535,11 @@ namespace ProLandscapeCompanion.Droid
 								View oLayerView = ((HVScrollView)View).GetChildAt(0);
 								if (oLayerView != null && oLayerView.GetType() == typeof(LayerRelativePlanView))
 								{
-									if ((int)oProduct.nCategoryID == 1)
+									if (oProduct.nCategoryID == (int)CategoryID.trees)
 										SetTreeMode(oProduct);
-									if ((int)oProduct.nCategoryID == 2)
+									if (oProduct.nCategoryID == (int)CategoryID.tall_shrubs)
 										SetShrubMode(oProduct);
-									if ((int)oProduct.nCategoryID == 3)
+									if (oProduct.nCategoryID == (int)CategoryID.perennials)
 										SetFlowerMode(oProduct);
 
 									nDrawMode = (int)Constants.DrawModes.PLANT;
@@ -596,11 +596,11 @@ namespace ProLandscapeCompanion.Droid
 
 								if (oLayerView != null && oLayerView.GetType() == typeof(LayerRelativePlanView))
 								{
-									if ((int)oProduct.nCategoryID == 1)
+									if (oProduct.nCategoryID == (int)CategoryID.trees)
 										SetTreeMode(oProduct);
-									if ((int)oProduct.nCategoryID == 2)
+									if (oProduct.nCategoryID == (int)CategoryID.tall_shrubs)
 										SetShrubMode(oProduct);
-									if ((int)oProduct.nCategoryID == 3)
+									if (oProduct.nCategoryID == (int)CategoryID.perennials)
 										SetFlowerMode(oProduct);
 
 									nDrawMode = (int)Constants.DrawModes.PLANT;

@@ -402,11 +402,11 @@ namespace ProLandscapeCompanion.Droid
 
 								if (bmpSymbol == null)
 								{
-									if (aiType[i] == 1)
+									if (aiType[i] == (int)CategoryID.trees)
 										bmpSymbol = XamSvg.SvgFactory.GetBitmap(View.Context.Resources, Resource.Raw.Tree, 100, 100, ref bShowSVG);
-									else if (aiType[i] == 2)
+									else if (aiType[i] == (int)CategoryID.tall_shrubs)
 										bmpSymbol = XamSvg.SvgFactory.GetBitmap(View.Context.Resources, Resource.Raw.Shrub, 100, 100, ref bShowSVG);
-									else if (aiType[i] == 3)
+									else if (aiType[i] == (int)CategoryID.perennials)
 										bmpSymbol = XamSvg.SvgFactory.GetBitmap(View.Context.Resources, Resource.Raw.Flower, 100, 100, ref bShowSVG);
 								}
 
@@ -1456,7 +1456,7 @@ namespace ProLandscapeCompanion.Droid
 		/// </summary>
 		public void SetTreeMode(PlanProduct p)
 		{
-			ProPresenter.App.Settings.DrawType = 1;
+			ProPresenter.App.Settings.DrawType = (int)CategoryID.trees;
 			ProPresenter.App.Settings.Write();
 
 			ProPresenter.App.Settings.CurrentName = p.Name;
@@ -1467,7 +1467,7 @@ namespace ProLandscapeCompanion.Droid
 
 		public void SetShrubMode(PlanProduct p)
 		{
-			ProPresenter.App.Settings.DrawType = 2;
+			ProPresenter.App.Settings.DrawType = (int)CategoryID.tall_shrubs;
 			ProPresenter.App.Settings.Write();
 
 			ProPresenter.App.Settings.CurrentName = p.Name;
@@ -1478,7 +1478,7 @@ namespace ProLandscapeCompanion.Droid
 
 		public void SetFlowerMode(PlanProduct p)
 		{
-			ProPresenter.App.Settings.DrawType = 3;
+			ProPresenter.App.Settings.DrawType = (int)CategoryID.perennials;
 			ProPresenter.App.Settings.Write();
 
 			ProPresenter.App.Settings.CurrentName = p.Name;

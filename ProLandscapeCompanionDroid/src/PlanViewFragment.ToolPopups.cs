@@ -359,7 +359,7 @@ namespace ProLandscapeCompanion.Droid
                             //verify plant symbol selected for drawing
                             if (App.Settings.CurrentID < 1)
                             {
-                                App.Settings.DrawType = 1;
+                                App.Settings.DrawType = (int)CategoryID.trees;
                                 App.Settings.CurrentName = "Apple Serviceberry";
 							    App.Settings.CurrentID = 1;
                                 App.Settings.CurrentSymbolID = Resource.Drawable.Tree;
@@ -1023,11 +1023,11 @@ namespace ProLandscapeCompanion.Droid
                                         msg = "Selected Symbol: " + name;
                                         // Types 1, 2 and 3 are labeled Tree, Shrub and Flower; any
                                         // other type shows the name without a category.
-                                        if (sType == 1)
+                                        if (sType == (int)CategoryID.trees)
                                             msg = msg + "\nCategory: " + "Tree";
-                                        else if (sType == 2)
+                                        else if (sType == (int)CategoryID.tall_shrubs)
                                             msg = msg + "\nCategory: " + "Shrub";
-                                        else if (sType == 3)
+                                        else if (sType == (int)CategoryID.perennials)
                                             msg = msg + "\nCategory: " + "Flower";
 
                                         builder.SetTitle(title);
