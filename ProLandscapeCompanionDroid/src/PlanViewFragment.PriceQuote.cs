@@ -21,7 +21,7 @@ namespace ProLandscapeCompanion.Droid
 		List<String> asObjectName, asObjectSize;
 		List<int> aiObjectID;
 		int nDHeight, nDWidth;
-		TextView text2;
+		TextView tvQuoteTotal;
 		ListView proposalList;
 		MultilineEntryElement quotefor, notes;
 		ImageStringElement e;	// the quote row being edited
@@ -161,17 +161,17 @@ namespace ProLandscapeCompanion.Droid
 					tvCom.Gravity = GravityFlags.Left | GravityFlags.Top;
 					rLayout.AddView(tvCom);
 
-					text2 = new TextView(View.Context);
-					text2.Text = "";
-					text2.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent));
-					text2.SetTextColor(Android.Graphics.Color.Black);
-					text2.TextSize = fIDTxt;
-					text2.SetWidth(nDWidth / 2 - nIDTxtLine * 2);
-					text2.SetHeight(nIDHally - nBTM2Height);
-					text2.SetX(nDWidth / 2 + nIDTxtLine);
-					text2.SetY(rLayout.GetY() + nIDTxtLine);
-					text2.Gravity = GravityFlags.Right | GravityFlags.Top;
-					rLayout.AddView(text2);
+					tvQuoteTotal = new TextView(View.Context);
+					tvQuoteTotal.Text = "";
+					tvQuoteTotal.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent));
+					tvQuoteTotal.SetTextColor(Android.Graphics.Color.Black);
+					tvQuoteTotal.TextSize = fIDTxt;
+					tvQuoteTotal.SetWidth(nDWidth / 2 - nIDTxtLine * 2);
+					tvQuoteTotal.SetHeight(nIDHally - nBTM2Height);
+					tvQuoteTotal.SetX(nDWidth / 2 + nIDTxtLine);
+					tvQuoteTotal.SetY(rLayout.GetY() + nIDTxtLine);
+					tvQuoteTotal.Gravity = GravityFlags.Right | GravityFlags.Top;
+					rLayout.AddView(tvQuoteTotal);
 
 					Button btEx = new Button(View.Context);
 					btEx.Text = "Exit";
@@ -339,7 +339,7 @@ namespace ProLandscapeCompanion.Droid
 					quotefor.Changed += delegate
 					{
 						sQuoteTitle = quotefor.Value;
-						text2.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + String.Format("{0:C}", fQuoteTotal);
+						tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + String.Format("{0:C}", fQuoteTotal);
 					};
 					quotefor.KeyboardType = UIKeyboardType.Default;
 					section.Add(quotefor);
@@ -635,7 +635,7 @@ namespace ProLandscapeCompanion.Droid
 													if (fQuoteTotal <= 0)
 														fQuoteTotal = 0.0f;
 
-													text2.Text = "Quote For:" + Environment.NewLine + quotefor.Value + Environment.NewLine + Environment.NewLine + "Total: " + String.Format("{0:C}", fQuoteTotal);
+													tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + quotefor.Value + Environment.NewLine + Environment.NewLine + "Total: " + String.Format("{0:C}", fQuoteTotal);
 
 													// The row and header text change in place. The list
 													// adapter is not rebuilt.
@@ -983,7 +983,7 @@ namespace ProLandscapeCompanion.Droid
 											fQuoteTotal = fQuoteTotal + fTotal;
 											if (fQuoteTotal <= 0)
 												fQuoteTotal = 0.0f;
-											text2.Text = "Quote For:" + Environment.NewLine + quotefor.Value + Environment.NewLine + Environment.NewLine + "Total: " + String.Format("{0:C}", fQuoteTotal);
+											tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + quotefor.Value + Environment.NewLine + Environment.NewLine + "Total: " + String.Format("{0:C}", fQuoteTotal);
 
 											proposalList.RefreshDrawableState();
 
@@ -1015,7 +1015,7 @@ namespace ProLandscapeCompanion.Droid
 
 					String sTotal = String.Format("{0:C}", fQuoteTotal);
 					sQuoteTitle = quotefor.Value;
-					text2.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sTotal;
+					tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sTotal;
 
 					RootElement root = new RootElement("Objects") { section };
 

@@ -319,8 +319,8 @@ namespace ProLandscapeCompanion.Droid
                             string sQuoteTotal = string.Format("{0:C}", fQuoteTotal);
                             //quotation total and quote title
                             sQuoteTitle = ((EntryElement)quotefor).Value;
-                            text2.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
-                            text2.Invalidate();
+                            tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
+                            tvQuoteTotal.Invalidate();
 
                         }
                     }
@@ -429,8 +429,8 @@ namespace ProLandscapeCompanion.Droid
 
                     //quotation total and quote title
                     sQuoteTitle = ((EntryElement)quotefor).Value;
-                    text2.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
-                    text2.Invalidate();
+                    tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
+                    tvQuoteTotal.Invalidate();
                 }
 
                 dialog0.Dismiss();
@@ -545,8 +545,8 @@ namespace ProLandscapeCompanion.Droid
 
                                         //quotation total and quote title
                                         sQuoteTitle = ((EntryElement)quotefor).Value;
-                                        text2.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
-                                        text2.Invalidate();
+                                        tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
+                                        tvQuoteTotal.Invalidate();
                                     }
                                 }
 
@@ -673,8 +673,8 @@ namespace ProLandscapeCompanion.Droid
 
                         //quotation total and quote title
                         sQuoteTitle = ((EntryElement)quotefor).Value;
-                        text2.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
-                        text2.Invalidate();
+                        tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
+                        tvQuoteTotal.Invalidate();
                     }
 
                 if (dialog1 != null)
@@ -875,8 +875,8 @@ namespace ProLandscapeCompanion.Droid
 
                                     //quotation total and quote title
                                     sQuoteTitle = ((EntryElement)quotefor).Value;
-                                    text2.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
-                                    text2.Invalidate();
+                                    tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
+                                    tvQuoteTotal.Invalidate();
                                 }
                             }
                         }
@@ -996,8 +996,8 @@ namespace ProLandscapeCompanion.Droid
 
                         //quotation total and quote title
                         sQuoteTitle = ((EntryElement)quotefor).Value;
-                        text2.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
-                        text2.Invalidate();
+                        tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
+                        tvQuoteTotal.Invalidate();
                     }
                 if (dialog2 != null)
                     dialog2.Dismiss();

@@ -386,9 +386,9 @@ namespace ProLandscapeCompanion.Droid
                                                         // The summary text is "Quote For:", the title, a
                                                         // blank line, then "Total: " and the
                                                         // currency-formatted total.
-                                                        quote.text2.Text = "Quote For:" + Environment.NewLine + quote.sQuoteTitle +
+                                                        quote.tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + quote.sQuoteTitle +
                                                             Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
-                                                        quote.text2.Invalidate();
+                                                        quote.tvQuoteTotal.Invalidate();
                                                     }
                                                 }
                                             }
@@ -445,9 +445,9 @@ namespace ProLandscapeCompanion.Droid
                                                 quote.fQuoteTotal = quote.fQuoteTotal + fEdgingTotal;
                                                 sQuoteTotal = string.Format("{0:C}", quote.fQuoteTotal);
                                                 quote.sQuoteTitle = ((EntryElement)quote.quotefor).Value;
-                                                quote.text2.Text = "Quote For:" + Environment.NewLine + quote.sQuoteTitle +
+                                                quote.tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + quote.sQuoteTitle +
                                                     Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
-                                                quote.text2.Invalidate();
+                                                quote.tvQuoteTotal.Invalidate();
                                             }
                                         }
                                     }
