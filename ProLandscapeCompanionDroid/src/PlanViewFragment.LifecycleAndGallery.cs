@@ -443,7 +443,7 @@ namespace ProLandscapeCompanion.Droid
 								oProduct.nCategoryID = dbArray.Type[i];
 								oProduct.nSymbolID = dbArray.SymbolID[i];
 								oProduct.nObjectID = dbArray.ObjectID[i];
-								bool m = false;
+								bool bHasFill = false;
 
 								// Thumbnails are 13.75% of the screen height, in pixels.
 								fGalleryBitmapSize = ((dm.HeightPixels) * 0.1375f);
@@ -454,7 +454,7 @@ namespace ProLandscapeCompanion.Droid
 								if (dbArray.SymbolID[i] > 1000)
 								{
 									b = XamSvg.SvgFactory.GetBitmap(View.Context.Resources, dbArray.SymbolID[i],
-										(int)fGalleryBitmapSize, (int)fGalleryBitmapSize, out m, null);
+										(int)fGalleryBitmapSize, (int)fGalleryBitmapSize, out bHasFill, null);
 								}
 							
 								if (b == null)
@@ -462,19 +462,19 @@ namespace ProLandscapeCompanion.Droid
 									if (dbArray.Type[i] == (int)CategoryID.trees)
 									{
 										b = XamSvg.SvgFactory.GetBitmap(View.Context.Resources, Resource.Drawable.serviceberry_generic,
-											(int)fGalleryBitmapSize, (int)fGalleryBitmapSize, out m, null);
+											(int)fGalleryBitmapSize, (int)fGalleryBitmapSize, out bHasFill, null);
 										oProduct.nSymbolID = Resource.Drawable.serviceberry_generic;
 									}
 									else if (dbArray.Type[i] == (int)CategoryID.tall_shrubs)
 									{
 										b = XamSvg.SvgFactory.GetBitmap(View.Context.Resources, Resource.Drawable.hydrangea_600w,
-											(int)fGalleryBitmapSize, (int)fGalleryBitmapSize, out m, null);
+											(int)fGalleryBitmapSize, (int)fGalleryBitmapSize, out bHasFill, null);
 										oProduct.nSymbolID = Resource.Drawable.hydrangea_600w;
 									}
 									else if(dbArray.Type[i] == (int)CategoryID.perennials)
 									{
 										b = XamSvg.SvgFactory.GetBitmap(View.Context.Resources, Resource.Drawable.black_eyed_susan, 
-											(int)fGalleryBitmapSize, (int)fGalleryBitmapSize, out m, null);
+											(int)fGalleryBitmapSize, (int)fGalleryBitmapSize, out bHasFill, null);
 										oProduct.nSymbolID = Resource.Drawable.black_eyed_susan;
 									}
 								}
@@ -482,7 +482,7 @@ namespace ProLandscapeCompanion.Droid
 								if (b == null)
 								{
 									b = XamSvg.SvgFactory.GetBitmap(View.Context.Resources, Resource.Drawable.serviceberry_generic,
-										(int)fGalleryBitmapSize, (int)fGalleryBitmapSize, out m, null);
+										(int)fGalleryBitmapSize, (int)fGalleryBitmapSize, out bHasFill, null);
 									oProduct.nSymbolID = Resource.Drawable.serviceberry_generic;
 								}
 
@@ -629,33 +629,33 @@ namespace ProLandscapeCompanion.Droid
 						popover.Dismiss();
 					else
 					{
-						int nh1 = MainActivity.nViewHeight;
-						int b1 = 0;
+						int nPopupHeight = MainActivity.nViewHeight;
+						int nY = 0;
 						// When MainActivity.nViewHeight is unknown, the height is worked out as
 						// screen height minus status bar minus action bar.
-						if (nh1 <= 0)
+						if (nPopupHeight <= 0)
 						{
-							int statusBarHeight1 = 0;
-							int screenHeight1 = 0;
-							int height1 = 0;
-							int resourceId1 = Resources.GetIdentifier("status_bar_height", "dimen", "android");
-							if (resourceId1 > 0)
+							int statusBarHeight = 0;
+							int screenHeight = 0;
+							int height = 0;
+							int resourceId = Resources.GetIdentifier("status_bar_height", "dimen", "android");
+							if (resourceId > 0)
 							{
-								statusBarHeight1 = Resources.GetDimensionPixelSize(resourceId1);
-								screenHeight1 = Resources.DisplayMetrics.HeightPixels;
-								height1 = screenHeight1 - statusBarHeight1;
+								statusBarHeight = Resources.GetDimensionPixelSize(resourceId);
+								screenHeight = Resources.DisplayMetrics.HeightPixels;
+								height = screenHeight - statusBarHeight;
 							}
-							nh1 = (int)(height1 - MainActivity._legacybar.Height);
+							nPopupHeight = (int)(height - MainActivity._legacybar.Height);
 						}
-						if(b1 <= 0)
+						if(nY <= 0)
 						{
-							int statusBarHeight1 = 0;
-							int resourceId1 = Resources.GetIdentifier("status_bar_height", "dimen", "android");
-							if (resourceId1 > 0)
+							int statusBarHeight = 0;
+							int resourceId = Resources.GetIdentifier("status_bar_height", "dimen", "android");
+							if (resourceId > 0)
 							{
-								statusBarHeight1 = Resources.GetDimensionPixelSize(resourceId1);
+								statusBarHeight = Resources.GetDimensionPixelSize(resourceId);
 							}
-							b1 = statusBarHeight1;
+							nY = statusBarHeight;
 						}
 
 						popover.Window.SetBackgroundDrawableResource(Resource.Drawable.landscape_select_bkcolor2_background);
@@ -664,7 +664,7 @@ namespace ProLandscapeCompanion.Droid
 						nViewHeight = this.View.Height;
 						popover.Window.SetLayout((int)fGalleryWidth, this.View.Height);
 						// The popover is placed directly under the action bar and the status bar.
-						popover.Window.Attributes.Y = MainActivity._legacybar.Height + b1;
+						popover.Window.Attributes.Y = MainActivity._legacybar.Height + nY;
 						popover.Show();
 					}
 				}

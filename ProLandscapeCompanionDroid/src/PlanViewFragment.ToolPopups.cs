@@ -1008,7 +1008,7 @@ namespace ProLandscapeCompanion.Droid
                                     if (nSelectIndex >= 0 && nSelectIndex <= plantArray.Points.Count - 1)
                                     {
                                         string name = plantArray.Name[nSelectIndex];
-                                        int sType = plantArray.Type[nSelectIndex];
+                                        int nType = plantArray.Type[nSelectIndex];
 
                                         var builder = new Android.App.AlertDialog.Builder(this.View.Context);
 
@@ -1023,11 +1023,11 @@ namespace ProLandscapeCompanion.Droid
                                         msg = "Selected Symbol: " + name;
                                         // Types 1, 2 and 3 are labeled Tree, Shrub and Flower; any
                                         // other type shows the name without a category.
-                                        if (sType == (int)CategoryID.trees)
+                                        if (nType == (int)CategoryID.trees)
                                             msg = msg + "\nCategory: " + "Tree";
-                                        else if (sType == (int)CategoryID.tall_shrubs)
+                                        else if (nType == (int)CategoryID.tall_shrubs)
                                             msg = msg + "\nCategory: " + "Shrub";
-                                        else if (sType == (int)CategoryID.perennials)
+                                        else if (nType == (int)CategoryID.perennials)
                                             msg = msg + "\nCategory: " + "Flower";
 
                                         builder.SetTitle(title);
