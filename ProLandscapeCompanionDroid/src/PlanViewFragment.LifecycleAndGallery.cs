@@ -645,7 +645,7 @@ namespace ProLandscapeCompanion.Droid
 								screenHeight = Resources.DisplayMetrics.HeightPixels;
 								height = screenHeight - statusBarHeight;
 							}
-							nPopupHeight = (int)(height - MainActivity._legacybar.Height);
+							nPopupHeight = height - MainActivity._legacybar.Height;
 						}
 						if(nY <= 0)
 						{

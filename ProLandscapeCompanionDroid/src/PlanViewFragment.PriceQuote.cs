@@ -154,8 +154,8 @@ namespace ProLandscapeCompanion.Droid
 					tvCom.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent));
 					tvCom.SetTextColor(Android.Graphics.Color.Black);
 					tvCom.TextSize = fIDTxt;
-					tvCom.SetWidth((int)(nDWidth / 2 - nIDTxtLine));
-					tvCom.SetHeight((int)(nIDHally - nBTM1Height));
+					tvCom.SetWidth(nDWidth / 2 - nIDTxtLine);
+					tvCom.SetHeight(nIDHally - nBTM1Height);
 					tvCom.SetX(nIDTxtLine);
 					tvCom.SetY(rLayout.GetY() + nIDTxtLine);
 					tvCom.Gravity = GravityFlags.Left | GravityFlags.Top;
@@ -178,7 +178,7 @@ namespace ProLandscapeCompanion.Droid
 					btEx.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent));
 					btEx.SetTextColor(Android.Graphics.Color.Blue);
 					btEx.TextSize = fIDBtn;
-					btEx.SetWidth((int)(nDWidth / 4));
+					btEx.SetWidth(nDWidth / 4);
 					btEx.SetHeight(nBtnHeight);
 					btEx.SetX(0);
 					btEx.SetY(nIDHally - nIDBHally);
@@ -206,7 +206,7 @@ namespace ProLandscapeCompanion.Droid
 					btEmail.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent));
 					btEmail.SetTextColor(Android.Graphics.Color.Blue);
 					btEmail.TextSize = fIDBtn;
-					btEmail.SetWidth((int)(nDWidth / 4));
+					btEmail.SetWidth(nDWidth / 4);
 					btEmail.SetHeight(nBtnHeight);
 					btEmail.SetX(nDWidth / 4);
 					btEmail.SetY(nIDHally - nIDBHally);
@@ -217,7 +217,7 @@ namespace ProLandscapeCompanion.Droid
 					btShare.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent));
 					btShare.SetTextColor(Android.Graphics.Color.Blue);
 					btShare.TextSize = fIDBtn;
-					btShare.SetWidth((int)(nDWidth / 4));
+					btShare.SetWidth(nDWidth / 4);
 					btShare.SetHeight(nBtnHeight);
 					btShare.SetX(nDWidth / 4 + nDWidth / 4);
 					btShare.SetY(nIDHally - nIDBHally);
@@ -228,7 +228,7 @@ namespace ProLandscapeCompanion.Droid
 					btPDF.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent));
 					btPDF.SetTextColor(Android.Graphics.Color.Blue);
 					btPDF.TextSize = fIDBtn;
-					btPDF.SetWidth((int)(nDWidth / 4));
+					btPDF.SetWidth(nDWidth / 4);
 					btPDF.SetHeight(nBtnHeight);
 					btPDF.SetX(nDWidth / 4 + nDWidth / 4 + nDWidth / 4);
 					btPDF.SetY(nIDHally - nIDBHally);
@@ -387,7 +387,7 @@ namespace ProLandscapeCompanion.Droid
 								sLine2 += s + " " + sSize;
 								// Row total is count times unit price. For example, 3 at 12.50
 								// gives 37.50.
-								double fTotal = (double)nCount * Convert.ToDouble(sPrice);
+								double fTotal = nCount * Convert.ToDouble(sPrice);
 								sLine3 = string.Format("{0:C}", fTotal);
 
 								bool bShowSVG = false;
@@ -550,7 +550,7 @@ namespace ProLandscapeCompanion.Droid
 											input.TextAlignment = TextAlignment.Center;
 											input.InputType = Android.Text.InputTypes.NumberFlagSigned | Android.Text.InputTypes.NumberFlagDecimal;
 
-											nDWidth = (int)((float)Resources.DisplayMetrics.WidthPixels);
+											nDWidth = Resources.DisplayMetrics.WidthPixels;
 											if (Resources.DisplayMetrics.HeightPixels > 750 && Resources.DisplayMetrics.Density >= 2)
 												nDWidth = (int)((float)nDWidth * 0.75f);
 
@@ -592,7 +592,7 @@ namespace ProLandscapeCompanion.Droid
 														Toast.MakeText(ProPresenter.App.MainContext, "To adjust plant count press plus (+) or minus (-) -OR- change the number above (Active Script)", ToastLength.Long).Show();
 
 													double fCur = Convert.ToDouble(x);
-													fTotal = (double)fCur * Convert.ToDouble(item1.sPrice);
+													fTotal = fCur * Convert.ToDouble(item1.sPrice);
 													sLine3 = String.Format("{0:C}", fTotal);
 
 													item1.TextRight = sLine3;
@@ -790,7 +790,7 @@ namespace ProLandscapeCompanion.Droid
 						double p = Convert.ToDouble(sPrice);
 						String s = string.Format("{0:C}", p);
 						sLine1 += " @ " + s + " " + sSize;
-						double fTotal = (double)nCount * Convert.ToDouble(sPrice);
+						double fTotal = nCount * Convert.ToDouble(sPrice);
 						sLine2 = string.Format("{0:C}", fTotal);
 
 						Bitmap bmpSymbol = BitmapFactory.DecodeResource(this.View.Context.Resources, Resource.Drawable.Edging);
@@ -926,7 +926,7 @@ namespace ProLandscapeCompanion.Droid
 									input.TextAlignment = TextAlignment.Center;
 									input.InputType = Android.Text.InputTypes.NumberFlagSigned | Android.Text.InputTypes.NumberFlagDecimal;
 
-									nDWidth = (int)((float)Resources.DisplayMetrics.WidthPixels);
+									nDWidth = Resources.DisplayMetrics.WidthPixels;
 									if (Resources.DisplayMetrics.HeightPixels > 750 && Resources.DisplayMetrics.Density >= 2)
 										nDWidth = (int)((float)nDWidth * 0.75f);
 
@@ -964,7 +964,7 @@ namespace ProLandscapeCompanion.Droid
 
 											item1.TextBottom = newCountLabel;
 
-											item1.nCount = (float)fCur;
+											item1.nCount = fCur;
 											// the email and share texts give the edited length
 											sCount = x;
 
@@ -975,7 +975,7 @@ namespace ProLandscapeCompanion.Droid
 											// example, 50 at 0.50 changed to 60 moves the total
 											// from 25.00 to 30.00.
 											fQuoteTotal = fQuoteTotal - fTotal;
-											fTotal = (double)fCur1 * Convert.ToDouble(item1.sPrice);
+											fTotal = fCur1 * Convert.ToDouble(item1.sPrice);
 											sLine2 = String.Format("{0:C}", fTotal);
 
 											item1.TextRight = sLine2;
@@ -1396,7 +1396,7 @@ namespace ProLandscapeCompanion.Droid
 					};
 
 					fl.AddView(proposalList);
-					dlg.AddContentView(fl, new ViewGroup.LayoutParams((int)(nDWidth), nDHeight));
+					dlg.AddContentView(fl, new ViewGroup.LayoutParams(nDWidth, nDHeight));
 
 					// Alpha values above 1 are treated as fully opaque.
 					rLayout.Alpha = 15;

@@ -94,7 +94,7 @@ namespace ProLandscapeCompanion.Droid
                                 // The line total is count times unit price, for example 2 × 12.50
                                 // = 25.00. The same value is added to the quote total, so the
                                 // printed lines and the total agree.
-                                double x = (double)aiObjectCount[i] * aiObjectPrice[i];
+                                double x = aiObjectCount[i] * aiObjectPrice[i];
                                 string sResult = string.Format("{0:C}", x);
 
                                 // Pads each line to 80 characters so the line totals line up on
@@ -290,7 +290,7 @@ namespace ProLandscapeCompanion.Droid
                             sCurrency = string.Format("{0:C}", nCurrency);
                             sLine1 += sCurrency + " " + sSize;
 
-                            fTotal = (double)nCount * System.Convert.ToDouble(sPrice);
+                            fTotal = nCount * System.Convert.ToDouble(sPrice);
                             sLine2 = string.Format("{0:C}", fTotal);
 
                             e.TextBottom = sLine1;
@@ -318,7 +318,7 @@ namespace ProLandscapeCompanion.Droid
 
                             string sQuoteTotal = string.Format("{0:C}", fQuoteTotal);
                             //quotation total and quote title
-                            sQuoteTitle = ((EntryElement)quotefor).Value;
+                            sQuoteTitle = quotefor.Value;
                             tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
                             tvQuoteTotal.Invalidate();
 
@@ -336,13 +336,12 @@ namespace ProLandscapeCompanion.Droid
             RootElement rootQuote = new RootElement("Edit Quantity");
             rootQuote.Add(section0);
             rootQuote.Add(buttonsection0);
-            RootElement rootQuote0 = rootQuote;
 
             //Instantiate the list view which will display the entry and buttons
             ListView lv0 = new ListView(View.Context);
 
             //-- Create adapter and add our table root!!!! --//
-            DialogAdapter sectionedAdapter0 = new DialogAdapter(View.Context, rootQuote0);
+            DialogAdapter sectionedAdapter0 = new DialogAdapter(View.Context, rootQuote);
             //Populate the list
             lv0.Adapter = sectionedAdapter0;
             //now display the dialog
@@ -428,7 +427,7 @@ namespace ProLandscapeCompanion.Droid
                     string sQuoteTotal = string.Format("{0:C}", fQuoteTotal);
 
                     //quotation total and quote title
-                    sQuoteTitle = ((EntryElement)quotefor).Value;
+                    sQuoteTitle = quotefor.Value;
                     tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
                     tvQuoteTotal.Invalidate();
                 }
@@ -508,7 +507,7 @@ namespace ProLandscapeCompanion.Droid
                                     sCurrency = string.Format("{0:C}", nCurrency);
                                     sLine1 += sCurrency + " " + sSize;
 
-                                    fTotal = (double)nCount * System.Convert.ToDouble(sPrice);
+                                    fTotal = nCount * System.Convert.ToDouble(sPrice);
                                     sLine2 = string.Format("{0:C}", fTotal);
 
                                     e.TextBottom = sLine1;
@@ -544,7 +543,7 @@ namespace ProLandscapeCompanion.Droid
                                         string sQuoteTotal = string.Format("{0:C}", fQuoteTotal);
 
                                         //quotation total and quote title
-                                        sQuoteTitle = ((EntryElement)quotefor).Value;
+                                        sQuoteTitle = quotefor.Value;
                                         tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
                                         tvQuoteTotal.Invalidate();
                                     }
@@ -564,13 +563,12 @@ namespace ProLandscapeCompanion.Droid
             RootElement rootQuote = new RootElement("Edit Price");
             rootQuote.Add(section1);
             rootQuote.Add(buttonsection1);
-            RootElement rootQuote0 = rootQuote;
 
             //Instantiate the list view which will display the entry and buttons
             ListView lv1 = new ListView(View.Context);
 
             //-- Create adapter and add our table root!!!! --//
-            DialogAdapter sectionedAdapter1 = new DialogAdapter(View.Context, rootQuote0);
+            DialogAdapter sectionedAdapter1 = new DialogAdapter(View.Context, rootQuote);
             //Populate the list
             lv1.Adapter = sectionedAdapter1;
             //now display the dialog
@@ -672,7 +670,7 @@ namespace ProLandscapeCompanion.Droid
                         string sQuoteTotal = string.Format("{0:C}", fQuoteTotal);
 
                         //quotation total and quote title
-                        sQuoteTitle = ((EntryElement)quotefor).Value;
+                        sQuoteTitle = quotefor.Value;
                         tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
                         tvQuoteTotal.Invalidate();
                     }
@@ -835,7 +833,7 @@ namespace ProLandscapeCompanion.Droid
                                     sCurrency = string.Format("{0:C}", nCurrency);
                                     sLine1 += sCurrency + " " + sSize;
 
-                                    fTotal = (double)nCount * System.Convert.ToDouble(sPrice);
+                                    fTotal = nCount * System.Convert.ToDouble(sPrice);
                                     sLine2 = string.Format("{0:C}", fTotal);
 
                                     e.TextBottom = sLine1;
@@ -874,7 +872,7 @@ namespace ProLandscapeCompanion.Droid
                                     string sQuoteTotal = string.Format("{0:C}", fQuoteTotal);
 
                                     //quotation total and quote title
-                                    sQuoteTitle = ((EntryElement)quotefor).Value;
+                                    sQuoteTitle = quotefor.Value;
                                     tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
                                     tvQuoteTotal.Invalidate();
                                 }
@@ -892,13 +890,12 @@ namespace ProLandscapeCompanion.Droid
             RootElement rootQuote = new RootElement("Edit Size");
             rootQuote.Add(section2);
             rootQuote.Add(buttonsection2);
-            RootElement rootQuote0 = rootQuote;
 
             //Instantiate the list view which will display the entry and buttons
             ListView lv2 = new ListView(View.Context);
 
             //-- Create adapter and add our table root!!!! --//
-            DialogAdapter sectionedAdapter2 = new DialogAdapter(View.Context, rootQuote0);
+            DialogAdapter sectionedAdapter2 = new DialogAdapter(View.Context, rootQuote);
             //Populate the list
             lv2.Adapter = sectionedAdapter2;
             //now display the dialog
@@ -995,7 +992,7 @@ namespace ProLandscapeCompanion.Droid
                         string sQuoteTotal = string.Format("{0:C}", fQuoteTotal);
 
                         //quotation total and quote title
-                        sQuoteTitle = ((EntryElement)quotefor).Value;
+                        sQuoteTitle = quotefor.Value;
                         tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + sQuoteTitle + Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
                         tvQuoteTotal.Invalidate();
                     }

@@ -89,7 +89,7 @@ namespace ProLandscapeCompanion.Droid
                             fragment.sLine1 = fragment.sLine1 + fragment.sCurrency + " " + fragment.sSize;
                             // Line total is count times unit price. For example, 3 × 12.5 = 37.5,
                             // shown as "$37.50".
-                            fragment.fTotal = (double)fragment.nCount * Convert.ToDouble(fragment.sPrice);
+                            fragment.fTotal = fragment.nCount * Convert.ToDouble(fragment.sPrice);
                             fragment.sLine2 = string.Format("{0:C}", fragment.fTotal);
                             // TextBottom carries the caption and TextRight carries the line total.
                             // Both are set from the values just computed, so they always match
@@ -382,7 +382,7 @@ namespace ProLandscapeCompanion.Droid
                                                         // The quote title is read from the live "quote for"
                                                         // entry each time, so unsaved edits to the title
                                                         // also show up in the summary.
-                                                        quote.sQuoteTitle = ((EntryElement)quote.quotefor).Value;
+                                                        quote.sQuoteTitle = quote.quotefor.Value;
                                                         // The summary text is "Quote For:", the title, a
                                                         // blank line, then "Total: " and the
                                                         // currency-formatted total.
@@ -444,7 +444,7 @@ namespace ProLandscapeCompanion.Droid
                                                 }
                                                 quote.fQuoteTotal = quote.fQuoteTotal + fEdgingTotal;
                                                 sQuoteTotal = string.Format("{0:C}", quote.fQuoteTotal);
-                                                quote.sQuoteTitle = ((EntryElement)quote.quotefor).Value;
+                                                quote.sQuoteTitle = quote.quotefor.Value;
                                                 quote.tvQuoteTotal.Text = "Quote For:" + Environment.NewLine + quote.sQuoteTitle +
                                                     Environment.NewLine + Environment.NewLine + "Total: " + sQuoteTotal;
                                                 quote.tvQuoteTotal.Invalidate();
@@ -466,7 +466,7 @@ namespace ProLandscapeCompanion.Droid
                                 root.Add(buttonSection);
                                 // Android.Dialog builds the rows (price entry, then Change and
                                 // Cancel) from the root. No parent list is given to the adapter.
-                                DialogAdapter da = new DialogAdapter(quote.View.Context, root, (ListView)null);
+                                DialogAdapter da = new DialogAdapter(quote.View.Context, root, null);
                                 ListView lv1 = new ListView(quote.View.Context);
                                 lv1.Adapter = da;
                                 // Built on a posted callback so that the menu's dismissal and the
