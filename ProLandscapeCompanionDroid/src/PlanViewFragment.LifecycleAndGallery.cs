@@ -196,18 +196,16 @@ namespace ProLandscapeCompanion.Droid
 		/// </summary>
 		private Task<bool> EditSymbolInDatabase(int nObjectID, int nSymbolID, string sSymbolName)
 		{
-			Task<bool> oTask = Task.Run(() => {
+			return Task.Run(() => {
 				try
 				{
-					var b = ProPresenter.ObjectFinder.Instance.EditSymbolID(nObjectID, sSymbolName, nSymbolID);
-					return b;
+					return ProPresenter.ObjectFinder.Instance.EditSymbolID(nObjectID, sSymbolName, nSymbolID);
 				}
 				catch
 				{
 					return false;
 				}
 			});
-			return oTask;
 		}
 
 		private async Task GetSymbolsFromDatabase(bool bShowDlg = false)
@@ -262,7 +260,7 @@ namespace ProLandscapeCompanion.Droid
 
 		private Task<bool> FillSymbolArray()
 		{
-			Task<bool> oTask = Task.Run(() => 
+			return Task.Run(() => 
 			{
 				try
 				{
@@ -315,7 +313,6 @@ namespace ProLandscapeCompanion.Droid
 				}
 				return true;
 			});
-			return oTask;
 		}
 		 
 		#endregion
@@ -331,7 +328,7 @@ namespace ProLandscapeCompanion.Droid
 		{
 			// The dialog is built on the UI thread. The Task only reports whether the post itself
 			// threw.
-			Task<bool> oTask = Task.Run(() => 
+			return Task.Run(() => 
 			{
 				try
 				{
@@ -345,7 +342,6 @@ namespace ProLandscapeCompanion.Droid
 				}
 				return true;
 			});
-			return oTask;
 		}
 
 		private async Task AsyncPlantDatabaseDialog()
@@ -355,7 +351,7 @@ namespace ProLandscapeCompanion.Droid
 
 		private Task<bool> ShowPlantDatabaseDialog()
 		{
-			Task<bool> oTask = Task.Run(() => {
+			return Task.Run(() => {
 				try
 				{
 					Activity.RunOnUiThread(() => {
@@ -368,7 +364,6 @@ namespace ProLandscapeCompanion.Droid
 				}
 				return true;
 			});
-			return oTask;
 		}
 
 		private async Task AsyncShowSymbolGallery()
@@ -378,7 +373,7 @@ namespace ProLandscapeCompanion.Droid
 
 		private Task<bool> ShowGalleryDialog()
 		{
-			Task<bool> oTask = Task.Run(() => 
+			return Task.Run(() => 
 			{
 				try
 				{
@@ -393,7 +388,6 @@ namespace ProLandscapeCompanion.Droid
 				}
 				return true;
 			});
-			return oTask;
 		}
 
 		public void ShowSymbolGallery()
@@ -682,7 +676,7 @@ namespace ProLandscapeCompanion.Droid
 
 		private Task<bool> ShowPriceQuoteDialog()
 		{
-			Task<bool> oTask = Task.Run(() => 
+			return Task.Run(() => 
 			{
 				try
 				{
@@ -696,7 +690,6 @@ namespace ProLandscapeCompanion.Droid
 				}
 				return true;
 			});
-			return oTask;
 		}
 		#endregion
 
