@@ -154,7 +154,7 @@ namespace ProLandscapeCompanion.Droid
                 // the columns. Cp1252 limits the characters that render, and the font is not
                 // embedded.
                 BaseFont baseFont = iTextSharp.text.pdf.BaseFont.CreateFont("Courier", "Cp1252", false);
-                iTextSharp.text.Font font = new iTextSharp.text.Font(baseFont, 10f, 0);
+                iTextSharp.text.Font font = new iTextSharp.text.Font(baseFont, 10f, iTextSharp.text.Font.NORMAL);
                 iTextSharp.text.Paragraph paragraph2 = new iTextSharp.text.Paragraph(sBody, font);
 
                 document.Add(paragraph2);
