@@ -25,7 +25,7 @@ namespace ProPresenter
 		// First-run gate: set by the Home screen once permissions are granted and settings read.
 		public static bool bCanRun = false;
 		public static bool bIsInTrial = true;
-		public static bool bTij = false;
+		public static bool bShowCountTip = false;
 
 		// Hidden strings: declared with no value, nothing is decoded.
 		public static string sMagicP1, sMagicP2, sMagicP3, sLicPassword;

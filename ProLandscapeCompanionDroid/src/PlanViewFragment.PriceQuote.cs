@@ -588,7 +588,7 @@ namespace ProLandscapeCompanion.Droid
 
 													item1.TextBottom = newCountLabel;
 
-													if (ProPresenter.App.bTij)
+													if (ProPresenter.App.bShowCountTip)
 														Toast.MakeText(ProPresenter.App.MainContext, "To adjust plant count press plus (+) or minus (-) -OR- change the number above (Active Script)", ToastLength.Long).Show();
 
 													double fCur = Convert.ToDouble(x);
